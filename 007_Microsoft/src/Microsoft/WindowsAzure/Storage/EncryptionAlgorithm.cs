@@ -1,0 +1,9 @@
+namespace Microsoft.WindowsAzure.Storage
+{
+    using System.Security.Cryptography;
+
+    internal enum EncryptionAlgorithm
+    {
+        AES_CBC_256
+    }
+}

@@ -1,0 +1,106 @@
+using System.Runtime.Serialization;
+
+namespace BRAROZO.Payroll.Migration.Products.Teltatro.Enums
+{
+    /// <summary>
+    /// Each fund's text name is the exchanged value, and it matches the member name exactly. The
+    /// list is roughly alphabetical, but the numbers follow declaration order: Avon is 0 and
+    /// Worcestershire is 85. Inserting a fund in alphabetical position would shift the number of
+    /// every fund after it. Any stored or compared integer would then point at a different fund,
+    /// while the text form would still round-trip. Append new funds at the end, or confirm that
+    /// only the text form is ever stored.
+    /// </summary>
+    public enum LgpsFund
+    {
+        [EnumMember(Value = "Avon")] Avon,
+        [EnumMember(Value = "BarkingAndDagenham")] BarkingAndDagenham,
+        [EnumMember(Value = "Barnet")] Barnet,
+        [EnumMember(Value = "Bedfordshire")] Bedfordshire,
+        [EnumMember(Value = "Berkshire")] Berkshire,
+        [EnumMember(Value = "Bexley")] Bexley,
+        [EnumMember(Value = "Brent")] Brent,
+        [EnumMember(Value = "Bromley")] Bromley,
+        [EnumMember(Value = "Buckinghamshire")] Buckinghamshire,
+        [EnumMember(Value = "Cambridgeshire")] Cambridgeshire,
+        [EnumMember(Value = "Camden")] Camden,
+        [EnumMember(Value = "Cardiff")] Cardiff,
+        [EnumMember(Value = "Cheshire")] Cheshire,
+        [EnumMember(Value = "CityOfWestminster")] CityOfWestminster,
+        [EnumMember(Value = "Clwyd")] Clwyd,
+        [EnumMember(Value = "Cornwall")] Cornwall,
+        [EnumMember(Value = "Croydon")] Croydon,
+        [EnumMember(Value = "Cumbria")] Cumbria,
+        [EnumMember(Value = "Derbyshire")] Derbyshire,
+        [EnumMember(Value = "Devon")] Devon,
+        [EnumMember(Value = "Dorset")] Dorset,
+        [EnumMember(Value = "Durham")] Durham,
+        [EnumMember(Value = "Dyfed")] Dyfed,
+        [EnumMember(Value = "Ealing")] Ealing,
+        [EnumMember(Value = "EastRiding")] EastRiding,
+        [EnumMember(Value = "EastSussex")] EastSussex,
+        [EnumMember(Value = "Enfield")] Enfield,
+        [EnumMember(Value = "Essex")] Essex,
+        [EnumMember(Value = "Gloucestershire")] Gloucestershire,
+        [EnumMember(Value = "GreaterGwent")] GreaterGwent,
+        [EnumMember(Value = "GreaterManchester")] GreaterManchester,
+        [EnumMember(Value = "Greenwich")] Greenwich,
+        [EnumMember(Value = "Gwynedd")] Gwynedd,
+        [EnumMember(Value = "Hackney")] Hackney,
+        [EnumMember(Value = "HammersmithAndFulham")] HammersmithAndFulham,
+        [EnumMember(Value = "Hampshire")] Hampshire,
+        [EnumMember(Value = "Haringey")] Haringey,
+        [EnumMember(Value = "Harrow")] Harrow,
+        [EnumMember(Value = "Havering")] Havering,
+        [EnumMember(Value = "Hertfordshire")] Hertfordshire,
+        [EnumMember(Value = "Hillingdon")] Hillingdon,
+        [EnumMember(Value = "Hounslow")] Hounslow,
+        [EnumMember(Value = "IsleOfWight")] IsleOfWight,
+        [EnumMember(Value = "Islington")] Islington,
+        [EnumMember(Value = "KensingtonAndChelsea")] KensingtonAndChelsea,
+        [EnumMember(Value = "Kent")] Kent,
+        [EnumMember(Value = "KingstonUponThames")] KingstonUponThames,
+        [EnumMember(Value = "Lambeth")] Lambeth,
+        [EnumMember(Value = "Lancashire")] Lancashire,
+        [EnumMember(Value = "Leicestershire")] Leicestershire,
+        [EnumMember(Value = "Lewisham")] Lewisham,
+        [EnumMember(Value = "Lincolnshire")] Lincolnshire,
+        [EnumMember(Value = "LondonPensionsFundAuthority")] LondonPensionsFundAuthority,
+        [EnumMember(Value = "Merseyside")] Merseyside,
+        [EnumMember(Value = "Merton")] Merton,
+        [EnumMember(Value = "Newham")] Newham,
+        [EnumMember(Value = "Norfolk")] Norfolk,
+        [EnumMember(Value = "NorthYorkshire")] NorthYorkshire,
+        [EnumMember(Value = "Northamptonshire")] Northamptonshire,
+        [EnumMember(Value = "Northumberland")] Northumberland,
+        [EnumMember(Value = "Nottinghamshire")] Nottinghamshire,
+        [EnumMember(Value = "Oxfordshire")] Oxfordshire,
+        [EnumMember(Value = "Powys")] Powys,
+        [EnumMember(Value = "Redbridge")] Redbridge,
+        [EnumMember(Value = "RhonddaCynonTaf")] RhonddaCynonTaf,
+        [EnumMember(Value = "Shropshire")] Shropshire,
+        [EnumMember(Value = "Somerset")] Somerset,
+        [EnumMember(Value = "SouthYorkshire")] SouthYorkshire,
+        [EnumMember(Value = "Southwark")] Southwark,
+        [EnumMember(Value = "Staffordshire")] Staffordshire,
+        [EnumMember(Value = "Suffolk")] Suffolk,
+        [EnumMember(Value = "Surrey")] Surrey,
+        [EnumMember(Value = "Sutton")] Sutton,
+        [EnumMember(Value = "Swansea")] Swansea,
+        [EnumMember(Value = "Teesside")] Teesside,
+        [EnumMember(Value = "TowerHamlets")] TowerHamlets,
+        [EnumMember(Value = "TyneAndWear")] TyneAndWear,
+        [EnumMember(Value = "WalthamForest")] WalthamForest,
+        [EnumMember(Value = "Wandsworth")] Wandsworth,
+        [EnumMember(Value = "Warwickshire")] Warwickshire,
+        /// <summary>
+        /// Both WestMidlands entries are separate funds with their own distinct strings, so keep
+        /// them apart when mapping source data.
+        /// </summary>
+        [EnumMember(Value = "WestMidlandsPassengerTransport")] WestMidlandsPassengerTransport,
+        [EnumMember(Value = "WestMidlands")] WestMidlands,
+        [EnumMember(Value = "WestSussex")] WestSussex,
+        [EnumMember(Value = "WestYorkshire")] WestYorkshire,
+        [EnumMember(Value = "Wiltshire")] Wiltshire,
+        [EnumMember(Value = "Worcestershire")] Worcestershire
+    }
+}
