@@ -39,9 +39,9 @@ namespace BRAROZO.Payroll.Migration.Factories
 				// its ConcreteProductAPI class.
 				var product = ProductAPIFactory.Get(assembly, assemblyName.Name, audit);
 
-				// In Live mode a product is kept only when its source can upgrade to live; any
+				// In Production mode a product is kept only when its source can upgrade to live; any
 				// other run mode keeps every product found.
-				if (product != null && ((product.SourceCanUpgradetoLive) || (!runMode.Equals(RunMode.Live))))
+				if (product != null && ((product.SourceCanUpgradetoLive) || (!runMode.Equals(RunMode.Production))))
 				{
 					sourceProducts.Add(product);
 				}

@@ -730,4 +730,39 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         CompanyPasswordOnly,
         UsernameProductCompanyAndSQLPassword
     }
+
+    /// <summary>
+    /// How a pay code's value is multiplied. The numbers of None and Hours match the destination's own
+    /// multiplier types, which are converted by number.
+    /// </summary>
+    public enum PayCodeMultiplierType
+    {
+        None = 0,
+        Hours = 1,
+        Cash = 3,
+        Rate = 4,
+        Time = 5,
+        Units = 6,
+        ATWorkingDayMultiplier = 7
+    }
+
+    /// <summary>
+    /// A month of the calendar; None is an unset month.
+    /// </summary>
+    public enum CalendarMonth
+    {
+        None,
+        January,
+        February,
+        March,
+        April,
+        May,
+        June,
+        July,
+        August,
+        September,
+        October,
+        November,
+        December
+    }
 }

@@ -107,7 +107,7 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Audit
         Message = properties.ContainsKey("Message") ? properties["Message"].StringValue : "";
         // Parses the stored name. A missing value defaults to error, and an unknown name throws,
         // which leaves CompanyKey and the help link unchanged.
-        Level = properties.ContainsKey("Level") ? (APIAuditLevel)Enum.Parse(Level.GetType(), properties["Level"].StringValue) : APIAuditLevel.error;
+        Level = properties.ContainsKey("Level") ? (APIAuditLevel)Enum.Parse(Level.GetType(), properties["Level"].StringValue) : APIAuditLevel.Error;
         CompanyKey = properties.ContainsKey("CompanyKey") ? properties["CompanyKey"].StringValue : "";
 
         var enumToConvert = properties.ContainsKey("HelpCentreLinkId") ? (HelpCentreCategory?)properties["HelpCentreLinkId"].Int32Value : null;

@@ -1,3 +1,4 @@
+using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
 using Newtonsoft.Json;
 using System;

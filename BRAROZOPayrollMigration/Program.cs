@@ -1,0 +1,119 @@
+using BRAROZO.Payroll.Migration.CommonAPI;
+using BRAROZO.Payroll.Migration.CommonAPI.Audit;
+using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
+using BRAROZO.Payroll.Migration.Factories;
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+
+namespace BRAROZO.Payroll.Migration
+{
+    /// <summary>
+    /// The console start of the payroll upgrade tool: lists the source products found beside it,
+    /// the companies of one product, and upgrades a company into the destination.
+    /// </summary>
+    public static class Program
+    {
+        private const string Usage = "usage: products | companies --product NAME [--user U --password P --directory D]";
+
+        public static int Main(string[] args)
+        {
+            return Run(args, Console.Out);
+        }
+
+        public static int Run(string[] args, TextWriter output)
+        {
+            var options = ReadOptions(args);
+            var audit = new APIAuditUpgrade();
+            audit.EntryAdded += (sender, e) => output.WriteLine($"{e.AuditEntry.Level}: {e.AuditEntry.Message}");
+            try
+            {
+                switch (args.FirstOrDefault())
+                {
+                    case "products":
+                        foreach (var product in SourceProducts(audit))
+                            output.WriteLine(product.ProductName);
+                        return 0;
+                    case "companies":
+                        var productAPI = Login(options, audit, output);
+                        if (productAPI == null)
+                            return 1;
+                        foreach (var company in productAPI.Product.Companies)
+                            output.WriteLine($"{company.Id}\t{company.Name}");
+                        return 0;
+                    default:
+                        output.WriteLine(Usage);
+                        return 1;
+                }
+            }
+            catch (Exception ex)
+            {
+                output.WriteLine(ex.Message);
+                return 1;
+            }
+        }
+
+        private static List<IProductAPI> SourceProducts(APIAuditUpgrade audit)
+        {
+            var runMode = (RunMode)Enum.Parse(typeof(RunMode), ConfigurationManager.AppSettings["RunMode"] ?? nameof(RunMode.Production));
+            return ProductAPIFactory.GetAllSourceProducts(typeof(Program).Assembly, audit, runMode);
+        }
+
+        /// <summary>
+        /// Passes the product's own checks and loads its companies; null, with the reason printed,
+        /// when a check refuses.
+        /// </summary>
+        private static IProductAPI Login(Dictionary<string, string> options, APIAuditUpgrade audit, TextWriter output)
+        {
+            var name = Option(options, "product");
+            var productAPI = SourceProducts(audit).FirstOrDefault(p => p.ProductName == name);
+            if (productAPI == null)
+            {
+                output.WriteLine($"No source product named '{name}'.");
+                return null;
+            }
+
+            var configuration = productAPI.Configuration;
+            if (productAPI.RequiredInstallDirectory && !productAPI.ValidateInstallLocation(configuration.SourceInstallLocation))
+            {
+                output.WriteLine($"'{configuration.SourceInstallLocation}' is not an install location of {productAPI.ProductName}.");
+                return null;
+            }
+
+            if (!productAPI.TaxYearDataExists(configuration.TaxYear))
+            {
+                output.WriteLine($"{productAPI.ProductName} holds no data for the tax year {configuration.TaxYear}.");
+                return null;
+            }
+
+            var directory = Option(options, "directory");
+            configuration.SourceApiDirectory = directory;
+            var loginUserId = 0;
+            if (!productAPI.ValidateUserAuthentication(Option(options, "user"), Option(options, "password"), ref loginUserId, directory))
+            {
+                output.WriteLine(productAPI.InvalidSourceLoginMessage);
+                return null;
+            }
+
+            productAPI.Product.LoginUserId = loginUserId;
+            productAPI.Product.SourceInstallLocation = configuration.SourceInstallLocation;
+            productAPI.Product.Get(productAPI);
+            return productAPI;
+        }
+
+        private static Dictionary<string, string> ReadOptions(string[] args)
+        {
+            var options = new Dictionary<string, string>();
+            for (var i = 1; i + 1 < args.Length; i += 2)
+                options[args[i].TrimStart('-')] = args[i + 1];
+            return options;
+        }
+
+        private static string Option(Dictionary<string, string> options, string name)
+        {
+            return options.TryGetValue(name, out var value) ? value : string.Empty;
+        }
+    }
+}
