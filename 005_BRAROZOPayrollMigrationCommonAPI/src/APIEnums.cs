@@ -675,7 +675,13 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         [EnumMember(Value = "DeaFixed")]
         DeaFixed,
         [EnumMember(Value = "CtaeoWales")]
-        CtaeoWales        
+        CtaeoWales,
+        Diplomatic,
+        NHSPensionScheme,
+        Bankruptcy,
+        Data,
+        ThirdParty,
+        InformalDebtAgreement
     }
 
     public enum AttachmentPaymentMethod

@@ -29,27 +29,27 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
                 }
                 catch (Exception)
                 {
-                    return AuthenticateResponse.FailedExceptionOccurred;
+                    return AuthenticateResponse.Unreachable;
                 }
             }
 
             // A match ignores surrounding spaces and letter case, using the current culture.
             if (account != null && emailAddress.Trim().Equals(account.EmailAddress.Trim(), StringComparison.CurrentCultureIgnoreCase))
             {
-                return AuthenticateResponse.SUCCESS;
+                return AuthenticateResponse.Authenticated;
             }
             else if (account != null && !emailAddress.Trim().Equals(account.EmailAddress.Trim(), StringComparison.CurrentCultureIgnoreCase))
             {
-                return AuthenticateResponse.InvalidCredentials; //If email does not match but API Key does. 
+                return AuthenticateResponse.Unauthenticated; //If email does not match but API Key does. 
             }
             else if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
-                return AuthenticateResponse.InvalidCredentials;
+                return AuthenticateResponse.Unauthenticated;
             }
             else
             {
                 // Any other failed status counts as a failure rather than bad credentials.
-                return AuthenticateResponse.FailedExceptionOccurred;
+                return AuthenticateResponse.Unreachable;
             }
         }
 

@@ -1,3 +1,4 @@
+using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.Products.Teltatro.Models;
 using Newtonsoft.Json;
 using System;

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.CommonAPI.Payroll.CommonCar;
+using static BRAROZO.Payroll.Migration.CommonAPI.Payroll.CommonCar;
 using BRAROZO.Payroll.Migration.Products.Teltatro.Models;
 using Newtonsoft.Json;
 using EDeferralPeriod = BRAROZO.Payroll.Migration.CommonAPI.DeferralPeriod;
@@ -22,7 +22,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
         /// </summary>
         public static HolidayType ToAccrualHolidayType(this HolidayPeriodType holidayPeriodType)
         {
-            return holidayPeriodType == HolidayPeriodType.EmployeeSpecific
+            return holidayPeriodType == HolidayPeriodType.AccrualDays
                 ? HolidayType.Accrual_Days
                 : HolidayType.Accrual_Money;
         }
@@ -81,15 +81,13 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
         {
             switch (input)
             {
-                case AEWorkerStatus.No_Duties:
+                case AEWorkerStatus.NotSet:
                     return AeStatus.NoDuties;
-                case AEWorkerStatus.Not_Yet_Known:
-                    return AeStatus.NoDuties;
-                case AEWorkerStatus.Classed_As_Suitable:
+                case AEWorkerStatus.EligibleJobHolder:
                     return AeStatus.Eligible;
-                case AEWorkerStatus.Classed_As_Unsuitable:
+                case AEWorkerStatus.NonEligibleJobHolder:
                     return AeStatus.NonEligible;
-                case AEWorkerStatus.Automatically_Enrolled:
+                case AEWorkerStatus.EntitledWorker:
                     return AeStatus.Entitled;
                 default:
                     return null;
@@ -111,22 +109,22 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
         {
             switch (statutoryLeaveType)
             {
-                case StatutoryLeaveType.SSP:
+                case StatutoryLeaveType.Sick:
                     return LeaveType.Sick;
-                case StatutoryLeaveType.MAT:
+                case StatutoryLeaveType.Maternity:
                     return LeaveType.Maternity;
-                case StatutoryLeaveType.SPB:
+                case StatutoryLeaveType.PaternityAdoption:
                     return LeaveType.PaternityAdoption;
-                case StatutoryLeaveType.SPL:
+                case StatutoryLeaveType.Paternity:
                     return LeaveType.Paternity;
-                case StatutoryLeaveType.ADP:
+                case StatutoryLeaveType.Adoption:
                     return LeaveType.Adoption;
-                case StatutoryLeaveType.SAL:
-                case StatutoryLeaveType.SHPP:
+                case StatutoryLeaveType.SharedParentalAdoption:
+                case StatutoryLeaveType.SharedParental:
                     return LeaveType.SharedParental;
-                case StatutoryLeaveType.BERV:
+                case StatutoryLeaveType.Bereavement:
                     return LeaveType.Bereavement;
-                case StatutoryLeaveType.NNP:
+                case StatutoryLeaveType.NeonatalCare:
                     return LeaveType.NeonatalCare;
                 default:
                     return LeaveType.Unauthorised;
@@ -135,7 +133,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
 
         public static LeaveType ToNonStatutoryLeaveType(this NonStatutoryType nonstatutoryLeaveType)
         {
-            return nonstatutoryLeaveType == NonStatutoryType.ENT ? LeaveType.Holiday : LeaveType.Unauthorised;
+            return nonstatutoryLeaveType == NonStatutoryType.Holiday ? LeaveType.Holiday : LeaveType.Unauthorised;
         }
 
         public static StatPayFrequency ToStatPayFrequency(this StatutoryPayFrequency statutoryPayFrequency)
@@ -152,7 +150,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
         {
             switch (fuelType)
             {
-                case EFuelType.Disel:
+                case EFuelType.Diesel:
                     return BenefitDetailsCarPowerType.DieselNon6d;
                 case EFuelType.Petrol:
                     return BenefitDetailsCarPowerType.Petrol;
@@ -178,10 +176,10 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
                     return PayMethod.Cash;
                 case PaymentMethod.Cheque:
                     return PayMethod.Cheque;
-                case PaymentMethod.None:
-                case PaymentMethod.Direct_Credit:
-                case PaymentMethod.ADEDOM:
-                case PaymentMethod.ADEFPS:
+                case PaymentMethod.Unknown:
+                case PaymentMethod.Credit:
+                case PaymentMethod.Bacs:
+                case PaymentMethod.FasterPayments:
                     return PayMethod.Credit;
                 default:
                     return PayMethod.Credit;
@@ -210,25 +208,25 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
             return null;
         }
 
-        public static PensionCsvFormat ToPensionCsvFormat(this PensionProvider input)
+        public static PensionCsvFormat ToPensionCsvFormat(this CommonAPI.PensionProvider input)
         {
             switch (input)
             {
-                case PensionProvider.NEST: return PensionCsvFormat.Nest;
-                case PensionProvider.NOW_PENSIONS: return PensionCsvFormat.NowPensions;
-                case PensionProvider.AVIVA: return PensionCsvFormat.Aviva;
-                case PensionProvider.AEGON: return PensionCsvFormat.Aegon;
-                case PensionProvider.PEOPLES_PENSION: return PensionCsvFormat.PeoplesPension;
-                case PensionProvider.SCOTTISH_WIDOWS_ASSIST_ME: return PensionCsvFormat.ScottishWidowsAssistMe;
-                case PensionProvider.STANDARD_LIFE_WORKPLACE_HUB: return PensionCsvFormat.StandardLifeWorkplaceHub;
-                case PensionProvider.NONE: return PensionCsvFormat.Papdis;
-                case PensionProvider.TEACHERS_PENSION_MCR:
+                case CommonAPI.PensionProvider.Nest: return PensionCsvFormat.Nest;
+                case CommonAPI.PensionProvider.Now: return PensionCsvFormat.NowPensions;
+                case CommonAPI.PensionProvider.Aviva: return PensionCsvFormat.Aviva;
+                case CommonAPI.PensionProvider.Aegon: return PensionCsvFormat.Aegon;
+                case CommonAPI.PensionProvider.PeoplePension: return PensionCsvFormat.PeoplesPension;
+                case CommonAPI.PensionProvider.ScottishWidows: return PensionCsvFormat.ScottishWidowsAssistMe;
+                case CommonAPI.PensionProvider.StandardLife: return PensionCsvFormat.StandardLifeWorkplaceHub;
+                case CommonAPI.PensionProvider.NotSet: return PensionCsvFormat.Papdis;
+                case CommonAPI.PensionProvider.TeachersPensionMcr:
                     return PensionCsvFormat.TeachersPensionMcr;
-                case PensionProvider.TEACHERS_PENSION_MDC:
+                case CommonAPI.PensionProvider.TeachersPensionMdc:
                     return PensionCsvFormat.TeachersPensionMdc;
-                case PensionProvider.LGPS_CIVICA_UPM_UNIFY:
+                case CommonAPI.PensionProvider.LgpsCivicaUpm:
                     return PensionCsvFormat.LgpsCivicaUpm;
-                case PensionProvider.LGPS_I_CONNECT:
+                case CommonAPI.PensionProvider.LgpsIConnect:
                     return PensionCsvFormat.LgpsIConnect;
                 default: return PensionCsvFormat.Papdis;
             }
@@ -249,9 +247,9 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
                 case EDeferralPeriod.Weeks: return DeferalPeriodType.Weeks;
                 // The fixed pay-period counts all map to PayPeriods; the count itself comes from
                 // ToEJDeferralPeriod.
-                case EDeferralPeriod.One:
-                case EDeferralPeriod.Two:
-                case EDeferralPeriod.Three:
+                case EDeferralPeriod.StartofNextPayPeriod:
+                case EDeferralPeriod.StartofNextPayPeriodPlusOne:
+                case EDeferralPeriod.StartofNextPayPeriodPlusTwo:
                     return DeferalPeriodType.PayPeriods;
                 default: return DeferalPeriodType.Days;
             }
@@ -311,10 +309,10 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
                 case EDeferralPeriod.Days: return period;
                 case EDeferralPeriod.Weeks: return period;
                 case EDeferralPeriod.Months: return period;
-                case EDeferralPeriod.One: return 1;
-                case EDeferralPeriod.Two: return 2;
-                case EDeferralPeriod.Three: return 3;
-                case EDeferralPeriod.UntilFirstSalaryPaidAfterJoiningEmployment: return 0;
+                case EDeferralPeriod.StartofNextPayPeriod: return 1;
+                case EDeferralPeriod.StartofNextPayPeriodPlusOne: return 2;
+                case EDeferralPeriod.StartofNextPayPeriodPlusTwo: return 3;
+                case EDeferralPeriod.None: return 0;
                 default: return period;
             }
         }
@@ -546,12 +544,12 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
         {
             switch (calculationMethod)
             {
-                case CalculationMethod.Never:
-                case CalculationMethod.Full:
+                case CalculationMethod.PercentageHierarchical:
+                case CalculationMethod.PercentageOfSpecified:
                     return PayCodeCalculationType.PercentageOfGross;
-                case CalculationMethod.Daily:
+                case CalculationMethod.MultipleOfDailyRate:
                     return PayCodeCalculationType.MultipleOfDailyRate;
-                case CalculationMethod.Hourly:
+                case CalculationMethod.MultipleOfHourlyRate:
                     return PayCodeCalculationType.MultipleOfHourlyRate;
             }
 
@@ -738,9 +736,9 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
         {
             switch (input)
             {
-                case HolidayPeriodType.EmployeeSpecific:
+                case HolidayPeriodType.AccrualDays:
                     return HolidayType.Accrual_Days;
-                case HolidayPeriodType.CurrencySpecific:
+                case HolidayPeriodType.AccrualAmount:
                     return HolidayType.Accrual_Money;
                 default:
                     return HolidayType.Days;

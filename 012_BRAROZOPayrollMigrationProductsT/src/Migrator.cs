@@ -212,12 +212,12 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
 
         private void MigratePaySchedulesAndEmployees()
         {
-            ReportProgress(@"Upgrading Employees", ProgressTask.BeginMigratingEmployees);
+            ReportProgress(@"Upgrading Employees", ProgressTask.ProgressStep);
             _sourceCompany.Payrolls.ForEach(sourcePayroll =>
             {
                 MigratePayScheduleAndEmployees(sourcePayroll);
             });
-            ReportProgress(@"Employees Upgraded", ProgressTask.EndMigratingEmployees);
+            ReportProgress(@"Employees Upgraded", ProgressTask.EmployeesUpgraded);
         }
 
         public void MigratePaySpines()
@@ -239,7 +239,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
 
         #region Private Methods
 
-        private void ReportProgress(string stepName, ProgressTask progTask = ProgressTask.NotSet)
+        private void ReportProgress(string stepName, ProgressTask progTask = ProgressTask.ProgressStep)
         {
             _sourceCompany.StartReportProgress(new MigrationProgressArgs()
             {
@@ -263,7 +263,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
             var result = _client.PostResponse(data, apiEndPoint);
 
             if (auditDescription != null)
-                Audit(result, auditDescription, APIAuditLevel.Success, skipAuditIfFails);
+                Audit(result, auditDescription, APIAuditLevel.Information, skipAuditIfFails);
 
             return result;
         }
@@ -283,7 +283,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
             var result = _client.PutResponse(data, apiEndPoint);
 
             if (auditDescription != null)
-                Audit(result, auditDescription, APIAuditLevel.Success, skipAuditIfFails);
+                Audit(result, auditDescription, APIAuditLevel.Information, skipAuditIfFails);
 
             return result;
         }
@@ -448,7 +448,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
             DateTime started = DateTime.Now;
             string sourceComponent = @"Default Pay Options";
             string upgradeString = $"Upgrading {sourceComponent}";
-            ReportProgress(upgradeString, ProgressTask.EndMigratingEmployees);
+            ReportProgress(upgradeString, ProgressTask.EmployeesUpgraded);
 
             // The destination keeps only one set of employee defaults, so several source templates
             // cannot be merged; the defaults are left unchanged and a warning is written instead.
@@ -475,7 +475,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
                 DateTime started = DateTime.Now;
                 string sourceComponent = @"Employer EVC statuss";
                 string upgradeString = $"Upgrading {sourceComponent}";
-                ReportProgress(upgradeString, ProgressTask.EndMigratingEmployees);
+                ReportProgress(upgradeString, ProgressTask.EmployeesUpgraded);
 
                 Put(_sourceCompany.EVCSettings.OptIn, _destinationEmployer.PutAPIEndPoint + "/evc", sourceComponent);
 
@@ -499,7 +499,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
         {
             // Opening balances apply only while the source tax year is still open; the same test
             // guards the per-employee balances.
-            if (_sourceCompany.TaxYearCompletionState != TaxYearCompletionState.NotCompleted)
+            if (_sourceCompany.TaxYearCompletionState != TaxYearCompletionState.None)
                 return;
 
             DateTime started = DateTime.Now;
@@ -759,7 +759,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
                 // check to see if Payroll is complete
                 if (!sourcePayroll.IsConfiguredInSource)
                 {
-                    _audit.Add(_auditCompany, $"Pay Schedule {sourcePayroll.Name} must be fully configured in the {sourcePayroll.Year} tax year.", APIAuditLevel.Error, CommonAPI.HelpCentreCategory.ConfigurationSourceInNow);
+                    _audit.Add(_auditCompany, $"Pay Schedule {sourcePayroll.Name} must be fully configured in the {sourcePayroll.Year} tax year.", APIAuditLevel.Error, CommonAPI.HelpCentreCategory.PaySchedule);
                     return;
                 }
 
@@ -851,7 +851,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
             {
                 // The counter is shared by the lambda and increased before it is shown, so the
                 // first employee is reported as 1 of the total.
-                ReportProgress($"Upgrading {sourcePayroll.Frequency.ToPayPeriod()} Employee {++currentEmp} of {totalEmps}", ProgressTask.UpgradeEachEmployee);
+                ReportProgress($"Upgrading {sourcePayroll.Frequency.ToPayPeriod()} Employee {++currentEmp} of {totalEmps}", ProgressTask.ProgressUpgradeEmployeeStep);
                 MigrateEmployee(sourcePayroll, sourceEmployee);
             });
         }
@@ -879,7 +879,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
             // employee is audited as an error and skipped.
             if (sourceEmployee.EmploymentDates.From == DateTime.MinValue)
             {
-                _audit.Add(_auditCompany, @"Employee [" + sourceEmployee.Code + @"] has no Start Date set, this field is required before employee record can be migrated.", APIAuditLevel.Error, CommonAPI.HelpCentreCategory.EmployeesLeft);
+                _audit.Add(_auditCompany, @"Employee [" + sourceEmployee.Code + @"] has no Start Date set, this field is required before employee record can be migrated.", APIAuditLevel.Error, CommonAPI.HelpCentreCategory.PersonalDetails);
                 return;
             }
             // The parent payroll is set before Populate, which reads it.
@@ -905,7 +905,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
                 $"Upgrading Employee [{sourceEmployee.Code}] Note".DoTrace(started);
 
                 // Opening Balances
-                if (_sourceCompany.TaxYearCompletionState == TaxYearCompletionState.NotCompleted)
+                if (_sourceCompany.TaxYearCompletionState == TaxYearCompletionState.None)
                 {
                     started = DateTime.Now;
                     MigrateEmployeeOpeningBalances(sourceEmployee, destinationEmployee);
@@ -1114,7 +1114,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
 
         private void MigrateEmployeeHolidays(CommonEmployee sourceEmployee, Models.Employee destinationEmployee, Leaves leaves)
         {
-            foreach (CommonEmployeeNonStatutoryLeave sourceLeave in sourceEmployee.EmployeeNonStatutoryLeaves.Where(abs => abs.NonStatutoryLeaveType == CommonAPI.NonStatutoryType.Hoilday))
+            foreach (CommonEmployeeNonStatutoryLeave sourceLeave in sourceEmployee.EmployeeNonStatutoryLeaves.Where(abs => abs.NonStatutoryLeaveType == CommonAPI.NonStatutoryType.Holiday))
             {
                 Models.Leave destinationLeave = Models.Leave.Populate(sourceLeave, destinationEmployee, _audit, _auditCompany);
 
@@ -1138,7 +1138,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
 
         private void MigrateEmployeeOtherAbsences(CommonEmployee sourceEmployee, Models.Employee destinationEmployee, Leaves leaves)
         {
-            foreach (CommonEmployeeNonStatutoryLeave sourceLeave in sourceEmployee.EmployeeNonStatutoryLeaves.Where(abs => abs.NonStatutoryLeaveType != CommonAPI.NonStatutoryType.Hoilday))
+            foreach (CommonEmployeeNonStatutoryLeave sourceLeave in sourceEmployee.EmployeeNonStatutoryLeaves.Where(abs => abs.NonStatutoryLeaveType != CommonAPI.NonStatutoryType.Holiday))
             {
                 Models.Leave destinationLeave = Models.Leave.Populate(sourceLeave, destinationEmployee, _audit, _auditCompany);
 
@@ -1162,7 +1162,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
             {
                 if (sourceEmployee.Benefits.Where(adj => adj.Value > 0).Count() > 0)
                 {
-                    _audit.Add(_auditCompany, ($"Employee [{destinationEmployee.EmploymentDetails.PayrollCode}]'s Benefits in Kind are costed in a different way in [NextGenName]. Please see upgrade guide for more information.").ReplaceProductNames(), APIAuditLevel.Warning, CommonAPI.HelpCentreCategory.EmployeesBenefitsInKind);
+                    _audit.Add(_auditCompany, ($"Employee [{destinationEmployee.EmploymentDetails.PayrollCode}]'s Benefits in Kind are costed in a different way in [NextGenName]. Please see upgrade guide for more information.").ReplaceProductNames(), APIAuditLevel.Warning, CommonAPI.HelpCentreCategory.Benefits);
                 }
             }
 
@@ -1327,7 +1327,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
         /// we dont want to saturate the downloadable audit with the same messge again but with a
         /// slightly different error
         /// </summary>
-        private void Audit(Response response, string messagePrefix, APIAuditLevel apiAuditLevel = APIAuditLevel.Success, bool skipAuditIfItFails = false)
+        private void Audit(Response response, string messagePrefix, APIAuditLevel apiAuditLevel = APIAuditLevel.Information, bool skipAuditIfItFails = false)
         {
             // A successful call is always audited at the given level; skipAuditIfItFails only
             // hides failures.
@@ -1345,7 +1345,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
         /// The caller's label is followed by " upgraded to" and the product name, so a label such
         /// as "Payees" is audited as "Payees upgraded to ..." with the product name filled in.
         /// </summary>
-        private void Audit(string messagePrefix, APIAuditLevel apiAuditLevel = APIAuditLevel.Success)
+        private void Audit(string messagePrefix, APIAuditLevel apiAuditLevel = APIAuditLevel.Information)
         {
             _audit.Add(_auditCompany, messagePrefix + " upgraded to [NextGenName]".ReplaceProductNames(), apiAuditLevel);
         }

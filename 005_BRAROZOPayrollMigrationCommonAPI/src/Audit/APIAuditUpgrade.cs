@@ -38,9 +38,9 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Audit
       EntryAdded?.Invoke(this, new APIAuditEntryEventArgs(auditEntry));
     }
 
-    public void Add(IAPIAuditCompany company, string message, APIAuditLevel level, HelpCentreCategory? HelpCentreLinkId = null)
+    public void Add(IAPIAuditCompany company, string message, APIAuditLevel level = APIAuditLevel.Warning, HelpCentreCategory? helpCentreCategory = null)
     {
-      Add(new APIAuditUpgradeLog(RowKey, company, message, level, HelpCentreLinkId)
+      Add(new APIAuditUpgradeLog(RowKey, company, message, level, helpCentreCategory)
       {
         RowKey = NewRowKey(),
         CompanyKey = company?.RowKey

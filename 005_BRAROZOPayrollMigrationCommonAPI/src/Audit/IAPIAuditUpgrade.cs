@@ -13,9 +13,9 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Audit
         string PSUser { get; set; }
         void Add(IAPIAuditUpgradeLog auditEntry);
         /// <summary>
-        /// The help link is optional; when it is omitted, the entry carries no category.
+        /// The level and the help link are optional: an entry without a level is a warning, and one without a help link carries no category.
         /// </summary>
-        void Add(IAPIAuditCompany company, string message, APIAuditLevel level, HelpCentreCategory? HelpCentreLinkId = null);
+        void Add(IAPIAuditCompany company, string message, APIAuditLevel level = APIAuditLevel.Warning, HelpCentreCategory? helpCentreCategory = null);
         /// <summary>
         /// This overload has no company and no help link, so it suits messages that apply to the
         /// whole upgrade.

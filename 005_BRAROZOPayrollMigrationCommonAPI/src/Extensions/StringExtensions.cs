@@ -5,6 +5,14 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Extensions
 {
   public static class StringExtensions
   {
+    /// <summary>
+    /// Puts the destination product's name where a message says [NextGenName].
+    /// </summary>
+    public static string ReplaceProductNames(this string text)
+    {
+      return text?.Replace("[NextGenName]", "Teltatro");
+    }
+
     public static bool IsBlank(this string value)
     {
       return string.IsNullOrWhiteSpace(value);

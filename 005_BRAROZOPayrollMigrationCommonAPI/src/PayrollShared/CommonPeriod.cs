@@ -16,6 +16,8 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.PayrollShared
         public int Period { get; set; }
 
         public string Frequency { get; set; }
+
+        public PaymentDateType PaymentDateType { get; set; }
     }
 
     public static class CommonPeriodExtensions

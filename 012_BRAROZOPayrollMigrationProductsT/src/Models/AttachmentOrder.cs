@@ -163,7 +163,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 ProtectedEarningsIsPercentage = commonEmployeeAttachment.ProtectedEarningsIsPercentage,
                 Reference = commonEmployeeAttachment.Reference,
                 Deduction = commonEmployeeAttachment.Deduction,
-                DeductionIsPercentage = commonEmployeeAttachment.DeductionPaymentMethod == AttachmentPaymentMethod.PercentageOfNetPay,
+                DeductionIsPercentage = commonEmployeeAttachment.DeductionPaymentMethod == AttachmentPaymentMethod.Percentage,
                 IssueDate = commonEmployeeAttachment.IssueDate.NullIfMinDate(),
                 ChargeAdminFee = commonEmployeeAttachment.ChargeAdminFee,
                 Shortfall = commonEmployeeAttachment.Shortfall,
@@ -255,7 +255,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                               $"Attachment Order [{commonEmployeeAttachment.Description}] has information missing. " +
                               "The 'Total Amount To Pay', and 'Previously Paid' fields will need to be manually set for the attachment.";
 
-                audit.Add(auditCompany, warning, helpCentreCategory: HelpCentreCategory.FileAnalysis);
+                audit.Add(auditCompany, warning, helpCentreCategory: HelpCentreCategory.AEO);
             }
         }
         private static void RaiseStandardDeductionUsedWarningIfNeeded(CommonEmployeeAttachment commonEmployeeAttachment,
@@ -271,7 +271,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                               $"Attachment Order [{commonEmployeeAttachment.Description}] used a 'Standard' deduction. " +
                               "This will need to be manually set for the attachment.";
 
-                audit.Add(auditCompany, warning, helpCentreCategory: HelpCentreCategory.FileAnalysis);
+                audit.Add(auditCompany, warning, helpCentreCategory: HelpCentreCategory.AEO);
             }
         }
         private static void RaiseStandardDeductionNotUsedWarningIfNeeded(CommonEmployeeAttachment commonEmployeeAttachment,
@@ -289,7 +289,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                               "This has been changed to use the default for the attachment.";
 
                 // This is the only warning here raised with an explicit Warning level.
-                audit.Add(auditCompany, warning, APIAuditLevel.Warning, HelpCentreCategory.FileAnalysis);
+                audit.Add(auditCompany, warning, APIAuditLevel.Warning, HelpCentreCategory.AEO);
             }
         }
     }

@@ -222,7 +222,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 }
 
                 // Then check if the employee is excluded
-                if (commonAEDetails.AutoEnrolmentStatus == CommonAPI.AEWorkerStatus.Excluded)
+                if (commonAEDetails.AutoEnrolmentStatus == CommonAPI.AEWorkerStatus.Exclude)
                 {
                     // No state date is set for an excluded employee.
                     _autoEnrolment.State = AeEmployeeState.Excluded;
@@ -284,7 +284,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 // the state and date are still sent unchanged.
                 if (Extensions.IsAfterDate(commonAEDetails.JoinDate, nextPayDate))
                 {
-                    audit.Add(auditCompany, AutoEnrolmentInformationMessasge(commonEmployee.Code, "a join date"), CommonAPI.APIAuditLevel.Information, CommonAPI.HelpCentreCategory.ChangeDateError);
+                    audit.Add(auditCompany, AutoEnrolmentInformationMessasge(commonEmployee.Code, "a join date"), CommonAPI.APIAuditLevel.Information, CommonAPI.HelpCentreCategory.AE);
                 }
             }
             // There are dates for an opt in
@@ -298,7 +298,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
                 if (Extensions.IsAfterDate(commonAEDetails.OptInDate, nextPayDate))
                 {
-                    audit.Add(auditCompany, AutoEnrolmentInformationMessasge(commonEmployee.Code, "an opt in date"), CommonAPI.APIAuditLevel.Information, CommonAPI.HelpCentreCategory.ChangeDateError);
+                    audit.Add(auditCompany, AutoEnrolmentInformationMessasge(commonEmployee.Code, "an opt in date"), CommonAPI.APIAuditLevel.Information, CommonAPI.HelpCentreCategory.AE);
                 }
             }
             // There are dates for a contractual pension, not to be confused with contractual enrolment
@@ -312,7 +312,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
                 if (Extensions.IsAfterDate(commonAEDetails.ContractualPensionDate, nextPayDate))
                 {
-                    audit.Add(auditCompany, AutoEnrolmentInformationMessasge(commonEmployee.Code, "a contractual pension date"), CommonAPI.APIAuditLevel.Information, CommonAPI.HelpCentreCategory.ChangeDateError);
+                    audit.Add(auditCompany, AutoEnrolmentInformationMessasge(commonEmployee.Code, "a contractual pension date"), CommonAPI.APIAuditLevel.Information, CommonAPI.HelpCentreCategory.AE);
                 }
             }
             // There are dates for a regular auto enrolment
@@ -326,7 +326,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
                 if (Extensions.IsAfterDate(commonAEDetails.AutoEnrolmentDate, nextPayDate))
                 {
-                    audit.Add(auditCompany, AutoEnrolmentInformationMessasge(commonEmployee.Code, "an enrol date"), CommonAPI.APIAuditLevel.Information, CommonAPI.HelpCentreCategory.ChangeDateError);
+                    audit.Add(auditCompany, AutoEnrolmentInformationMessasge(commonEmployee.Code, "an enrol date"), CommonAPI.APIAuditLevel.Information, CommonAPI.HelpCentreCategory.AE);
                 }
             }
         }

@@ -9,6 +9,6 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
         /// loop.
         /// </summary>
         [JsonIgnore]
-        public object Parent { get; set; }
+        public dynamic Parent { get; set; }
     }
 }

@@ -24,7 +24,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
         public BenefitType? Type { get; set; }
 
         [JsonProperty("declarationType", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore), JsonConverter(typeof(TolerantEnumConverter))]
-        public BenefitDeclarationType? DeclarationType { get; set; }
+        public Enums.BenefitDeclarationType? DeclarationType { get; set; }
 
         [JsonProperty("description", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore), StringLength(120)]
         public string Description { get; set; }
@@ -43,19 +43,19 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
         public decimal? CashEquivalent { get; set; }
 
         [JsonProperty("assetType", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore), JsonConverter(typeof(TolerantEnumConverter))]
-        public BenefitDetailsAssetType? AssetType { get; set; }
+        public Enums.BenefitDetailsAssetType? AssetType { get; set; }
 
         [JsonProperty("useOfAssetType", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore), JsonConverter(typeof(TolerantEnumConverter))]
-        public BenefitDetailsUseOfAssetType? UseOfAssetType { get; set; }
+        public Enums.BenefitDetailsUseOfAssetType? UseOfAssetType { get; set; }
 
         [JsonProperty("class1AType", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore), JsonConverter(typeof(TolerantEnumConverter))]
-        public BenefitDetailsClass1AType? Class1AType { get; set; }
+        public Enums.BenefitDetailsClass1AType? Class1AType { get; set; }
 
         [JsonProperty("nonClass1AType", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore), JsonConverter(typeof(TolerantEnumConverter))]
-        public BenefitDetailsNonClass1AType? NonClass1AType { get; set; }
+        public Enums.BenefitDetailsNonClass1AType? NonClass1AType { get; set; }
 
         [JsonProperty("paymentType", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore), JsonConverter(typeof(TolerantEnumConverter))]
-        public BenefitDetailsPaymentType? PaymentType { get; set; }
+        public Enums.BenefitDetailsPaymentType? PaymentType { get; set; }
 
         [JsonProperty("tradingOrganisation", Required = Required.DisallowNull, NullValueHandling = NullValueHandling.Ignore)]
         public bool? TradingOrganisation { get; set; }
@@ -210,21 +210,21 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 // prefix is joined on afterwards, so any placeholder text in the payroll code is
                 // left as it is.
                 string auditMessage = "Employee [" + parent.EmploymentDetails.PayrollCode + "] " + $"Benefit [{benefit.Description}] has been added. Manual changes are required in [NextGenName] due to how Loans are managed. Please see upgrade guide for more information.".ReplaceProductNames();
-                audit.Add(auditCompany, auditMessage, APIAuditLevel.Warning, HelpCentreCategory.Mapping);
+                audit.Add(auditCompany, auditMessage, APIAuditLevel.Warning, HelpCentreCategory.Benefits);
             }
 
             var benefitType = benefit.Type;
             // Loan and Accommodation benefits are never sent with a Paye declaration type. This
             // check runs after the loan warning above, so a PAYE loan logs two warnings: one for
             // the manual loan changes and one for the switch to P11D.
-            if ((benefitType == BenefitType.Loan || benefitType == BenefitType.Accommodation) && benefit.DeclarationType == BenefitDeclarationType.Paye)
+            if ((benefitType == BenefitType.Loan || benefitType == BenefitType.Accommodation) && benefit.DeclarationType == Enums.BenefitDeclarationType.Paye)
             {
                 // The declaration type is changed only on the object being built. The source
                 // CommonEmployeeBenefit keeps its PAYE value, and the audit message below is the
                 // only record of the switch.
-                benefit.DeclarationType = BenefitDeclarationType.P11D;
+                benefit.DeclarationType = Enums.BenefitDeclarationType.P11D;
                 string auditMessage = ("Employee [" + parent.EmploymentDetails.PayrollCode + $"] Benefit [{benefit.Description}] has been set to P11d due to requirements in [NextGenName]. Please see upgrade guide for more information.").ReplaceProductNames();
-                audit.Add(auditCompany, auditMessage, APIAuditLevel.Warning, HelpCentreCategory.Mapping);
+                audit.Add(auditCompany, auditMessage, APIAuditLevel.Warning, HelpCentreCategory.Benefits);
             }
 
             return benefit;

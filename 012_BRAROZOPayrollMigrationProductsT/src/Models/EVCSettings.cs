@@ -4,7 +4,6 @@ using System.ComponentModel.DataAnnotations;
 using Newtonsoft.Json;
 using BRAROZO.Payroll.Migration.Products.Teltatro.Enums;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
-using BRAROZO.Payroll.Migration.Products.Teltatro.Audit;
 
 namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 {

@@ -271,7 +271,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
 				// The director check runs only when the company's tax year state is
 				// CurrentTaxYearTherefore.
-				if (commonEmployee.Company.TaxYearCompletionState == TaxYearCompletionState.CurrentTaxYearTherefore)
+				if (commonEmployee.Company.TaxYearCompletionState == TaxYearCompletionState.None)
 				{
 					// An employee with no NI letter year-to-date totals gets no warning, even if
 					// they are a director.
@@ -285,7 +285,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 							// The warning goes to the upgrade audit under the Directors help
 							// category. It is only a warning and does not stop the employee being
 							// migrated.
-							audit.Add(auditCompany, $"Employee [{commonEmployee.Code}] has been paid as a director and you will need to check that their NI Details are configured correctly. Please see the Upgrade Guide for further information. ", APIAuditLevel.Warning, HelpCentreCategory.Directors);
+							audit.Add(auditCompany, $"Employee [{commonEmployee.Code}] has been paid as a director and you will need to check that their NI Details are configured correctly. Please see the Upgrade Guide for further information. ", APIAuditLevel.Warning, HelpCentreCategory.General);
 						}
 					}
 				}

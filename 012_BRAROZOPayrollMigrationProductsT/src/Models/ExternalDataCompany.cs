@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using System;
 using System.ComponentModel.DataAnnotations;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
-using BRAROZO.Payroll.Migration.Products.Teltatro.Audit;
 
 
 namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models

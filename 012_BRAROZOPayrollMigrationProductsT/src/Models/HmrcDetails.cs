@@ -1,6 +1,5 @@
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.Products.Teltatro.Audit;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel.DataAnnotations;

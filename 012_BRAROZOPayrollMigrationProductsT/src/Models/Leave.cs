@@ -312,7 +312,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 TertiaryBabyDate = GetTertiaryBabyDateFromLeave(commonStatutoryLeave),
 
                 PaymentTier = commonStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.NeonatalCare
-                ? commonStatutoryLeave.SncpPaymentTier.ConvertIntToEnum(NeonatalCarePaymentTier.FirstTier)
+                ? commonStatutoryLeave.SncpPaymentTier.ConvertIntToEnum<NeonatalCarePaymentTier>(NeonatalCarePaymentTier.FirstTier)
                 : (NeonatalCarePaymentTier?)null,
                 PayFrequency = commonStatutoryLeave.PayFrequency.ToStatPayFrequency(),
                 OpeningPay = commonStatutoryLeave.OpeningBalance,
@@ -338,7 +338,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
             {
                 case StatutoryLeaveType.Maternity:
                 case StatutoryLeaveType.Paternity:
-                case StatutoryLeaveType.Shpp:
+                case StatutoryLeaveType.SharedParental:
                 case StatutoryLeaveType.SharedParentalAdoption:
                     return commonStatutoryLeave.BabyDueDate;
                 case StatutoryLeaveType.NeonatalCare:
@@ -351,7 +351,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 case StatutoryLeaveType.Adoption:
                 case StatutoryLeaveType.PaternityAdoption:
                     return commonStatutoryLeave.MatchingDate;
-                case StatutoryLeaveType.ChildDeath:
+                case StatutoryLeaveType.Bereavement:
                     return commonStatutoryLeave.ChildDeathDate;
                 default:
                     return null;
@@ -437,7 +437,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
             {
                 leave.TertiaryBabyDate = leave.From;
 
-                audit.Add(auditCompany, string.Format("Employee [{0}] {1} leave starting {2} created with a Placement Date of {3}.", employee.EmploymentDetails.PayrollCode, leave.Type, leave.From.Value.ToString("dd/MM/yyyy"), leave.TertiaryBabyDate.Value.ToString("dd/MM/yyyy")), APIAuditLevel.Message, HelpCentreCategory.Leave);
+                audit.Add(auditCompany, string.Format("Employee [{0}] {1} leave starting {2} created with a Placement Date of {3}.", employee.EmploymentDetails.PayrollCode, leave.Type, leave.From.Value.ToString("dd/MM/yyyy"), leave.TertiaryBabyDate.Value.ToString("dd/MM/yyyy")), APIAuditLevel.Information, HelpCentreCategory.Leave);
             }
         }
 
@@ -463,7 +463,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 // Populate gives To.
                 leave.To = leave.From.Value.AddDays((((int)leave.MaxWeeksOfStatutoryLeave + 1) * 7) - 1).Date.AddHours(23).AddMinutes(59).AddSeconds(59);
 
-                audit.Add(auditCompany, $"Employee [{employee.EmploymentDetails.PayrollCode}] {leave.Type} leave starting {leave.From.Value.ToString("dd/MM/yyyy")} had it's To date altered to match [NextGenName] validation rules.".ReplaceProductNames(), APIAuditLevel.Message, HelpCentreCategory.Leave);
+                audit.Add(auditCompany, $"Employee [{employee.EmploymentDetails.PayrollCode}] {leave.Type} leave starting {leave.From.Value.ToString("dd/MM/yyyy")} had it's To date altered to match [NextGenName] validation rules.".ReplaceProductNames(), APIAuditLevel.Information, HelpCentreCategory.Leave);
             }
         }
 
@@ -474,7 +474,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
             if ((leave.Type == LeaveType.SharedParental || leave.Type == LeaveType.SharedParentalAdoption)
                 && leave.AverageWeeklyEarnings == 0)
             {
-                audit.Add(auditCompany, $"Employee [{employee.EmploymentDetails.PayrollCode}] {leave.Type} leave starting {leave.From.Value.ToString("dd/MM/yyyy")} had no value for average weekly earnings, please enter the value in [NextGenName].".ReplaceProductNames(), APIAuditLevel.Message);
+                audit.Add(auditCompany, $"Employee [{employee.EmploymentDetails.PayrollCode}] {leave.Type} leave starting {leave.From.Value.ToString("dd/MM/yyyy")} had no value for average weekly earnings, please enter the value in [NextGenName].".ReplaceProductNames(), APIAuditLevel.Information);
             }
         }
 
@@ -498,11 +498,11 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 Type = commonEmployeeAbsence.NonStatutoryLeaveType.ToNonStatutoryLeaveType(),
                 Notes = commonEmployeeAbsence.Notes,
                 From = commonEmployeeAbsence.LeaveDates.From.NullIfMinDate().ToStartOfDay(),
-                To = commonEmployeeAbsence.IsHalfDay && commonEmployeeAbsence.Employee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.Day ? commonEmployeeAbsence.LeaveDates.To.NullIfMinDate().ToEndOfMorning() : commonEmployeeAbsence.LeaveDates.To.NullIfMinDate().ToEndOfDay(),
+                To = commonEmployeeAbsence.IsHalfDay && commonEmployeeAbsence.Employee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.Days ? commonEmployeeAbsence.LeaveDates.To.NullIfMinDate().ToEndOfMorning() : commonEmployeeAbsence.LeaveDates.To.NullIfMinDate().ToEndOfDay(),
             };
 
             // This only logs. The type conversion above decides the migrated type.
-            if (commonEmployeeAbsence.NonStatutoryLeaveType == NonStatutoryType.Authorised || commonEmployeeAbsence.NonStatutoryLeaveType == NonStatutoryType.Compassionate)
+            if (commonEmployeeAbsence.NonStatutoryLeaveType == NonStatutoryType.Authorised || commonEmployeeAbsence.NonStatutoryLeaveType == NonStatutoryType.Compassion)
             {
                 audit.Add(auditCompany, $"Absence types Authorised and Compassion are not supported in [NextGenName]. These absence types will be migrated as Unauthorised Absence.".ReplaceProductNames());
             }

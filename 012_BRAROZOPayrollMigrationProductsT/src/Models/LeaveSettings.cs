@@ -138,15 +138,15 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 		    // DatabaseYearVersion. For example, a DatabaseYearVersion of Y gives 6 April of Y + 1.
 		    settings.AllowanceResetDate = commonCompany.AllowanceResetDate ?? new DateTime(commonCompany.DatabaseYearVersion + 1, 4, 6);
 		    settings.Allowance = GetHolidayAllowance(commonCompany.DefaultHolidayPeriod, commonCompany.DefaultHolidayAllowance);
-		    settings.HolidayType = HolidayType.Days;
+		    settings.HolidayType = Enums.HolidayType.Days;
 		    settings.ShowAllowanceOnPayslip = commonCompany.ShowAllowanceOnPayslip;
-		    if (commonCompany.DefaultHolidayPeriod != HolidayPeriodType.Day)
+		    if (commonCompany.DefaultHolidayPeriod != HolidayPeriodType.Days)
 		    {
 				// Accrual periods get the "works differently" wording and all other non-Day
 				// periods get "is not supported". The second fragment matches GetHolidayAllowance:
 				// Month is scaled to suit, and anything else becomes zero.
 				string appendMessage = IsAccrualHolidayPeriod(commonCompany.DefaultHolidayPeriod) ? "works differently" : "is not supported";
-				string appendMessage2 = commonCompany.DefaultHolidayPeriod == HolidayPeriodType.Month ? "suit." : "zero.";
+				string appendMessage2 = commonCompany.DefaultHolidayPeriod == HolidayPeriodType.Months ? "suit." : "zero.";
 				audit.Add(auditCompany, $"Holiday Type of {commonCompany.DefaultHolidayPeriod} {appendMessage} in [NextGenName], using default of Days instead. Your Default Holiday Allowance has been adjusted to {appendMessage2}".ReplaceProductNames());
 		    }
 
@@ -170,7 +170,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 		    HolidayPeriodType defaultHolidayPeriod = commonEmployee.Payroll.Company.DefaultHolidayPeriod;
 		    // Month allowances are scaled by 5, matching GetHolidayAllowance. For example, a
 		    // company default of 4 becomes 20, so the comparison below is made in the same units.
-		    decimal defaultAllowance = defaultHolidayPeriod == HolidayPeriodType.Month ? commonEmployee.Payroll.Company.DefaultHolidayAllowance * 5 : commonEmployee.Payroll.Company.DefaultHolidayAllowance;
+		    decimal defaultAllowance = defaultHolidayPeriod == HolidayPeriodType.Months ? commonEmployee.Payroll.Company.DefaultHolidayAllowance * 5 : commonEmployee.Payroll.Company.DefaultHolidayAllowance;
 		    // A zero diary entry value would make the divisions below throw. One is used instead,
 		    // which leaves the allowance figures unchanged.
 		    decimal hoursPerDay = commonEmployee.EmployeeHolidaySettings.HolidayDaysRepresentedByDiaryEntry == decimal.Zero ? decimal.One : commonEmployee.EmployeeHolidaySettings.HolidayDaysRepresentedByDiaryEntry;
@@ -218,7 +218,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 					settings.AccruePaymentInLieuRate = commonEmployee.EmployeeHolidaySettings.AccruePaymentInLieuRate;
 				}
 
-				if (commonEmployee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.FTE)
+				if (commonEmployee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.AccrualDays)
 			    {
 				    // FTE copies the accrued payment adjustment into Adjustment as well. The
 				    // remaining-holiday adjustment below is then added on top of it, not in place
@@ -274,7 +274,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 		    // message. Other differing periods are not reported here.
 		    if (commonEmployee.EmployeeHolidaySettings.HolidayPeriod != commonEmployee.Payroll.Company.DefaultHolidayPeriod)
 		    {
-			    if (commonEmployee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.Month || commonEmployee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.MonthNI)
+			    if (commonEmployee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.Months || commonEmployee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.Weeks)
 			    {
 					audit.Add(auditCompany, $"Employee [{commonEmployee.Code}] has Holiday Type of {commonEmployee.EmployeeHolidaySettings.HolidayPeriod} which is not supported in [NextGenName]. The Holiday Type has been changed to Days and the values have been adjusted to suit.".ReplaceProductNames());
 			    }
@@ -289,9 +289,9 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 		    // other period yields 0.
 		    switch (holidayPeriodType)
 		    {
-			    case HolidayPeriodType.Day:
+			    case HolidayPeriodType.Days:
 				    return defaultHolidayAllowance;
-			    case HolidayPeriodType.Month:
+			    case HolidayPeriodType.Months:
 				    return defaultHolidayAllowance * 5;
 			    default:
 				    decimal value = new decimal();
@@ -304,10 +304,10 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 		/// </summary>
 		private static bool IsAccrualHolidayPeriod(HolidayPeriodType HolidayPeriodType)
 		{
-			return HolidayPeriodType == HolidayPeriodType.FTE
-					|| HolidayPeriodType == HolidayPeriodType.YearsService
-					|| HolidayPeriodType == HolidayPeriodType.YearsServiceSpecify
-					|| HolidayPeriodType == HolidayPeriodType.FullTimeBands;
+			return HolidayPeriodType == HolidayPeriodType.AccrualDays
+					|| HolidayPeriodType == HolidayPeriodType.AccrualHours
+					|| HolidayPeriodType == HolidayPeriodType.AccrualWeeks
+					|| HolidayPeriodType == HolidayPeriodType.AccrualAmount;
 		}
 	}
 }

@@ -26,7 +26,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 			{
 				// Such an entry is audited and dropped rather than thrown, so the migration
 				// carries on without it.
-				_audit.Add(_auditCompany, $"Employee [{_destinationEmployee.EmploymentDetails.PayrollCode}] {leave.Type.ToString()} leave has an invalid Start or End date.", APIAuditLevel.Warning, HelpCentreCategory.Leavers);
+				_audit.Add(_auditCompany, $"Employee [{_destinationEmployee.EmploymentDetails.PayrollCode}] {leave.Type.ToString()} leave has an invalid Start or End date.", APIAuditLevel.Warning, HelpCentreCategory.Leave);
 				return;
 			}
 
@@ -44,7 +44,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 			}
 			else
 			{
-				_audit.Add(_auditCompany, $"Employee [{_destinationEmployee.EmploymentDetails.PayrollCode}] {leave.Type.ToString()} leave starting {leave.From.Value.ToString("dd/MM/yyyy")} ignored as this overlaps a previous leave entry. Please check this employee's leave dates are correct.", APIAuditLevel.Warning, HelpCentreCategory.Leavers);
+				_audit.Add(_auditCompany, $"Employee [{_destinationEmployee.EmploymentDetails.PayrollCode}] {leave.Type.ToString()} leave starting {leave.From.Value.ToString("dd/MM/yyyy")} ignored as this overlaps a previous leave entry. Please check this employee's leave dates are correct.", APIAuditLevel.Warning, HelpCentreCategory.Leave);
 				return;
 			}
 		}

@@ -1,3 +1,4 @@
+using BRAROZO.Payroll.Migration.CommonAPI;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -344,7 +345,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
             // here, and the notice is raised unless both values are exactly zero.
             if (!commonEmployee.PensionDetails.IsInAPension && !(ob.EmpeePenContribnsNotPaid == default(decimal) && ob.EmpeePenContribnsPaid == default(decimal)))
             {
-                audit.Add(auditCompany, $"Employee [{commonEmployee.Code}] has a pension year to date value but is not a member of an active pension, please check Opening Balances are correct for this employee.", APIAuditLevel.Notice, HelpCentreCategory.AddEmployee);
+                audit.Add(auditCompany, $"Employee [{commonEmployee.Code}] has a pension year to date value but is not a member of an active pension, please check Opening Balances are correct for this employee.", APIAuditLevel.Information, HelpCentreCategory.OpeningBalances);
             }
             // A null TerminationPayments makes this comparison false, so a missing value is left
             // null rather than capped.
@@ -357,7 +358,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 // The amount is formatted with "C2", so the message follows the current culture's
                 // currency symbol and separators. The product name placeholder is replaced before
                 // the entry is stored.
-                audit.Add(auditCompany, $"Employee [{commonEmployee.Code}] has an opening balance for Termination Payments over {99999999.99M.ToString("C2")}; this is not supported in [NextGenName] and has been changed to {99999999.99M.ToString("C2")}.".ReplaceProductNames(), APIAuditLevel.Caution, HelpCentreCategory.AddEmployee);
+                audit.Add(auditCompany, $"Employee [{commonEmployee.Code}] has an opening balance for Termination Payments over {99999999.99M.ToString("C2")}; this is not supported in [NextGenName] and has been changed to {99999999.99M.ToString("C2")}.".ReplaceProductNames(), APIAuditLevel.Warning, HelpCentreCategory.OpeningBalances);
             }
 
              // The result carries Parent, so URL and PutAPIEndPoint can be read straight away.

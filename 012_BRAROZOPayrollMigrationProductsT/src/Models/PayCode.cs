@@ -76,7 +76,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
     [JsonProperty("multiplierType", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore)]
     [JsonConverter(typeof(TolerantEnumConverter))]
-    public PayCodeMultiplierType? MultiplierType { get; set; }
+    public Enums.PayCodeMultiplierType? MultiplierType { get; set; }
 
     [JsonProperty("dailyRateMultiplier", Required = Required.DisallowNull, NullValueHandling = NullValueHandling.Ignore)]
     public decimal? DailyRateMultiplier { get; set; }
@@ -194,7 +194,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
       PayCode toReturn = new PayCode()
       {
         Parent = parent,
-        MultiplierType = PayCodeMultiplierType.Hours,
+        MultiplierType = Enums.PayCodeMultiplierType.Hours,
         CalculationType = PayCodeCalculationType.FixedAmount,
         DefaultValue = commonRate.DefaultValue,
         Code = commonRate.Code,
@@ -264,13 +264,13 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
     /// </summary>
     private static FlexibleDrawdown GetFlexibleDrawdownSetting(CommonAdjustment commonAdjustment)
     {
-      if (commonAdjustment.IsFlexiDdPension) return FlexibleDrawdown.Pension;
-      if (commonAdjustment.IsFlexiDdDeathBenefit) return FlexibleDrawdown.DeathBenefit;
-      if (commonAdjustment.IsSeriousIllHealth) return FlexibleDrawdown.SeriousIllHealth;
-      if (commonAdjustment.IsFlexiDdStandAloneLumpSum) return FlexibleDrawdown.StandAloneLumpSum;
-      if (commonAdjustment.IsFlexiDdPensionCommencementExcess) return FlexibleDrawdown.PensionCommencementExcess;
+      if (commonAdjustment.IsFlexiDdPension) return Enums.FlexibleDrawdown.Pension;
+      if (commonAdjustment.IsFlexiDdDeathBenefit) return Enums.FlexibleDrawdown.DeathBenefit;
+      if (commonAdjustment.IsSeriousIllHealth) return Enums.FlexibleDrawdown.SeriousIllHealth;
+      if (commonAdjustment.IsFlexiDdStandAloneLumpSum) return Enums.FlexibleDrawdown.StandAloneLumpSum;
+      if (commonAdjustment.IsFlexiDdPensionCommencementExcess) return Enums.FlexibleDrawdown.PensionCommencementExcess;
 
-      return FlexibleDrawdown.None;
+      return Enums.FlexibleDrawdown.None;
     }
 
     private static void AddWarningsForAdjustment(CommonAdjustment commonAdjustment, IAPIAuditUpgrade audit,
@@ -278,11 +278,11 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
     {
       // Any method other than Fixed produces a warning even though it is still mapped through
       // ToCalculationType.
-      if (commonAdjustment.CalculationMethod != CalculationMethod.Fixed)
+      if (commonAdjustment.CalculationMethod != CalculationMethod.OnActualValue)
       {
         audit.Add(auditCompany,
           $"Pay Code [{commonAdjustment.Description}] has a Calculation Method not supported in [NextGenName]. Please check any employees using this Pay Code are paid correctly."
-            .ReplaceProductNames(), APIAuditLevel.Warning, HelpCentreCategory.PayCodes);
+            .ReplaceProductNames(), APIAuditLevel.Warning, HelpCentreCategory.PayCode);
       }
 
       // A notional adjustment suppresses the generic unsupported-type warning so the same code is
@@ -291,7 +291,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
       {
         audit.Add(auditCompany,
           $"Pay Code [{commonAdjustment.Description}] is a notional adjustment, these are not supported in [NextGenName]. Please check any employees using this Pay Code are paid correctly."
-            .ReplaceProductNames(), APIAuditLevel.Warning, HelpCentreCategory.PayCodes);
+            .ReplaceProductNames(), APIAuditLevel.Warning, HelpCentreCategory.PayCode);
       }
       else if (commonAdjustment.WarnOnExportToDestinationForEmployer())
       {
@@ -304,7 +304,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
       {
         audit.Add(auditCompany,
           $"Pay Code [{commonAdjustment.Description}] has a range setting, these are not supported in [NextGenName]. Please check any employees using this Pay Code are paid correctly."
-            .ReplaceProductNames(), APIAuditLevel.Warning, HelpCentreCategory.PayCodes);
+            .ReplaceProductNames(), APIAuditLevel.Warning, HelpCentreCategory.PayCode);
       }
 
       if (commonAdjustment.HasUnsupportedCleardownSetting)
@@ -339,7 +339,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
       PayCode toReturn = new PayCode()
       {
         Parent = parent,
-        MultiplierType = PayCodeMultiplierType.None,
+        MultiplierType = Enums.PayCodeMultiplierType.None,
         CalculationType = commonFactor.CalculationMethod.ToCalculationType(),
         Code = commonFactor.Code,
         SourceRef = sourceRef,

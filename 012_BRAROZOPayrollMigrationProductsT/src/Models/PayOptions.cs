@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
+using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.Products.Teltatro.Enums;
 using Newtonsoft.Json;
@@ -125,7 +126,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 				// Hours per period derived from hours per week may not match the legacy pay
 				// exactly, so the employee is flagged for a manual check.
 				if (commonEmployee.DefaultHoursWorkedInPeriodAdjusted)
-					audit.Add(auditCompany, "Employee [" + commonEmployee.Code + "] hours worked per period has been adjusted from hours per week. Please check this employee's pay is correct.", CommonApi.APIAuditLevel.Warning, CommonApi.HelpCentreCategory.PayElementSetup);
+					audit.Add(auditCompany, "Employee [" + commonEmployee.Code + "] hours worked per period has been adjusted from hours per week. Please check this employee's pay is correct.", CommonApi.APIAuditLevel.Warning, CommonApi.HelpCentreCategory.PayOptions);
 
 				// Only the audit error is raised here; Method keeps whatever ToPayMethod returned
 				// for Faster Payments.

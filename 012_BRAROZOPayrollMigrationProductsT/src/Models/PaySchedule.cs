@@ -44,7 +44,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
         [JsonProperty("paymentDateType", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore)]
         [JsonConverter(typeof(TolerantEnumConverter))]
-        public PaymentDateType? PaymentDateType { get; set; }
+        public Enums.PaymentDateType? PaymentDateType { get; set; }
 
         [JsonProperty("periodLengths", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore)]
         public ICollection<int> PeriodLengths { get; set; }
@@ -89,7 +89,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
         /// </summary>
         [JsonProperty("periodEndDateType", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore)]
         [JsonConverter(typeof(TolerantEnumConverter))]
-        public PaymentDateType PeriodEndDateType { get; set; }
+        public Enums.PaymentDateType PeriodEndDateType { get; set; }
 
         /// <summary>
         /// FirstPeriodStartDate is kept for local calculations such as WorkPeriodIsEntireMonth, and
@@ -140,7 +140,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                    (!PayPeriod.HasValue || EqualityComparer<PayPeriods?>.Default.Equals(PayPeriod, other.PayPeriod)) &&
                    (!FirstPeriodEndDate.HasValue || EqualityComparer<DateTime?>.Default.Equals(FirstPeriodEndDate, other.FirstPeriodEndDate)) &&
                    (!FirstPaymentDate.HasValue || EqualityComparer<DateTime?>.Default.Equals(FirstPaymentDate, other.FirstPaymentDate)) &&
-                   (!PaymentDateType.HasValue || PayPeriod != PayPeriods.Monthly || EqualityComparer<PaymentDateType?>.Default.Equals(PaymentDateType, other.PaymentDateType)) &&
+                   (!PaymentDateType.HasValue || PayPeriod != PayPeriods.Monthly || EqualityComparer<Enums.PaymentDateType?>.Default.Equals(PaymentDateType, other.PaymentDateType)) &&
                    (PeriodLengths is null || EqualityComparer<ICollection<int>>.Default.Equals(PeriodLengths, other.PeriodLengths)) &&
                    (!HasOpenPayRunPeriod.HasValue || EqualityComparer<bool?>.Default.Equals(HasOpenPayRunPeriod, other.HasOpenPayRunPeriod)) &&
                    (!LastPeriodEndDate.HasValue || EqualityComparer<DateTime?>.Default.Equals(LastPeriodEndDate, other.LastPeriodEndDate)) &&
@@ -198,7 +198,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 paySchedule.PaymentDateType = ((CommonPeriod)commonPayroll).PaymentDateType.ToPaymentDateType();//map paydayonthelast in to PaymentDateType
                 // Sets the period end to the last day of the month when the first work period
                 // spans a whole calendar month. Otherwise a fixed end date is used.
-                paySchedule.PeriodEndDateType = paySchedule.WorkPeriodIsEntireMonth() ? Enums.PaymentDateType.LastDayOfMonth : Enums.PaymentDateType.Fixed;
+                paySchedule.PeriodEndDateType = paySchedule.WorkPeriodIsEntireMonth() ? Enums.PaymentDateType.LastDay : Enums.PaymentDateType.SameDate;
             }
 
             return paySchedule;
@@ -226,7 +226,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 paySchedule.FirstPeriodStartDate = commonPayrollPeriod.TaxDates.From;
                 paySchedule.FirstPeriodEndDate = commonPayrollPeriod.TaxDates.To;
                 audit.Add(auditCompany, ("Pay schedule " + paySchedule.Name + " missing Work Period start and end dates, has been migrated to [NextGenName] using HMRC Tax periods. Please check and amend if necessary.").ReplaceProductNames(),
-                    APIAuditLevel.Warning, HelpCentreCategory.SetupMaintenance);
+                    APIAuditLevel.Warning, HelpCentreCategory.PaySchedule);
             }
         }
 
@@ -275,7 +275,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
             // This warning is raised for every custom schedule, because the period lengths are
             // estimated from the payment date and not read from the source.
             audit.Add(auditCompany, ("Pay schedule " + paySchedule.Name + " in [NextGenName] may have incorrect start and end dates. Please check and amend.").ReplaceProductNames(),
-                APIAuditLevel.Warning, HelpCentreCategory.SetupMaintenance);
+                APIAuditLevel.Warning, HelpCentreCategory.PaySchedule);
         }
         #endregion
     }

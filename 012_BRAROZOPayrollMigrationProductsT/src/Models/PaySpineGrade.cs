@@ -1,6 +1,5 @@
 namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 {
-    using Base;
     using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
     using Newtonsoft.Json;
     using System;
@@ -65,13 +64,12 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
         {
             get
             {
-                // Both placeholders take Parent.Id, so the spine id fills the employer slot as
-                // well as the spine slot.
+                // The employer is the spine's parent.
                 return
                     string.Format
                         (
                             "employers/{0}/payspines/{1}/",
-                            this.Parent.Id,
+                            this.Parent.Parent.Id,
                             this.Parent.Id
                         );
             }

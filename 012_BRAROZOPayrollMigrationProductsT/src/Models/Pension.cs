@@ -1,6 +1,5 @@
 namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 {
-    using Base;
     using CommonAPI;
     using CommonAPI.Audit;
     using CommonAPI.Extensions;
@@ -253,13 +252,12 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
         {
             get
             {
-                // Parent.Id fills both placeholders, so the employee id is used in the employer
-                // slot too.
+                // The employer is the employee's parent.
                 return
                     string.Format
                         (
                             "employers/{0}/employees/{1}/",
-                            this.Parent.Id,
+                            this.Parent.Parent.Id,
                             this.Parent.Id
                         );
             }

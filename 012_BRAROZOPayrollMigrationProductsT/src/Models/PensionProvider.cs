@@ -1,7 +1,6 @@
+using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
-using BRAROZO.Payroll.Migration.CommonAPI.Base.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.Products.Teltatro.API;
 using BRAROZO.Payroll.Migration.Products.Teltatro.Enums;
 using Newtonsoft.Json;
 using System;
@@ -175,7 +174,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 pensionProvider.Website = commonPensionFund.Website.ToUri();
                 if (pensionProvider.Website == null)
                 {
-                    audit.Add(auditCompany, $"Pension Scheme [{pensionProvider.Name}] has an invalid website, you will need to update this manually.", APIAuditLevel.Warning, HelpCentreCategory.BacsAndDirectors);
+                    audit.Add(auditCompany, $"Pension Scheme [{pensionProvider.Name}] has an invalid website, you will need to update this manually.", APIAuditLevel.Warning, HelpCentreCategory.PensionProvider);
                 }
             }
 
@@ -186,7 +185,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 pensionProvider.Portal = commonPensionFund.EmployeePortal.ToUri();
                 if (pensionProvider.Portal == null)
                 {
-                    audit.Add(auditCompany, $"Pension Scheme [{pensionProvider.Name}] has an invalid portal, you will need to update this manually.", APIAuditLevel.Warning, HelpCentreCategory.BacsAndDirectors);
+                    audit.Add(auditCompany, $"Pension Scheme [{pensionProvider.Name}] has an invalid portal, you will need to update this manually.", APIAuditLevel.Warning, HelpCentreCategory.PensionProvider);
                 }
             }
 
@@ -194,7 +193,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
             // set up by hand, so the user is always warned.
             if (pensionProvider.CsvFormat == PensionCsvFormat.Nest)
             {
-                audit.Add(auditCompany, $"Pension Scheme [{pensionProvider.Name}] NEST pension scheme requires manual connection to the portal. You must enter the Employer Reference, Username, and Password manually, if required.",APIAuditLevel.Warning, HelpCentreCategory.BacsAndDirectors);
+                audit.Add(auditCompany, $"Pension Scheme [{pensionProvider.Name}] NEST pension scheme requires manual connection to the portal. You must enter the Employer Reference, Username, and Password manually, if required.",APIAuditLevel.Warning, HelpCentreCategory.PensionProvider);
             }
 
             return pensionProvider;

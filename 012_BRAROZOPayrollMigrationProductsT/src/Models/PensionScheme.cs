@@ -179,7 +179,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 Name = commonPensionFund.Name,
                 QualifyingScheme = commonPensionFund.QualifyingScheme,
                 PayMethod = commonPensionFund.PayMethod.ToPayMethod(),
-                PensionRule = commonPensionFund.IsATeachersPension ? PensionRule.NetPayArrangement : commonPensionFund.ToPensionRule(),
+                PensionRule = commonPensionFund.IsATeachersPension ? Enums.PensionRule.NetPayArrangement : commonPensionFund.ToPensionRule(),
                 SubtractBasicRateTax = commonPensionFund.TaxReliefAtSource,
                 Provider = PensionProvider.Populate(commonPensionFund, parent.Name, audit, auditCompany),
                 DisableAeLetters = commonPensionFund.DisableAeLetters

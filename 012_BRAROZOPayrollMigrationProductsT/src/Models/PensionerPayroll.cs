@@ -1,6 +1,5 @@
+using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
-using BRAROZO.Payroll.Migration.CommonAPI.Base.Extensions;
-using BRAROZO.Payroll.Migration.CommonAPI.Exceptions;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using Newtonsoft.Json;
@@ -66,7 +65,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
             if (commonEmployee.PensionerPayroll.ForcedNILetterChangeToX)
             {
-                audit.Add(auditCompany, $"Employee [{commonEmployee.Code}] is in receipt of an occupational pension but did not have NI letter X, this has been changed, please check the NI letter is correct for this employee.", APIAuditLevel.Warning, HelpCentreCategory.Payroll);
+                audit.Add(auditCompany, $"Employee [{commonEmployee.Code}] is in receipt of an occupational pension but did not have NI letter X, this has been changed, please check the NI letter is correct for this employee.", APIAuditLevel.Warning, HelpCentreCategory.PensionPayroll);
             }
 
             // Amounts above this ceiling are capped here, and the source employee's own figure is
@@ -75,7 +74,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
             if (commonEmployee.PensionerPayroll.Amount > maxOpsAmount)
             {
                 commonEmployee.PensionerPayroll.Amount = maxOpsAmount;
-                audit.Add(auditCompany, $"Employee [{commonEmployee.Code}] is in receipt of an occupational pension over {maxOpsAmount:C2}; this is not supported in [NextGenName] and has been changed to {maxOpsAmount:C2}.".ReplaceProductNames(), APIAuditLevel.CriticalWarning, HelpCentreCategory.Payroll);
+                audit.Add(auditCompany, $"Employee [{commonEmployee.Code}] is in receipt of an occupational pension over {maxOpsAmount:C2}; this is not supported in [NextGenName] and has been changed to {maxOpsAmount:C2}.".ReplaceProductNames(), APIAuditLevel.Warning, HelpCentreCategory.PensionPayroll);
             }
 
             // The filled date is written back to the source employee, so later readers of that
@@ -87,7 +86,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 // 01/05/2023.
                 var startDate = new DateTime(commonEmployee.Payroll.Year, 04, 06) > commonEmployee.EmploymentDates.From ? new DateTime(commonEmployee.Payroll.Year, 04, 06) : commonEmployee.EmploymentDates.From;
                 commonEmployee.PensionerPayroll.StartDate = startDate;
-                audit.Add(auditCompany, $"Pension Start Date is populated with {startDate.ToString("dd/MM/yyyy")}. Please amend this date accordingly.", APIAuditLevel.Warning, HelpCentreCategory.Payroll);
+                audit.Add(auditCompany, $"Pension Start Date is populated with {startDate.ToString("dd/MM/yyyy")}. Please amend this date accordingly.", APIAuditLevel.Warning, HelpCentreCategory.PensionPayroll);
             }
 
             return new PensionerPayroll

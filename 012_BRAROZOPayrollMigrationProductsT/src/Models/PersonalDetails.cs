@@ -24,7 +24,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
         /// </summary>
         [JsonProperty("maritalStatus", Required = Required.Always), Required(AllowEmptyStrings = true)]
         [JsonConverter(typeof(TolerantEnumConverter))]
-        public MaritalStatus MaritalStatus { get; set; }
+        public Enums.MaritalStatus MaritalStatus { get; set; }
 
         [JsonProperty("title", Required = Required.Default, NullValueHandling = NullValueHandling.Ignore), StringLength(30)]
         public string Title { get; set; }
@@ -161,7 +161,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                     auditCompany,
                     $"Employee [{commonEmployee.Code}] has a passport number longer than 25 characters, it has been reduced to meet the character limit, please check the passport number is correct for this employee.",
                     APIAuditLevel.Warning,
-                    HelpCentreCategory.MigrateEmployees
+                    HelpCentreCategory.PersonalDetails
                     );
             }
 
@@ -173,7 +173,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                     auditCompany,
                     $"Employee [{commonEmployee.Code}] has no date of birth set, this has been changed to the default value of {defaultBirthDate.ToString("dd/MM/yyyy")}.",
                     APIAuditLevel.Warning,
-                    HelpCentreCategory.MigrateEmployees
+                    HelpCentreCategory.PersonalDetails
                     );
             }
             return personalDetails;

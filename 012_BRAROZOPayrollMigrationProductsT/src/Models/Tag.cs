@@ -66,7 +66,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
             if (commonTag.Name.Length > tagTitleMaxLength)
             {
-                audit.Add(auditCompany, $"Tag [{commonTag.Name}] has been shortened to [{tag.Title}].", APIAuditLevel.Information, HelpCentreCategory.Icon_Default);
+                audit.Add(auditCompany, $"Tag [{commonTag.Name}] has been shortened to [{tag.Title}].", APIAuditLevel.Information, HelpCentreCategory.Tag);
             }
             return tag;
         }

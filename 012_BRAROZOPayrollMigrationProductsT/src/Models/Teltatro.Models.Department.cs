@@ -136,7 +136,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
             if (commonDepartment.Name.Length > _titleLength)
             {
                 audit.Add(auditCompany, $"Department [{commonDepartment.Name}] has been shortened to [{department.Title}].",
-                    APIAuditLevel.Information, HelpCentreCategory.DepartmentDetails);
+                    APIAuditLevel.Information, HelpCentreCategory.Department);
             }
 
             // A null AccountingCode gives a null length, the comparison is false, and nothing is

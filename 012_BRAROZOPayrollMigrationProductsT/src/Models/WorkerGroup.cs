@@ -97,10 +97,10 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
         public string EmployerReference { get; set; }
 
         [JsonProperty("lgpsFund", Required = Required.DisallowNull, NullValueHandling = NullValueHandling.Ignore), JsonConverter(typeof(TolerantEnumConverter))]
-        public LgpsFund? LgpsFund { get; set; }
+        public Enums.LgpsFund? LgpsFund { get; set; }
 
         [JsonProperty("assumedPensionablePay", Required = Required.DisallowNull, NullValueHandling = NullValueHandling.Ignore), JsonConverter(typeof(TolerantEnumConverter))]
-        public AssumedPensionablePay? AssumedPensionablePay { get; set; }
+        public Enums.AssumedPensionablePay? AssumedPensionablePay { get; set; }
 
         public override bool Equals(object obj) => Equals(obj as WorkerGroup);
 

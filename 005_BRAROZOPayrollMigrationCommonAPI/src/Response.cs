@@ -4,7 +4,7 @@ using System.Net.Http;
 using static BRAROZO.Payroll.Migration.CommonAPI.Extensions.PopulationExtensions;
 
 #nullable enable
-namespace BRAROZO.Payroll.Migration.Products.FlexiPay
+namespace BRAROZO.Payroll.Migration.CommonAPI
 {
     /// <summary>
     /// Snapshot of an HTTP reply whose body is read eagerly as a string.
