@@ -2,6 +2,7 @@ using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
 using BRAROZO.Payroll.Migration.Factories;
+using BRAROZO.Payroll.Migration.Products.Teltatro;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -16,7 +17,8 @@ namespace BRAROZO.Payroll.Migration
     /// </summary>
     public static class Program
     {
-        private const string Usage = "usage: products | companies --product NAME [--user U --password P --directory D]";
+        private const string Usage = "usage: products | companies --product NAME [--user U --password P --directory D]"
+                                     + " | upgrade --product NAME [--user U --password P --directory D] --company NAME --email E --apikey K";
 
         public static int Main(string[] args)
         {
@@ -43,6 +45,8 @@ namespace BRAROZO.Payroll.Migration
                         foreach (var company in productAPI.Product.Companies)
                             output.WriteLine($"{company.Id}\t{company.Name}");
                         return 0;
+                    case "upgrade":
+                        return Upgrade(options, audit, output);
                     default:
                         output.WriteLine(Usage);
                         return 1;
@@ -101,6 +105,56 @@ namespace BRAROZO.Payroll.Migration
             productAPI.Product.SourceInstallLocation = configuration.SourceInstallLocation;
             productAPI.Product.Get(productAPI);
             return productAPI;
+        }
+
+        /// <summary>
+        /// Loads the company from the source product, checks the Teltatro account and migrates the
+        /// company into it.
+        /// </summary>
+        private static int Upgrade(Dictionary<string, string> options, APIAuditUpgrade audit, TextWriter output)
+        {
+            var productAPI = Login(options, audit, output);
+            if (productAPI == null)
+                return 1;
+
+            var name = Option(options, "company");
+            var company = productAPI.Product.Companies.FirstOrDefault(c => c.Name == name);
+            if (company == null)
+            {
+                output.WriteLine($"{productAPI.ProductName} has no company named '{name}'.");
+                return 1;
+            }
+
+            company.ReportProgress += (sender, e) => output.WriteLine(e.StepName);
+            if (!company.Get(productAPI))
+            {
+                output.WriteLine($"Company '{name}' could not be read from {productAPI.ProductName}.");
+                return 1;
+            }
+
+            var email = Option(options, "email");
+            var apiKey = Option(options, "apikey");
+            using (var authenticator = new Authenticator())
+            {
+                var authenticated = authenticator.Authenticate(email, apiKey, productAPI.SourceCanUpgradetoLive);
+                if (authenticated != AuthenticateResponse.Authenticated)
+                {
+                    output.WriteLine($"The Teltatro account of {email} was refused: {authenticated}.");
+                    return 1;
+                }
+            }
+
+            audit.DestinationUser = email;
+            using (var migrator = new Migrator(audit))
+                migrator.Migrate(company, apiKey, productAPI.AuditCompany, productAPI.SourceCanUpgradetoLive);
+
+            var auditCompany = productAPI.AuditCompany;
+            if (auditCompany.Status != UpgradeStatus.Failed)
+                auditCompany.Status = audit.AuditEntries.Any(e => e.Level == APIAuditLevel.Error || e.Level == APIAuditLevel.Warning)
+                    ? UpgradeStatus.CompleteWithWarnings
+                    : UpgradeStatus.Successful;
+            output.WriteLine($"{company.Name}: {auditCompany.Status}");
+            return auditCompany.Status == UpgradeStatus.Failed ? 1 : 0;
         }
 
         private static Dictionary<string, string> ReadOptions(string[] args)

@@ -25,6 +25,7 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
             PensionContributions = new CommonPensionContributions();
             EVCSettings = new CommonEmployeeEVCSettings();
             CISDetails = new CommonEmployeeCISDetails();
+            WorkingPattern = new CommonEmployeeWorkingPattern();
             StudentLoan = new CommonEmployeeStudentLoan();
             PostgraduateLoan = new CommonEmployeeStudentLoan();
             Partner = new CommonEmployeePartner();
