@@ -29,7 +29,6 @@ namespace BRAROZO.Payroll.Migration
         {
             var options = ReadOptions(args);
             var audit = new APIAuditUpgrade();
-            audit.EntryAdded += (sender, e) => output.WriteLine($"{e.AuditEntry.Level}: {e.AuditEntry.Message}");
             try
             {
                 switch (args.FirstOrDefault())
@@ -71,6 +70,7 @@ namespace BRAROZO.Payroll.Migration
         /// </summary>
         private static IProductAPI Login(Dictionary<string, string> options, APIAuditUpgrade audit, TextWriter output)
         {
+            audit.EntryAdded += (sender, e) => output.WriteLine($"{e.AuditEntry.Level}: {e.AuditEntry.Message}");
             var name = Option(options, "product");
             var productAPI = SourceProducts(audit).FirstOrDefault(p => p.ProductName == name);
             if (productAPI == null)

@@ -13,6 +13,14 @@ namespace BRAROZO.Payroll.Migration.Tests
         }
 
         [Fact]
+        public void ProductsListsTheProductsBesideTheProgram()
+        {
+            var (exitCode, output) = Run("products");
+            Assert.Equal(0, exitCode);
+            Assert.Contains("FlexiPay", output.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        [Fact]
         public void UnknownProductIsRefused()
         {
             var (exitCode, output) = Run("companies", "--product", "Nothing");

@@ -1,4 +1,5 @@
 using System;
+using BRAROZO.Payroll.Migration.CommonAPI;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;

@@ -20,12 +20,12 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay
         /// <summary>
         /// Product AuthentionMethod
         /// </summary>
-        public override AuthenticationMethod AuthMethod => AuthenticationMethod.TokenBased;
+        public override AuthenticationMethod AuthMethod => AuthenticationMethod.BearerToken;
 
         /// <summary>
         /// The product SourceDataLocationType
         /// </summary>
-        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.APIOnline;
+        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.ApiDirectoryStorage;
 
         /// <summary>
         /// Can Product have Blank Username flag

@@ -265,7 +265,8 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
     {
         MoreThan183Days,
         LessThan183Days,
-        BothInAndOutOfUK
+        BothInAndOutOfUK,
+        NotAvailable
     }
 
     public enum TeachersPensionEmploymentType
@@ -681,14 +682,30 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         Bankruptcy,
         Data,
         ThirdParty,
-        InformalDebtAgreement
+        InformalDebtAgreement,
+        ECStudentLoan,
+        Maintenance,
+        Maintenance2,
+        Bailiff,
+        HomeOfficeDebt,
+        TradeUnionFees,
+        Insolvency,
+        AccessToWork,
+        AttachmentStudentLoanCustomerContribution,
+        CourtFee,
+        CourtFeeNonMolestation,
+        CourtFeeArrearsOfMaintenance,
+        IRD,
+        GarnisheeOrder,
+        GarnisheeOrderTwo
     }
 
     public enum AttachmentPaymentMethod
     {
         FixedAmount,
         Percentage,
-        Standard
+        Standard,
+        SpreadEqually
     }
 
     public enum StatutoryPayFrequency
@@ -750,6 +767,17 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         Time = 5,
         Units = 6,
         ATWorkingDayMultiplier = 7
+    }
+
+    /// <summary>
+    /// A student loan plan by the number the common model keeps in CommonEmployeeStudentLoan.PlanType.
+    /// </summary>
+    public enum StudentLoanPlan
+    {
+        None = 0,
+        Plan1 = 1,
+        Plan2 = 2,
+        PlanScot = 4
     }
 
     /// <summary>

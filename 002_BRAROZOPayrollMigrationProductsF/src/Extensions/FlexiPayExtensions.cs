@@ -20,12 +20,12 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions
             return input.ToUpper() switch
             {
                 "P" => AttachmentOrderType.ECStudentLoan,
-                "F" => AttachmentOrderType.Attachment,
+                "F" => AttachmentOrderType.Aeo,
                 "E" => AttachmentOrderType.Maintenance,
                 "N" => AttachmentOrderType.Bailiff,
                 "H" => AttachmentOrderType.HomeOfficeDebt,
                 "O" => AttachmentOrderType.TradeUnionFees,
-                "M" => AttachmentOrderType.CCJ,
+                "M" => AttachmentOrderType.AeoNp,
                 "I" => AttachmentOrderType.Insolvency,
                 "A" => AttachmentOrderType.AccessToWork,
                 "C" => AttachmentOrderType.AttachmentStudentLoanCustomerContribution,
@@ -62,8 +62,8 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions
             {
                 "cash" => PaymentMethod.Cash,
                 "cheque" or "giro" => PaymentMethod.Cheque,
-                "credit" or "autopay" => PaymentMethod.AutoPay,
-                "bacs" => PaymentMethod.BACS,
+                "credit" or "autopay" => PaymentMethod.Credit,
+                "bacs" => PaymentMethod.Bacs,
                 _ => PaymentMethod.Unknown
             };
         }
@@ -90,13 +90,13 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions
         {
             return input.ToLower() switch
             {
-                "adoption" => StatutoryLeaveType.SAP,
-                "bereavement" => StatutoryLeaveType.BereavementLeave,
-                "maternity" => StatutoryLeaveType.SMP,
-                "shared_parental" => StatutoryLeaveType.ShPP,
-                "paternity" => StatutoryLeaveType.SPP,
-                "neonatal_care" => StatutoryLeaveType.NCP,
-                _ => StatutoryLeaveType.SMP,
+                "adoption" => StatutoryLeaveType.Adoption,
+                "bereavement" => StatutoryLeaveType.Bereavement,
+                "maternity" => StatutoryLeaveType.Maternity,
+                "shared_parental" => StatutoryLeaveType.SharedParental,
+                "paternity" => StatutoryLeaveType.Paternity,
+                "neonatal_care" => StatutoryLeaveType.NeonatalCare,
+                _ => StatutoryLeaveType.Maternity,
             };
         }
 
@@ -108,16 +108,16 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions
         {
             if (exclude == true)
             {
-                return AEWorkerStatus.NotRequired;
+                return AEWorkerStatus.Exclude;
             }
             return input.ToLower() switch
             {
-                "undetermined" => AEWorkerStatus.Undetermined,
-                "eligible_jobholder" => AEWorkerStatus.EligibleJobholder,
-                "ineligible_jobholder" => AEWorkerStatus.IneligibleJobholder,
+                "undetermined" => AEWorkerStatus.NotSet,
+                "eligible_jobholder" => AEWorkerStatus.EligibleJobHolder,
+                "ineligible_jobholder" => AEWorkerStatus.NonEligibleJobHolder,
                 "entitled_worker" => AEWorkerStatus.EntitledWorker,
-                "exclude" => AEWorkerStatus.NotRequired,
-                _ => AEWorkerStatus.Undetermined,
+                "exclude" => AEWorkerStatus.Exclude,
+                _ => AEWorkerStatus.NotSet,
             };
         }
 
@@ -139,13 +139,18 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions
         {
             return input switch
             {
-                "up_to_16" => HoursNormallyWorked.Less16,
-                "16_to_24" => HoursNormallyWorked.Between16To24,
-                "24_to_30" => HoursNormallyWorked.Between24To30,
-                "other" => HoursNormallyWorked.Other,
+                "up_to_16" => HoursNormallyWorked.LessThan16,
+                "16_to_24" => HoursNormallyWorked.MoreThan16,
+                "24_to_30" => HoursNormallyWorked.MoreThan24,
+                "other" => HoursNormallyWorked.NotRegular,
                 _ => HoursNormallyWorked.MoreThan30
             };
         }
+        public static string FormatWith(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
         /// <summary>
         /// Converts through the type's string converter; a null input, a failed parse or a failed
         /// cast all yield defaultValue instead of throwing.

@@ -1,9 +1,4 @@
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.Infrastructure.Logging;
-using BRAROZO.Payroll.Migration.Infrastructure.Models;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Helpers;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Models;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Models.AccountSetupModels;
 using System.Data.OleDb;
 
 namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services

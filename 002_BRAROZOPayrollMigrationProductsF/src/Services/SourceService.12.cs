@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Xml.Serialization;
 
 using BRAROZO.Payroll.Migration.CommonAPI;
-using BRAROZO.Payroll.Migration.CommonAPI.APIVersion;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
@@ -67,7 +66,7 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
                     employeeData.Address.Country = employee["address"]["country"].ToString();
                     employeeData.Email = employee["email_address"].ToString();
                     employeeData.Payroll.Frequency = commonPayroll.Frequency;
-                    employeeData.PayBasis = CommonAPI.PayBasis.Salary;
+                    employeeData.PayBasis = CommonAPI.PayBasis.Monthly;
                     employeeData.PeriodSalary = FlexiPayExtensions.ConvertToSafe<decimal>(employee["standard_salary"].Value ?? 0);
                     employeeData.NINo = employee["ni_number"].ToString();
                     employeeData.NILetter = employee["ni_letter"].ToString().ToUpper();

@@ -36,43 +36,43 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
             switch (value.ToLower())
             {
                 case "assets_transferred":
-                    return CMN.P11dCategory.SectionA;
+                    return CMN.P11dCategory.AssetsTransferred;
                 case "payments_made_on_behalf_of_employee":
-                    return CMN.P11dCategory.SectionA1;
+                    return CMN.P11dCategory.PaymentsOnBehalf;
                 case "vouchers_and_credit_cards":
-                    return CMN.P11dCategory.SectionB;
+                    return CMN.P11dCategory.Vouchers;
                 case "living_accomodation":
-                    return CMN.P11dCategory.SectionC;
+                    return CMN.P11dCategory.Accommodation;
                 case "milage_allowance_and_passenger_payments":
-                    return CMN.P11dCategory.SectionD;
+                    return CMN.P11dCategory.MileageAllowance;
                 case "cars_and_fuel":
-                    return CMN.P11dCategory.SectionE;
+                    return CMN.P11dCategory.Car;
                 case "vans_and_fuel":
-                    return CMN.P11dCategory.SectionE1;
+                    return CMN.P11dCategory.Vans;
                 case "interest_free_and_low_interest_loans":
-                    return CMN.P11dCategory.SectionF;
+                    return CMN.P11dCategory.Loan;
                 case "private_medical":
-                    return CMN.P11dCategory.SectionG;
+                    return CMN.P11dCategory.Medical;
                 case "qualifying_relocation_expenses":
-                    return CMN.P11dCategory.SectionH;
+                    return CMN.P11dCategory.QualifyingRelocationExpenses;
                 case "services_supplied":
-                    return CMN.P11dCategory.SectionJ;
+                    return CMN.P11dCategory.Services;
                 case "assets_placed_at_employees_disposal":
-                    return CMN.P11dCategory.SectionK;
+                    return CMN.P11dCategory.AssetsAtEmployeeDisposal;
                 // The same source section splits on the Class 1A flag: with it the benefit goes to
                 // section L, without it to section N.
                 case "other_items":
                     if (class1A == true)
-                        return CMN.P11dCategory.SectionL;
+                        return CMN.P11dCategory.OtherClass1AItems;
                     else
-                        return CMN.P11dCategory.SectionN;
+                        return CMN.P11dCategory.OtherNonClass1AItems;
                 case "expense_payments_made_on_behalf_of_employee":
-                    return CMN.P11dCategory.NonP11D;
+                    return CMN.P11dCategory.OtherExpenses;
                 case "not_entered_on_p11d":
-                    return CMN.P11dCategory.NonP11D;
+                    return CMN.P11dCategory.OtherExpenses;
             }
             // Unrecognised sections fall back to NonP11D rather than failing.
-            return CMN.P11dCategory.NonP11D;
+            return CMN.P11dCategory.OtherExpenses;
         }
     }
 }

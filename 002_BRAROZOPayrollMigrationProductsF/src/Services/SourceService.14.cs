@@ -8,11 +8,8 @@ using BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions;
 
 namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
 {
-    [Serializable]
-    public class SourceService
+    public partial class SourceService
     {
-        private IAPIAuditUpgrade _commonAudit;
-
         /// <summary>
         /// Gets the Employee's Student Loan details.
         /// </summary>
@@ -48,7 +45,7 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
             catch (Exception ex)
             {
                 (ex.Message + Environment.NewLine + ex.StackTrace).DoTrace(DateTime.Now);
-                _commonAudit.Add(ex.Message + Environment.NewLine + ex.StackTrace, APIAuditLevel.Fatal);
+                _commonAudit.Add(ex.Message + Environment.NewLine + ex.StackTrace, APIAuditLevel.Error);
                 // Rethrown after tracing and auditing so the caller still sees the failure with
                 // its original stack.
                 throw;
@@ -82,7 +79,7 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
             catch (Exception ex)
             {
                 (ex.Message + Environment.NewLine + ex.StackTrace).DoTrace(DateTime.Now);
-                _commonAudit.Add(ex.Message + Environment.NewLine + ex.StackTrace, APIAuditLevel.Fatal);
+                _commonAudit.Add(ex.Message + Environment.NewLine + ex.StackTrace, APIAuditLevel.Error);
                 throw;
             }
         }

@@ -40,6 +40,27 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
                 throw;
             }
         }
+        /// <summary>
+        /// Reads the company's own bank account from the "bank_account" object of the company
+        /// record, with the same four fields as an employee's; a company without one has none.
+        /// </summary>
+        private bool PopulateBankAccount(CommonCompany commonCompany)
+        {
+            var bankAccount = _fpCompany?["bank_account"];
+            if (bankAccount == null || bankAccount.Type == Newtonsoft.Json.Linq.JTokenType.Null)
+                return true;
+
+            var commonBankAccount = commonCompany.BankAccounts.Item(commonCompany.BankAccounts.Count + 1, true, true);
+            commonBankAccount.Bank = new CommonBank
+            {
+                Name = bankAccount["name"].ToString(),
+                SortCode = bankAccount["account_sort_code"].ToString(),
+            };
+            commonBankAccount.AccountNo = bankAccount["account_number"].ToString();
+            commonBankAccount.AccountName = bankAccount["account_name"].ToString();
+            return true;
+        }
+
         #region Private
 
         /// <summary>

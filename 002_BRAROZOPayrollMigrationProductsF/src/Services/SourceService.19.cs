@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
-using BRAROZO.Payroll.Migration.CommonAPI.Logger;
-using BRAROZO.Payroll.Migration.CommonAPI.Logger.LogContext;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
 using BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
-using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI.Services.SourceService;
 using BRAROZO.Payroll.Migration.CommonAPI.PayrollShared;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Logic;
 using System.Dynamic;
 
 namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services

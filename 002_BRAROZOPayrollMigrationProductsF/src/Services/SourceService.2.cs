@@ -1,13 +1,8 @@
 using System;
 using System.Linq;
 using System.Net.Http;
-using BRAROZO.Payroll.Migration.CommonAPI.API;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
-using BRAROZO.Payroll.Migration.CommonAPI.Incomes;
-using BRAROZO.Payroll.Migration.CommonAPI.Kernel;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.CommonAPI.Transactions;
-using BRAROZO.Payroll.Migration.CommonAPI.Deductions;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.Products.FlexiPay.Config;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BRAROZO.Law.JSONServer;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
-using BRAROZO.Payroll.Migration.CommonAPI.Exceptions;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.PayrollShared;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
-using BRAROZO.Payroll.Migration.CommonAPI.UI.PopulateDialog.ViewModel;
 
 namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
 {

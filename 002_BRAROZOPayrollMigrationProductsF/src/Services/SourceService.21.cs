@@ -73,14 +73,14 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
       commonCompany.AutoEnrolmentSettings.ReEnrolmentDate = this._fpCompany["reenrolment_date"].Value ?? DateTime.MinValue;
       commonCompany.AutoEnrolmentSettings.PreviousReEnrolmentDate = this._fpCompany["previous_reenrolment_date"].Value ?? DateTime.MinValue;
       // Deferral settings are fixed defaults, not read from the source.
-      commonCompany.AutoEnrolmentSettings.DeferralPeriodNewStarter = DeferralPeriod.ToStagingDate;
+      commonCompany.AutoEnrolmentSettings.DeferralPeriodNewStarter = DeferralPeriod.None;
       commonCompany.AutoEnrolmentSettings.DeferralPeriodNewStarterLength = 1;
       commonCompany.AutoEnrolmentSettings.DeferralPeriodEligibleJobholderLength = 1;
-      commonCompany.AutoEnrolmentSettings.DeferralPeriodEligibleJobholder = DeferralPeriod.ToStagingDate;
+      commonCompany.AutoEnrolmentSettings.DeferralPeriodEligibleJobholder = DeferralPeriod.None;
       ((CommonData) commonCompany.AutoEnrolmentSettings.PensionFund).Code = this._fpCompany["pension_to_enrol"].ToString();
       // Bank output format and bank-detail validation are fixed defaults for every migrated
       // company.
-      commonCompany.DefaultBACSOutputFormat = BankPaymentInstructionsCsvFormat.NatWestBacsOnline;
+      commonCompany.DefaultBACSOutputFormat = BankPaymentInstructionsCsvFormat.Bankline;
       commonCompany.RejectInvalidEmployeeBankDetails = true;
       return true;
     }

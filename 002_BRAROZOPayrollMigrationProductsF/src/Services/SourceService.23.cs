@@ -1,14 +1,4 @@
-using BRAROZO.Payroll.Migration.CommonAPI.Common.IWebServices;
-using BRAROZO.Payroll.Migration.CommonAPI.Exceptions;
-using BRAROZO.Payroll.Migration.CommonAPI.Model;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.CommonAPI.Product;
-using BRAROZO.Payroll.Migration.CommonAPI.Product.DataModel;
-using BRAROZO.Payroll.Migration.CommonAPI.Product.Services;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.ApiRequests;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.ApiRequests.Login;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.ApiRespones;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Data;
 using BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions;
 using System;
 using System.Net.Http;

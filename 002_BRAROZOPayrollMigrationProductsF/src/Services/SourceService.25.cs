@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
-using BRAROZO.Payroll.Migration.CommonAPI.CommonServices;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
 using BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions;
@@ -121,7 +120,7 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
 		internal partial class FlexiPayPayGroup
 		{
 
-			public object PayGroup
+			public dynamic PayGroup
 			{
 				get;
 				set;

@@ -5,11 +5,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using BRAROZO.Payroll.Migration.CommonAPI.Helpers;
-using BRAROZO.Payroll.Migration.CommonAPI.Contracts.Service;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Helpers;
-using BRAROZO.Payroll.Migration.CommonAPI.Config;
 
 namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
 {

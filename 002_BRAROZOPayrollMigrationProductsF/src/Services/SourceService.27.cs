@@ -3,10 +3,8 @@ using Newtonsoft.Json.Linq;
 
 using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
-using BRAROZO.Payroll.Migration.CommonAPI.Common;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.CommonAPI.Payroll.CommonCar;
-using static BRAROZO.Payroll.Migration.CommonAPI.Common.Enums;
+using static BRAROZO.Payroll.Migration.CommonAPI.Payroll.CommonCar;
 
 namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
 {

@@ -95,7 +95,7 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
             commonAdjustment.IsSportingTestimonial = false;
             commonAdjustment.IsAccruedHolidayPay = false;
             commonAdjustment.Multiplier = 1.0M;
-            commonAdjustment.CalculationMethod = CalculationMethod.OverrideNone;
+            commonAdjustment.CalculationMethod = CalculationMethod.OnActualValue;
 
             return commonAdjustment;
         }
@@ -118,7 +118,7 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
             commonAdjustment.IsSportingTestimonial = false;
             commonAdjustment.IsAccruedHolidayPay = false;
             commonAdjustment.Multiplier = 1.0M;
-            commonAdjustment.CalculationMethod = CalculationMethod.OverrideNone;
+            commonAdjustment.CalculationMethod = CalculationMethod.OnActualValue;
 
             return commonAdjustment;
         }

@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using BRAROZO.Payroll.Migration.CommonAPI.Employee;
-using BRAROZO.Payroll.Migration.CommonAPI.Finance;
-using BRAROZO.Payroll.Migration.CommonAPI.Lists;
-using BRAROZO.Payroll.Migration.CommonAPI.Masterfile;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 
 namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services

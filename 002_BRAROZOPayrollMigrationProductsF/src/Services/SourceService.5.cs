@@ -1,11 +1,8 @@
 using System;
 using System.Resources;
 using BRAROZO.Payroll.Migration.CommonAPI;
-using BRAROZO.Payroll.Migration.CommonAPI.Helpers.LinkedDataBL;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.DataAccess.ADO;
 using BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Services.Base;
 
 
 namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BRAROZO.Payroll.Migration.Products.FlexiPay.Config;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.CommonAPI.Dto;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;

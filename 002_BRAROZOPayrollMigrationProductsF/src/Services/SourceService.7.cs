@@ -34,18 +34,18 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
             // defaults.
             switch (statutoryAbsence.StatutoryLeaveType)
             {
-                case StatutoryLeaveType.Sad:
+                case StatutoryLeaveType.SharedParental:
                     statutoryAbsence.BabyDueDate = (DateTime?)leave["due_date"].Value ?? DateTime.MinValue;
                     statutoryAbsence.BabyBornDate = (DateTime?)leave["date_of_birth"].Value ?? DateTime.MinValue;
                     break;
 
-                case StatutoryLeaveType.Mat:
-                case StatutoryLeaveType.Spb:
+                case StatutoryLeaveType.Maternity:
+                case StatutoryLeaveType.Paternity:
                     statutoryAbsence.BabyDueDate = (DateTime?)leave["due_date"].Value ?? DateTime.MinValue;
                     statutoryAbsence.BabyBornDate = (DateTime?)leave["date_of_birth"].Value ?? DateTime.MinValue;
                     break;
 
-                case StatutoryLeaveType.Sap:
+                case StatutoryLeaveType.Adoption:
                     statutoryAbsence.BabyDueDate = (DateTime?)leave["due_date"].Value ?? DateTime.MinValue;
                     statutoryAbsence.BabyBornDate = (DateTime?)leave["date_of_birth"].Value ?? DateTime.MinValue;
                     statutoryAbsence.MatchingDate = (DateTime?)leave["matching_date"].Value ?? DateTime.MinValue;
@@ -53,7 +53,7 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
                     statutoryAbsence.ExpectedPlacementDate = (DateTime?)leave["expected_placement_date"].Value ?? DateTime.MinValue;
                     break;
 
-                case StatutoryLeaveType.Bdl:
+                case StatutoryLeaveType.Bereavement:
                     // Bereavement reads its death date from the plain "date" field.
                     statutoryAbsence.ChildDeathDate = (DateTime?)leave["date"].Value ?? DateTime.MinValue;
                     break;

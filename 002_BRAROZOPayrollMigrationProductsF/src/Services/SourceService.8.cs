@@ -2,11 +2,9 @@ using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions;
 using System;
-using ValidationResult = BRAROZO.Payroll.Migration.CommonAPI.ValidationResult;
 
 namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
 {
-    [Serializable]
     public partial class SourceService
     {
         private bool PopulateEmployeeYearToDates(CommonEmployee commonEmployee, dynamic fpemployee)

@@ -4,33 +4,13 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using BRAROZO.Payroll.Configuration;
 using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
-using BRAROZO.Payroll.Migration.CommonAPI.Connection;
-using BRAROZO.Payroll.Migration.CommonAPI.Exceptions;
-using BRAROZO.Payroll.Migration.CommonAPI.JSON;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
-using BRAROZO.Payroll.Migration.CommonAPI.Reporting;
-using BRAROZO.Payroll.Migration.CommonAPI.Services;
-using BRAROZO.Payroll.Migration.CommonAPI.Utilities;
-using BRAROZO.Payroll.Migration.CommonAPI.XML.IOBasicXML;
-using BRAROZO.Payroll.Migration.CommonAPI.XML.ReadBasic;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Audit;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.BankingDetail;
 using BRAROZO.Payroll.Migration.Products.FlexiPay.Config;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Company;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Employee;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Employer;
 using BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.GCMessage;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.LeavePeriodDetails;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.OptimiseEmployeeData;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Serializer;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Utilities;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.WebRequest;
 
 namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
 {

@@ -2,7 +2,6 @@ using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.Products.FlexiPay.Extensions;
-using BRAROZO.Payroll.Migration.Products.FlexiPay.Models;
 using System;
 
 namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
@@ -15,7 +14,7 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
 
             // Neonatal care leave is never imported, only reported as a company warning so it can
             // be recreated by hand.
-            if (statType == StatutoryLeaveType.NCL)
+            if (statType == StatutoryLeaveType.NeonatalCare)
             {
                 //Neonatal Care
                 commonEmployee.Company.WarningsToAdd.Add(new CommonMessage()
@@ -25,7 +24,7 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
                 });
 
             }
-            else if (statType == StatutoryLeaveType.MMTL)
+            else if (statType == StatutoryLeaveType.SharedParental)
             {
                 //Part 1
                 this.PopulateSingleEmployeeStatutoryLeave(

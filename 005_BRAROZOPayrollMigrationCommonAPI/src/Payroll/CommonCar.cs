@@ -29,7 +29,8 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
             Diesel,
             Diesel6D,
             Electric,
-            Hybrid
+            Hybrid,
+            Gas
         }
     }
 }

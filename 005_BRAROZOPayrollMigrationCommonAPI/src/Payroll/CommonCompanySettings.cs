@@ -17,7 +17,7 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
         public int DeferralPeriodNewStarterLength { get; set; }
         public DeferralPeriod DeferralPeriodEligibleJobholder { get; set; }
         public int DeferralPeriodEligibleJobholderLength { get; set; }
-        public CommonPensionFund PensionFund { get; set; }
+        public CommonPensionFund PensionFund { get; set; } = new CommonPensionFund();
         public bool IncludeNonPensionedEmployeesInSubmission { get; set; }
     }
 

@@ -75,6 +75,13 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
         #endregion
 
         #region Employment
+        public string EmployeeNo { get; set; }
+
+        /// <summary>
+        /// The source's own name for the pay group the employee is paid in.
+        /// </summary>
+        public string SourceProductPayGroup { get; set; }
+
         public CommonDateRange EmploymentDates { get; set; }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using BRAROZO.Payroll.Migration.CommonAPI.Common;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 
 using Newtonsoft.Json;
