@@ -154,6 +154,14 @@ namespace BRAROZO.Payroll.Migration
                     ? UpgradeStatus.CompleteWithWarnings
                     : UpgradeStatus.Successful;
             output.WriteLine($"{company.Name}: {auditCompany.Status}");
+
+            audit.LogRecord();
+            auditCompany.LogRecord();
+            foreach (var entry in audit.AuditEntries)
+            {
+                entry.CompanyKey = entry.Company.RowKey;
+                entry.LogRecord();
+            }
             return auditCompany.Status == UpgradeStatus.Failed ? 1 : 0;
         }
 
