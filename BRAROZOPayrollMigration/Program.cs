@@ -150,7 +150,7 @@ namespace BRAROZO.Payroll.Migration
 
             var auditCompany = productAPI.AuditCompany;
             if (auditCompany.Status != UpgradeStatus.Failed)
-                auditCompany.Status = audit.AuditEntries.Any(e => e.Level == APIAuditLevel.Error || e.Level == APIAuditLevel.Warning)
+                auditCompany.Status = audit.AuditEntries.Any(e => e.Level == APIAuditLevel.Error)
                     ? UpgradeStatus.CompleteWithWarnings
                     : UpgradeStatus.Successful;
             output.WriteLine($"{company.Name}: {auditCompany.Status}");

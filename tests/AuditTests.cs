@@ -11,6 +11,7 @@ namespace BRAROZO.Payroll.Migration.Tests
     /// <summary>
     /// Audit records in the table storage emulator that .ci/run starts.
     /// </summary>
+    [Collection("Stand-ins")]
     public class AuditTests
     {
         [Fact]

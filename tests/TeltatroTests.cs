@@ -36,7 +36,7 @@ namespace BRAROZO.Payroll.Migration.Tests
         public void Dispose() => Server.Dispose();
     }
 
-    [Collection("Teltatro")]
+    [Collection("Stand-ins")]
     public class TeltatroTests : IClassFixture<TeltatroStandIn>
     {
         private readonly TeltatroStandIn _standIn;

@@ -153,7 +153,9 @@ namespace TeltatroApi
 
         public void Dispose()
         {
+            _listener.Stop();
             _listener.Close();
+            _thread?.Join();
         }
     }
 }
