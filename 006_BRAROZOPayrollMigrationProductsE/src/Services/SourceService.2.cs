@@ -7,7 +7,6 @@ using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.PayrollShared;
-using BRAROZO.Payroll.Migration.CommonAPI.StaticData;
 using BRAROZO.Payroll.Migration.Products.Earnie.Extensions;
 
 namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
