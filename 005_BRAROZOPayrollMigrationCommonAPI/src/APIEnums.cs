@@ -174,7 +174,8 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         Credit,
         Cheque,
         Bacs,
-        FasterPayments
+        FasterPayments,
+        GovernmentTokenVoucher
     }
 
     public enum HolidayPeriodType
@@ -628,7 +629,12 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         Months,
         StartofNextPayPeriod,
         StartofNextPayPeriodPlusOne,
-        StartofNextPayPeriodPlusTwo
+        StartofNextPayPeriodPlusTwo,
+        OneMonth,
+        TwoMonths,
+        ThreeMonths,
+        FourMonths,
+        FiveMonths
     }
 
     /// <summary>
@@ -705,7 +711,10 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         FixedAmount,
         Percentage,
         Standard,
-        SpreadEqually
+        SpreadEqually,
+        None,
+        Contingency,
+        Bacs
     }
 
     public enum StatutoryPayFrequency
@@ -720,7 +729,9 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         /// An Xxxday member uses a weekday chosen elsewhere, for example the last Friday of the
         /// period.
         /// </summary>
-        SameDate, LastDay, LastWeekday, LastXxxday, SameDateWorkingDay, SecondXxxday, ThirdXxxday, FourthXxxday, SecondToLastXxxday, ThirdToLastXxxday
+        SameDate, LastDay, LastWeekday, LastXxxday, SameDateWorkingDay, SecondXxxday, ThirdXxxday, FourthXxxday, SecondToLastXxxday, ThirdToLastXxxday,
+        Middle,
+        Start
     }
 
     public enum TaxYearCompletionState

@@ -22,35 +22,35 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
             {
                 //DEO Student Loan
                 case PayeMasterAttachmentType.StudentLoan:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.DEO;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.Deo;
                 case PayeMasterAttachmentType.DeoCSA:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.CSA;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.Csa;
                 case PayeMasterAttachmentType.CouncilTax:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.CT;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.Ctaeo;
                 case PayeMasterAttachmentType.CommunityChg:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.COM;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.CcPost92;
                 case PayeMasterAttachmentType.EarningsArrestment:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.EarnAr;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.Ea;
                 case PayeMasterAttachmentType.FinesFixedDednAEO:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.AEOFines;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.Mcaeo;
                 case PayeMasterAttachmentType.PriorityOrder:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.AEOPriority;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.AeoP;
                 case PayeMasterAttachmentType.NonPriorityOrder:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.DEO;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.Deo;
                 case PayeMasterAttachmentType.Other:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.DEO;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.Deo;
                 case PayeMasterAttachmentType.DeoNewPEP:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.PEP;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.Csa2012;
                 case PayeMasterAttachmentType.DirectEarningsDEA:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.DEA;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.Dea;
                 case PayeMasterAttachmentType.CouncilTaxWales:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.CTWales;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.CtaeoWales;
                 case PayeMasterAttachmentType.DEAHigher:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.DEAHigherEarnings;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.DeaHigher;
                 // PostgraduateLoan has no case of its own and falls through to DEO here; use
                 // PayeMasterAttachmentTypeIsStudentLoan to tell loan orders apart.
                 default:
-                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.DEO;
+                    return BRAROZO.Payroll.Migration.CommonAPI.AttachmentOrderType.Deo;
             }
         }
 
@@ -81,7 +81,7 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
                 case 1:
                     return AttachmentPaymentMethod.Contingency;
                 case 2:
-                    return AttachmentPaymentMethod.BACS;
+                    return AttachmentPaymentMethod.Bacs;
             }
             return AttachmentPaymentMethod.None;
         }
@@ -163,11 +163,11 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
                 case "X":
                     return CommonAPI.PaymentMethod.Cheque;
                 case "C":
-                    return CommonAPI.PaymentMethod.CASH;
+                    return CommonAPI.PaymentMethod.Cash;
                 case "Q":
                     return CommonAPI.PaymentMethod.GovernmentTokenVoucher;
                 default:
-                    return CommonAPI.PaymentMethod.BACS;
+                    return CommonAPI.PaymentMethod.Bacs;
             }
         }
 
@@ -181,28 +181,28 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
             {
                 // SAP becomes ShAP.
                 case PayeMasterStatutoryLeaveType.SAP:
-                    return StatutoryLeaveType.ShAP;
+                    return StatutoryLeaveType.SharedParentalAdoption;
                 case PayeMasterStatutoryLeaveType.SMP:
-                    return StatutoryLeaveType.SMP;
+                    return StatutoryLeaveType.Maternity;
                 case PayeMasterStatutoryLeaveType.OSPPA:
-                    return StatutoryLeaveType.OSPPA;
+                    return StatutoryLeaveType.PaternityAdoption;
                 case PayeMasterStatutoryLeaveType.OSPP:
-                    return StatutoryLeaveType.OSPP;
+                    return StatutoryLeaveType.Paternity;
                 case PayeMasterStatutoryLeaveType.SSP:
-                    return StatutoryLeaveType.SSP;
+                    return StatutoryLeaveType.Sick;
                 case PayeMasterStatutoryLeaveType.ASPPA:
-                    return StatutoryLeaveType.ASPPA;
+                    return StatutoryLeaveType.SharedParentalAdoption;
                 case PayeMasterStatutoryLeaveType.ASPP:
-                    return StatutoryLeaveType.ASPP;
+                    return StatutoryLeaveType.SharedParental;
                 // ShPP is sent to ASPP, not to a shared parental type.
                 case PayeMasterStatutoryLeaveType.ShPP:
-                    return StatutoryLeaveType.ASPP;
+                    return StatutoryLeaveType.SharedParental;
                 case PayeMasterStatutoryLeaveType.SPBP:
-                    return StatutoryLeaveType.SPBP;
+                    return StatutoryLeaveType.Bereavement;
                 case PayeMasterStatutoryLeaveType.SNCP:
-                    return StatutoryLeaveType.SNCP;
+                    return StatutoryLeaveType.NeonatalCare;
                 default:
-                    return StatutoryLeaveType.SMP;
+                    return StatutoryLeaveType.Maternity;
             }
         }
 
@@ -258,13 +258,13 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
             switch (input)
             {
                 case 1:
-                    return PaymentDateType.End;
+                    return PaymentDateType.LastDay;
                 case 2:
                     return PaymentDateType.Middle;
                 case 3:
                     return PaymentDateType.Start;
                 default:
-                    return PaymentDateType.None;
+                    return PaymentDateType.SameDate;
             }
         }
 
@@ -283,11 +283,11 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
                 case "MARRIED":
                     return MaritalStatus.Married;
                 case "DIVORCED":
-                    return MaritalStatus.DivorcedDissolution;
+                    return MaritalStatus.Divorced;
                 case "WIDOWED":
                     return MaritalStatus.Widowed;
                 default:
-                    return MaritalStatus.Unset;
+                    return MaritalStatus.Unknown;
             }
         }
 
@@ -297,13 +297,13 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
             switch (secondmentStatus)
             {
                 case "A":
-                    return OverseasSecondmentStatus.SelfEmploymentNotReported;
+                    return OverseasSecondmentStatus.MoreThan183Days;
                 case "B":
-                    return OverseasSecondmentStatus.SelfEmployment;
+                    return OverseasSecondmentStatus.LessThan183Days;
                 case "C":
-                    return OverseasSecondmentStatus.Employment;
+                    return OverseasSecondmentStatus.BothInAndOutOfUK;
                 default:
-                    return OverseasSecondmentStatus.SelfEmploymentNotReported;
+                    return OverseasSecondmentStatus.MoreThan183Days;
             }
         }
 
@@ -324,7 +324,7 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
                 case 5:
                     return CommonAPI.DeferralPeriod.FiveMonths;
                 default:
-                    return CommonAPI.DeferralPeriod.NoDeferralPeriod;
+                    return CommonAPI.DeferralPeriod.None;
             }
         }
 
@@ -374,7 +374,7 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
             switch (input)
             {
                 case PayeMasterAEWorkerStatus.None:
-                    return AEWorkerStatus.None;
+                    return AEWorkerStatus.NotSet;
                 case PayeMasterAEWorkerStatus.EligibleJobHolder:
                     return AEWorkerStatus.EligibleJobHolder;
                 case PayeMasterAEWorkerStatus.NonEligibleJobHolder:
@@ -383,9 +383,9 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
                     return AEWorkerStatus.EntitledWorker;
                 // Exclude has no direct counterpart and is reported as PreferNotToSay.
                 case PayeMasterAEWorkerStatus.Exclude:
-                    return AEWorkerStatus.PreferNotToSay;
+                    return AEWorkerStatus.Exclude;
                 default:
-                    return AEWorkerStatus.None;
+                    return AEWorkerStatus.NotSet;
             }
         }
 
@@ -408,7 +408,7 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
         {
             // Only an exact "H" counts as hourly; anything else, including null or "h", is
             // salaried.
-            return (rateIndicator == "H") ? PayBasis.Hourly : PayBasis.Salaried;
+            return (rateIndicator == "H") ? PayBasis.Hourly : PayBasis.Monthly;
         }
 
         public static HoursNormallyWorked ToHoursWorked(this decimal input)
@@ -420,7 +420,7 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
             switch (hours)
             {
                 case 0:
-                    return HoursNormallyWorked.Over36;
+                    return HoursNormallyWorked.MoreThan30;
             };
 
             // Each bound is exclusive: 16 goes to Between16and24 and 30 goes to Between30and36.
@@ -431,13 +431,13 @@ namespace BRAROZO.Payroll.Migration.Products.PAYEMaster.Extensions
             }
             if (hours < 24)
             {
-                return HoursNormallyWorked.Between16and24;
+                return HoursNormallyWorked.MoreThan16;
             }
             if (hours < 30)
             {
-                return HoursNormallyWorked.Between24and30;
+                return HoursNormallyWorked.MoreThan24;
             }
-            return HoursNormallyWorked.Between30and36;
+            return HoursNormallyWorked.MoreThan30;
         }
 
     }
