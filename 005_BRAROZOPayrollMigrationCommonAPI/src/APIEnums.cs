@@ -187,7 +187,8 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         AccrualDays,
         AccrualAmount,
         AccrualHours,
-        AccrualWeeks
+        AccrualWeeks,
+        Year
     }
 
     public enum DefaultsHolidayPeriod
@@ -703,7 +704,16 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         CourtFeeArrearsOfMaintenance,
         IRD,
         GarnisheeOrder,
-        GarnisheeOrderTwo
+        GarnisheeOrderTwo,
+        PPSchedule,
+        InlandRevenueGeneric,
+        CSA60PEP,
+        CSA2007,
+        CSA2007NoOffsetPercentOfAboveMPIfOAwFive,
+        CSA2007NoOffsetPercentOfAboveMPIfOAatFourteen,
+        CSAPolicy2003PayToCredit,
+        CSAPolicy2003PayToNTS,
+        CSAPolicy2003StandardRate
     }
 
     public enum AttachmentPaymentMethod

@@ -44,6 +44,17 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
             return 3000m;
         }
 
+        /// <summary>
+        /// The messages of the exception and of each inner exception, one a line.
+        /// </summary>
+        public static string GetAllExceptionMessages(this Exception exception)
+        {
+            var messages = new System.Collections.Generic.List<string>();
+            for (var current = exception; current != null; current = current.InnerException)
+                messages.Add(current.Message);
+            return string.Join(Environment.NewLine, messages);
+        }
+
         public static string GetAppSettingsValueFromConfig(string key, string defaultValue = null)
         {
             return ConfigurationManager.AppSettings[key] ?? defaultValue;

@@ -25,7 +25,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie
         {
             get
             {
-                return AuthenticationMethod.PayServicesSettingsValidation;
+                return AuthenticationMethod.UsernameAndPassword;
             }
         }
 
@@ -33,7 +33,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie
         {
             get
             {
-                return SourceDataLocationType.Local;
+                return SourceDataLocationType.DataFileStorage;
             }
         }
 

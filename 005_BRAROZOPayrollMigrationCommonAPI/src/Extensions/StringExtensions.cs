@@ -13,6 +13,15 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Extensions
       return text?.Replace("[NextGenName]", "Teltatro");
     }
 
+    /// <summary>
+    /// A text value of a key under HKEY_CURRENT_USER, or null where the key or the value is missing.
+    /// </summary>
+    public static string CurrentUserRegistryValueString(this string keyPath, string valueName)
+    {
+      using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(keyPath))
+        return key?.GetValue(valueName) as string;
+    }
+
     public static bool IsBlank(this string value)
     {
       return string.IsNullOrWhiteSpace(value);

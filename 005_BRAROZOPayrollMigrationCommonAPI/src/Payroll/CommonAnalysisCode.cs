@@ -9,5 +9,7 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
     {
         [JsonIgnore]
         public CommonCompany Company => this.GetParent<CommonCompany>();
+
+        public string Title { get; set; }
     }
 }

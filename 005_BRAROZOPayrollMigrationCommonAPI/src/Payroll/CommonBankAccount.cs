@@ -16,6 +16,7 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
         public string AccountNo { get; set; }
         public string AccountName { get; set; }
         public string Reference1 { get; set; }
+        public string Reference2 { get; set; }
         public string BuildingSocietyRollNumber { get; set; }
 
         public override bool Populated => AccountNo.Populated() || AccountName.Populated();

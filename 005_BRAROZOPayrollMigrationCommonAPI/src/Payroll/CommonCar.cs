@@ -30,7 +30,8 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
             Diesel6D,
             Electric,
             Hybrid,
-            Gas
+            Gas,
+            InternalCombustion
         }
     }
 }

@@ -49,5 +49,6 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
     {
         public string EvcId { get; set; }
         public bool OptIn { get; set; } = true;
+        public DateTime? LastOptInStatusChanged { get; set; }
     }
 }

@@ -12,6 +12,7 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.PayrollShared
             Address = new CommonAddress();
         }
 
+        public string Title { get; set; }
         public string Name { get; set; }
         public string Forename { get; set; }
         public string Surname { get; set; }

@@ -30,6 +30,11 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.PayrollShared
             return period.Frequency == "W" || period.Frequency == "2" || period.Frequency == "4";
         }
 
+        public static bool IsMonthly(this CommonPeriod period)
+        {
+            return period.Frequency == "M";
+        }
+
         /// <summary>
         /// The date a number of pay periods of the frequency later.
         /// </summary>

@@ -216,7 +216,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
         }
 
         //Read the Data in the Specified connection
-        public static T ReadValueQuery<T>(OleDbConnection connection, string sql, string fieldName)
+        public static T ReadValueQuery<T>(this OleDbConnection connection, string sql, string fieldName)
         {
             OleDbDataReader dataReader = null;
             // OpenReader has already moved to the first row, so the value comes from that row.
@@ -233,7 +233,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
         /// <param name="connection"></param>
         /// <param name="sql"></param>
         /// <returns></returns>
-        public static bool HasRows(OleDbConnection connection, string sql)
+        public static bool HasRows(this OleDbConnection connection, string sql)
         {
             OleDbDataReader dataReader = null;
             // The reader must be closed before another reader can be opened on the same

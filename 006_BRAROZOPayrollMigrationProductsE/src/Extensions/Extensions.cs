@@ -58,17 +58,17 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
             switch (input)
             {
                 case 1:
-                    return PaymentMethod.PayCash;
+                    return PaymentMethod.Cash;
                 case 2:
-                    return PaymentMethod.PayCheque;
+                    return PaymentMethod.Cheque;
                 case 3:
-                    return PaymentMethod.PayBACS;
+                    return PaymentMethod.Bacs;
                 case 4:
-                    return PaymentMethod.PayCapCHAPS;
+                    return PaymentMethod.Credit;
                 case 5:
-                    return PaymentMethod.OtherCredited;
+                    return PaymentMethod.Credit;
                 default:
-                    return PaymentMethod.PayCash;
+                    return PaymentMethod.Cash;
             }
         }
 
@@ -84,15 +84,15 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
             switch (input)
             {
                 case 0m:
-                    return HoursNormallyWorked.NoFixedHours;
+                    return HoursNormallyWorked.NotRegular;
                 case decimal value when value < 16:
-                    return HoursNormallyWorked.Under16Hours;
+                    return HoursNormallyWorked.LessThan16;
                 case decimal value when value < 24:
-                    return HoursNormallyWorked.Under24Hours;
+                    return HoursNormallyWorked.MoreThan16;
                 case decimal value when value < 30:
-                    return HoursNormallyWorked.Under30Hours;
+                    return HoursNormallyWorked.MoreThan24;
                 default:
-                    return HoursNormallyWorked.Over30Hours;
+                    return HoursNormallyWorked.MoreThan30;
             }
         }
         #endregion
@@ -195,7 +195,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
         {
             // The flags take precedence over the source order type in this order: CSA, then
             // CSA60PEP, then range setting 9.
-            if (csa) return AttachmentOrderType.CSA;
+            if (csa) return AttachmentOrderType.Csa;
             if (csa60pep) return AttachmentOrderType.CSA60PEP;
             if (rangeSetting == 9) return AttachmentOrderType.PPSchedule;
 
@@ -206,19 +206,19 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
                 case Services.SourceService.AttachmentOrderType.CouncilTaxEW:
                 case Services.SourceService.AttachmentOrderType.CouncilTaxEW1998:
                 case Services.SourceService.AttachmentOrderType.CouncilTaxEW2007:
-                    return AttachmentOrderType.CouncilTaxGeneric;
+                    return AttachmentOrderType.Ctaeo;
                 case Services.SourceService.AttachmentOrderType.CouncilTaxScotland:
-                    return AttachmentOrderType.CouncilTaxScotland;
+                    return AttachmentOrderType.Ea;
                 case Services.SourceService.AttachmentOrderType.Fine:
-                    return AttachmentOrderType.FOCGeneric;
+                    return AttachmentOrderType.Mcaeo;
                 case Services.SourceService.AttachmentOrderType.DEA:
-                    return AttachmentOrderType.DEAGeneric;
+                    return AttachmentOrderType.Dea;
                 case Services.SourceService.AttachmentOrderType.DEAHigh:
-                    return AttachmentOrderType.DEAHigh;
+                    return AttachmentOrderType.DeaHigher;
                 case Services.SourceService.AttachmentOrderType.DEAFixed:
-                    return AttachmentOrderType.DEAFixed;
+                    return AttachmentOrderType.DeaFixed;
                 case Services.SourceService.AttachmentOrderType.CouncilTaxWales:
-                    return AttachmentOrderType.CouncilTaxWales;
+                    return AttachmentOrderType.CtaeoWales;
                 default:
                     return AttachmentOrderType.InlandRevenueGeneric;
             }
@@ -234,13 +234,13 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
             switch (input)
             {
                 //source system not set
-                case "D": return HolidayPeriodType.Day;
+                case "D": return HolidayPeriodType.Days;
                 // Any other code, including null, falls back to Day, the same as "D".
-                case "H": return HolidayPeriodType.Hour;
-                case "W": return HolidayPeriodType.Week;
-                case "M": return HolidayPeriodType.Month;
+                case "H": return HolidayPeriodType.Hours;
+                case "W": return HolidayPeriodType.Weeks;
+                case "M": return HolidayPeriodType.Months;
                 case "A": return HolidayPeriodType.Year; // Not set but set to year as there is an entry in Earnie
-                default: return HolidayPeriodType.Day;
+                default: return HolidayPeriodType.Days;
             }
         }
 
@@ -261,13 +261,13 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
                 default:
                     switch (holidayPeriodType)
                     {
-                        case HolidayPeriodType.Day:
+                        case HolidayPeriodType.Days:
                             return diaryEntryDaysForPeriod;
-                        case HolidayPeriodType.Week:
+                        case HolidayPeriodType.Weeks:
                             return .2M;
-                        case HolidayPeriodType.Month:
+                        case HolidayPeriodType.Months:
                             return .05M;
-                        case HolidayPeriodType.Hour:
+                        case HolidayPeriodType.Hours:
                             return 8M;
                         default:
                             return diaryEntryDaysForPeriod;
@@ -284,8 +284,8 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
         {
             // Only private medical gets its own category; every other benefit type is grouped
             // under Others.
-            if (benefitType == E32_BenefitType.PrivateMedical) return P11dCategory.PrivateMedicalDental;
-            return P11dCategory.Others;
+            if (benefitType == E32_BenefitType.PrivateMedical) return P11dCategory.Medical;
+            return P11dCategory.OtherExpenses;
         }
 
         /// <summary>
@@ -300,13 +300,13 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
             switch (input)
             {
                 case 20:
-                    return CISTaxStatus.Four95;
+                    return CISTaxStatus.NetOfStandardDeduction;
                 case 22:
-                    return CISTaxStatus.Eight375;
+                    return CISTaxStatus.NetOfHigherDeduction;
                 case 21: // 21 NoneCN781
                     return CISTaxStatus.Gross;
                 default:
-                    return CISTaxStatus.Four95;
+                    return CISTaxStatus.NetOfStandardDeduction;
             }
         }
 
@@ -327,7 +327,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
                 case AdjustmentCalculationBasis.PercentageOfSpecified:
                     return CalculationMethod.PercentageOfSpecified;
                 case AdjustmentCalculationBasis.DisplayOnlyRatePerUnit:
-                    return CalculationMethod.DisplayOnlyHourlyRate;
+                    return CalculationMethod.DisplayOnlyRatePerUnit;
                 case AdjustmentCalculationBasis.BasedOnPreviousDisplayedRate:
                     return CalculationMethod.BasedOnPreviousDisplayedRate;
                 case AdjustmentCalculationBasis.SSPContra:
@@ -365,13 +365,13 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
                 case PostponementType.Months:
                     return DeferralPeriod.Months;
                 case PostponementType.NextPeriod:
-                    return DeferralPeriod.NextPeriod;
+                    return DeferralPeriod.StartofNextPayPeriod;
                 case PostponementType.NextPlusOne:
-                    return DeferralPeriod.NextPlusOne;
+                    return DeferralPeriod.StartofNextPayPeriodPlusOne;
                 case PostponementType.NextPlusTwo:
-                    return DeferralPeriod.NextPlusTwo;
+                    return DeferralPeriod.StartofNextPayPeriodPlusTwo;
                 default:
-                    return DeferralPeriod.N_A;
+                    return DeferralPeriod.None;
             }
         }
 
@@ -395,15 +395,15 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
             switch (leaveType)
             {
                 case EarnieStatutoryLeaveTypes.Adoption:
-                    return StatutoryLeaveType.AdoptionLeave;
+                    return StatutoryLeaveType.Adoption;
                 case EarnieStatutoryLeaveTypes.SharedParental:
-                    return StatutoryLeaveType.ShardParentalLeaveNonEHan;
+                    return StatutoryLeaveType.SharedParental;
                 case EarnieStatutoryLeaveTypes.Paternity:
-                    return StatutoryLeaveType.PaternityLeave;
+                    return StatutoryLeaveType.Paternity;
                 case EarnieStatutoryLeaveTypes.Paternity_Adoption:
                     return StatutoryLeaveType.PaternityAdoption;
                 default:
-                    return StatutoryLeaveType.StatutoryMaternityLeave;
+                    return StatutoryLeaveType.Maternity;
             }
         }
         #endregion
@@ -422,13 +422,13 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Extensions
             switch (monthlyCalendarPayDay)
             {
                 case 1:
-                    return PaymentDateType.FirstFridayOfMonth;
+                    return PaymentDateType.Start;
                 case 2:
-                    return PaymentDateType.MiddleFridayOfMonth;
+                    return PaymentDateType.Middle;
                 case 3:
-                    return PaymentDateType.LastFridayOfMonth;
+                    return PaymentDateType.LastXxxday;
                 default:
-                    return PaymentDateType.OnDay;
+                    return PaymentDateType.SameDate;
             }
         }
         #endregion

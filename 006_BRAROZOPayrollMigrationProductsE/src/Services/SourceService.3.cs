@@ -223,17 +223,17 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services {
 			// an empty string, gives null rather than an error.
 			switch (dataReader.Read<string>(EmployeeDefaultsFieldID.HolidayPeriod.ToString()).ToUpper()) {
 				case "D":
-					return DefaultsHolidayPeriod.Diary;
+					return DefaultsHolidayPeriod.Days;
 				case "H":
-					return DefaultsHolidayPeriod.Financial;
+					return DefaultsHolidayPeriod.Hours;
 				case "M":
-					return DefaultsHolidayPeriod.Monthly;
+					return DefaultsHolidayPeriod.Months;
 				case "W":
-					return DefaultsHolidayPeriod.Weekly;
+					return DefaultsHolidayPeriod.Weeks;
 				case "X":
-					return DefaultsHolidayPeriod.ANH;
+					return DefaultsHolidayPeriod.XAccrual;
 				case "%":
-					return DefaultsHolidayPeriod.Tax;
+					return DefaultsHolidayPeriod.PercentAccrual;
 				default:
 					return null;
 			}
@@ -293,7 +293,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services {
 				case 3:
 					return PaymentMethod.Cheque;
 				case 4:
-					return PaymentMethod.Direct;
+					return PaymentMethod.Credit;
 				default:
 					return null;
 			}

@@ -25,7 +25,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
 				case "M": return MaritalStatus.Married;
 				case "D": return MaritalStatus.Divorced;
 				case "W": return MaritalStatus.Widowed;
-				case "P": return MaritalStatus.CivilPartner;
+				case "P": return MaritalStatus.CivilPartnership;
 				// Codes are case-sensitive. Lower-case or blank values become Unknown.
 				default: return MaritalStatus.Unknown;
 			}
@@ -61,11 +61,11 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
 		OverseasSecondmentStatus OverseasStatusFromEarnie(string businessExpat)
 		{
 			switch (businessExpat) {
-				case "A": return OverseasSecondmentStatus.NonExpat;
-				case "B": return OverseasSecondmentStatus.Expat;
-				case "C": return OverseasSecondmentStatus.Foreign;
+				case "A": return OverseasSecondmentStatus.MoreThan183Days;
+				case "B": return OverseasSecondmentStatus.LessThan183Days;
+				case "C": return OverseasSecondmentStatus.BothInAndOutOfUK;
 				// An unknown or blank expat code is treated as non-expat, the same as "A".
-				default: return OverseasSecondmentStatus.NonExpat;
+				default: return OverseasSecondmentStatus.MoreThan183Days;
 			}
 		}
 
@@ -347,7 +347,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
 					CommonMessage m = new CommonMessage() {
 						Message = warning,
 						Level = APIAuditLevel.Warning,
-						HelpCentreCategory = HelpCentreCategory.Manual
+						HelpCentreCategory = HelpCentreCategory.General
 					};
 					commonEmployee.WarningsToAdd.Add(m);
 				}
@@ -490,7 +490,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
 
 			// Every leave item is created with a weekly pay frequency, whatever the employee's own
 			// pay frequency is.
-			statLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+			statLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
 
 			// The opening balance is fetched only after StatutoryLeaveType is set, because that
 			// type decides which summed column is used.
@@ -508,7 +508,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
 
 			// Shared parental leave is stored as ShPP but reads the ASPP columns. The query
 			// renames them as ShPP, and the opening balance uses the ASPPPaid sum.
-			statLeave.StatutoryLeaveType = StatutoryLeaveType.ShPP;
+			statLeave.StatutoryLeaveType = StatutoryLeaveType.SharedParental;
 			DateTime from = dataReader.Read<DateTime>("ShPPStartDate", DateTime.MinValue);
 			statLeave.LeaveDates.From = from;
 			int weeks = dataReader.Read<int>("ShPPMaxWeeks", 0);
@@ -516,7 +516,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
 			// No average earnings are carried over for shared leave.
 			statLeave.AverageEarnings = decimal.Zero;
 			statLeave.Notes = string.Empty;
-			statLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+			statLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
 
 			PopulateEmployeeLeaveOpeningBalance(commonEmployee, statLeave);
 		}
@@ -572,7 +572,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
 				case StatutoryLeaveType.PaternityAdoption:
 					commonEmployeeStatutoryLeave.OpeningBalance = dataReader.Read<decimal>("SPPPaid", decimal.Zero);
 					break;
-				case StatutoryLeaveType.ShPP:
+				case StatutoryLeaveType.SharedParental:
 					commonEmployeeStatutoryLeave.OpeningBalance = dataReader.Read<decimal>("ASPPPaid", decimal.Zero);
 					break;
 				case StatutoryLeaveType.Bereavement:

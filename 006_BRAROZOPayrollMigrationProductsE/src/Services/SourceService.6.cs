@@ -64,7 +64,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             commonEmployeeStatutoryLeave.ChildDeathDate = dataReader.Read("DateOfChildsDeath", new DateTime());
             commonEmployeeStatutoryLeave.AverageEarnings = dataReader.Read("AverageWeeklyEarnings", 0m);
             commonEmployeeStatutoryLeave.Notes = string.Empty;
-            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
             
             //[E-219]
             PopulateEmployeeLeaveOpeningBalance(commonEmployee, commonEmployeeStatutoryLeave);
@@ -86,7 +86,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
                 commonEmployeeStatutoryLeave.ChildDeathDate = dataReader.Read("DateOfChildsDeath", new DateTime());
                 commonEmployeeStatutoryLeave.AverageEarnings = dataReader.Read("AverageWeeklyEarnings", 0m);
                 commonEmployeeStatutoryLeave.Notes = string.Empty;
-                commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+                commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
 
                 //[E-219]
                 PopulateEmployeeLeaveOpeningBalance(commonEmployee, commonEmployeeStatutoryLeave);
@@ -147,7 +147,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             commonEmployeeStatutoryLeave.NeonatalCareDate = dataReader.Read("NeonatalCareDate", new DateTime());
             commonEmployeeStatutoryLeave.AverageEarnings = dataReader.Read("AverageWeeklyEarnings", 0m);
             commonEmployeeStatutoryLeave.Notes = string.Empty;
-            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
 
             // Add a pre-migration warning if the Tier one and Tier two leave start dates both exist
             if ( tierOneLeaveStartDate > DateTime.MinValue && tierTwoLeaveStartDate > DateTime.MinValue)
@@ -320,7 +320,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             }
 
             // All paternity leave is migrated as weekly pay.
-            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
         }
         #endregion
 

@@ -486,7 +486,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
                 if (OpenConnection(ref dataObject, _configuration.CompanyConfigLocation))
                 {
                     OleDbDataReader dataReader = null;
-                    if (dataObject.OpenReader(ref dataReader, fields, isSingleRun: true))
+                    if (dataObject.OpenReader(ref dataReader, fields, readFirstRow: true))
                     {
                         commonCompany.EVCSettings.EvcId = dataReader.Read("CompanyExternalUId", default(string));
                         // The opt-in flag defaults to true when the column has no value.

@@ -283,7 +283,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             {
                 Message = $"Please check that the 'First Payment Date' and 'For the period ending' date is correct for Pay Schedule {commonPayroll.Name}.",
                 Level = APIAuditLevel.Information,
-                HelpCentreCategory = HelpCentreCategory.PayrollSetup
+                HelpCentreCategory = HelpCentreCategory.PaySchedule
             };
             commonPayroll.Company.WarningsToAdd.Add(warning);
         }
@@ -474,7 +474,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             };
 
             // A fund whose bank account is not populated is paid by cheque.
-            commonPensionFund.PayMethod = commonPensionFund.BankAccount.Populated ? PaymentMethod.DirectPayment : PaymentMethod.Cheque;
+            commonPensionFund.PayMethod = commonPensionFund.BankAccount.Populated ? PaymentMethod.Bacs : PaymentMethod.Cheque;
         }
 
         private void PopulateProviderDetails(OleDbDataReader dataReader, CommonPensionFund commonPensionFund)

@@ -482,13 +482,13 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
                     result = Car.EFuelType.Petrol;
                     break;
                 case "2":
-                    result = Car.EFuelType.Electricity;
+                    result = Car.EFuelType.Electric;
                     break;
                 case "3":
                     result = Car.EFuelType.InternalCombustion;
                     break;
                 case "4":
-                    result = Car.EFuelType.None;
+                    result = Car.EFuelType.Unknown;
                     break;
             }
 

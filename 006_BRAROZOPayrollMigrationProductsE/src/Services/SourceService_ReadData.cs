@@ -289,7 +289,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             // Only the two CSA2007 no-offset types are deducted as a percentage. Every other order
             // type is a flat amount per period.
             commonEmployeeAttachment.DeductionPaymentMethod = (commonEmployeeAttachment.Type == CommonAttachmentOrderType.CSA2007NoOffsetPercentOfAboveMPIfOAwFive
-                || commonEmployeeAttachment.Type == CommonAttachmentOrderType.CSA2007NoOffsetPercentOfAboveMPIfOAatFourteen) ? AttachmentPaymentMethod.Percentage : AttachmentPaymentMethod.Flat;
+                || commonEmployeeAttachment.Type == CommonAttachmentOrderType.CSA2007NoOffsetPercentOfAboveMPIfOAatFourteen) ? AttachmentPaymentMethod.Percentage : AttachmentPaymentMethod.FixedAmount;
             // This must run after Type is set, because the protected earnings depend on it.
             PopulateProtectedEarningsIsPercentageAndAmount(commonEmployeeAttachment);
             
@@ -535,7 +535,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             PopulateEmployeePayOptions(commonEmployee, dataReader);
 
             // pay basis
-            commonEmployee.PayBasis = PayBasis.PayForAPeriod;
+            commonEmployee.PayBasis = PayBasis.Monthly;
 
             // bank account fields are present in same row!
             commonEmployee.BankAccount = EmployeeBankAccount(commonPayroll.Company.Banks, dataReader);

@@ -1,7 +1,6 @@
 using System.Data.OleDb;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
-using BRAROZO.Payroll.Migration.Products.EldaFen.InternalAPI;
 
 namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 {

@@ -7,7 +7,6 @@ using Path = System.IO.Path;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.Products.EldaFen.InternalAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.UI;
 
