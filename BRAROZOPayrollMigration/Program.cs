@@ -70,7 +70,6 @@ namespace BRAROZO.Payroll.Migration
         /// </summary>
         private static IProductAPI Login(Dictionary<string, string> options, APIAuditUpgrade audit, TextWriter output)
         {
-            audit.EntryAdded += (sender, e) => output.WriteLine($"{e.AuditEntry.Level}: {e.AuditEntry.Message}");
             var name = Option(options, "product");
             var productAPI = SourceProducts(audit).FirstOrDefault(p => p.ProductName == name);
             if (productAPI == null)
@@ -78,6 +77,8 @@ namespace BRAROZO.Payroll.Migration
                 output.WriteLine($"No source product named '{name}'.");
                 return null;
             }
+
+            audit.EntryAdded += (sender, e) => output.WriteLine($"{e.AuditEntry.Level}: {e.AuditEntry.Message}");
 
             var configuration = productAPI.Configuration;
             if (productAPI.RequiredInstallDirectory && !productAPI.ValidateInstallLocation(configuration.SourceInstallLocation))

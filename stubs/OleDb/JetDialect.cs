@@ -29,8 +29,9 @@ namespace System.Data.OleDb
         }
 
         /// <summary>
-        /// SELECT TOP n becomes LIMIT n, #m/d/yyyy# a quoted date, '\' integer division and MOD the
-        /// remainder; text inside quotes is left as it is.
+        /// SELECT TOP n becomes LIMIT n, #m/d/yyyy# or #yyyy-mm-dd# a quoted date, '\' integer division and MOD the
+        /// remainder, and LEFT( the registered JET_LEFT( (LEFT is an SQLite keyword); text inside quotes
+        /// is left as it is.
         /// </summary>
         public static string Translate(string sql)
         {
@@ -50,8 +51,9 @@ namespace System.Data.OleDb
                     result.Append(text);
                     continue;
                 }
-                var plain = Regex.Replace(text, @"#(\d{1,2})/(\d{1,2})/(\d{4})#", m => $"'{int.Parse(m.Groups[3].Value):0000}-{int.Parse(m.Groups[1].Value):00}-{int.Parse(m.Groups[2].Value):00} 00:00:00'");
+                var plain = Regex.Replace(text, @"#(\d[\d/\-: ]*)#", m => $"'{FromDate(DateTime.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture))}'");
                 plain = Regex.Replace(plain, @"\bMOD\b", "%", RegexOptions.IgnoreCase);
+                plain = Regex.Replace(plain, @"\bLEFT\s*\(", "JET_LEFT(", RegexOptions.IgnoreCase);
                 result.Append(plain.Replace("\\", "/"));
             }
 
@@ -133,7 +135,7 @@ namespace System.Data.OleDb
             }
         }
 
-        [SqliteFunction(Name = "LEFT", Arguments = 2, FuncType = FunctionType.Scalar)]
+        [SqliteFunction(Name = "JET_LEFT", Arguments = 2, FuncType = FunctionType.Scalar)]
         private sealed class Left : SqliteFunction
         {
             public override object Invoke(object[] args)

@@ -63,6 +63,10 @@ namespace StandIns.Sqlite
         }
     }
 
+    /// <summary>
+    /// As with Jet and SQL Server, a reader the command opened stays usable after the command is
+    /// disposed: the SQLite command is left to its connection.
+    /// </summary>
     public abstract class SqliteBackedCommand : DbCommand
     {
         private readonly SqliteCommand _inner = new SqliteCommand();
@@ -99,12 +103,6 @@ namespace StandIns.Sqlite
         protected override DbParameter CreateDbParameter() => _inner.CreateParameter();
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => Wrap(Prepared().ExecuteReader(behavior));
 
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-                _inner.Dispose();
-            base.Dispose(disposing);
-        }
     }
 
     public abstract class SqliteBackedReader : DbDataReader

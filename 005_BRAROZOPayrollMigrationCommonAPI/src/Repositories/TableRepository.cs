@@ -34,7 +34,11 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Repositories
             }
         }
 
-        public void Add(DynamicTableEntity item) => Table.Execute(TableOperation.Insert(item));
+        /// <summary>
+        /// Every row is added under a new key, so an insert the client retries after the first one
+        /// reached the table must not fail as a conflict.
+        /// </summary>
+        public void Add(DynamicTableEntity item) => Table.Execute(TableOperation.InsertOrReplace(item));
 
         public void Update(DynamicTableEntity item) => Table.Execute(TableOperation.Replace(item));
 
