@@ -713,7 +713,9 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         CSA2007NoOffsetPercentOfAboveMPIfOAatFourteen,
         CSAPolicy2003PayToCredit,
         CSAPolicy2003PayToNTS,
-        CSAPolicy2003StandardRate
+        CSAPolicy2003StandardRate,
+        StudentLoanPlan1,
+        StudentLoanPlan2
     }
 
     public enum AttachmentPaymentMethod
@@ -741,7 +743,9 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         /// </summary>
         SameDate, LastDay, LastWeekday, LastXxxday, SameDateWorkingDay, SecondXxxday, ThirdXxxday, FourthXxxday, SecondToLastXxxday, ThirdToLastXxxday,
         Middle,
-        Start
+        Start,
+        Following,
+        Preceding
     }
 
     public enum TaxYearCompletionState

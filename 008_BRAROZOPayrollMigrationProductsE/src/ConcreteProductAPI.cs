@@ -28,9 +28,9 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen
         /// Login is checked against a row in the company data file rather than a live service, so a
         /// missing file always fails validation.
         /// </summary>
-        public override AuthenticationMethod AuthMethod => AuthenticationMethod.ValidationFile;
+        public override AuthenticationMethod AuthMethod => AuthenticationMethod.UsernameAndPassword;
 
-        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.InstallDirectoryStructure;
+        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.DataFileStorage;
 
         public override bool CanHaveBlankUsername => false;
 

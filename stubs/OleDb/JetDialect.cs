@@ -29,20 +29,12 @@ namespace System.Data.OleDb
         }
 
         /// <summary>
-        /// SELECT TOP n becomes LIMIT n, #m/d/yyyy# or #yyyy-mm-dd# a quoted date, '\' integer division and MOD the
-        /// remainder, and LEFT( the registered JET_LEFT( (LEFT is an SQLite keyword); text inside quotes
-        /// is left as it is.
+        /// SELECT TOP n becomes LIMIT n (in subqueries too), #m/d/yyyy# or #yyyy-mm-dd# a quoted date,
+        /// '\' integer division, MOD the remainder and LEFT( the registered JET_LEFT( (LEFT is an SQLite
+        /// keyword); text inside quotes is left as it is.
         /// </summary>
         public static string Translate(string sql)
         {
-            int? top = null;
-            var match = Regex.Match(sql, @"^\s*SELECT\s+(DISTINCT\s+)?TOP\s+(\d+)\s+", RegexOptions.IgnoreCase);
-            if (match.Success)
-            {
-                top = int.Parse(match.Groups[2].Value);
-                sql = "SELECT " + match.Groups[1].Value + sql.Substring(match.Length);
-            }
-
             var result = new StringBuilder();
             foreach (var (text, quoted) in Segments(sql))
             {
@@ -56,9 +48,36 @@ namespace System.Data.OleDb
                 plain = Regex.Replace(plain, @"\bLEFT\s*\(", "JET_LEFT(", RegexOptions.IgnoreCase);
                 result.Append(plain.Replace("\\", "/"));
             }
+            return Limits(result.ToString().TrimEnd().TrimEnd(';'));
+        }
 
-            var translated = result.ToString().TrimEnd().TrimEnd(';');
-            return top.HasValue ? translated + " LIMIT " + top.Value : translated;
+        /// <summary>
+        /// Each SELECT TOP n, of the statement or of a subquery in brackets, ends instead in LIMIT n.
+        /// </summary>
+        private static string Limits(string sql)
+        {
+            Match match;
+            while ((match = Regex.Match(sql, @"\bSELECT\s+(DISTINCT\s+)?TOP\s+(\d+)\s+", RegexOptions.IgnoreCase)).Success)
+            {
+                var limit = " LIMIT " + match.Groups[2].Value;
+                var before = sql.Substring(0, match.Index).TrimEnd();
+                var rest = "SELECT " + match.Groups[1].Value + sql.Substring(match.Index + match.Length);
+                if (!before.EndsWith("("))
+                {
+                    sql = before + (before.Length > 0 ? " " : "") + rest + limit;
+                    continue;
+                }
+                var depth = 1;
+                var end = 0;
+                while (end < rest.Length && depth > 0)
+                {
+                    if (rest[end] == '(') depth++;
+                    else if (rest[end] == ')') depth--;
+                    end++;
+                }
+                sql = before + rest.Substring(0, end - 1) + limit + rest.Substring(end - 1);
+            }
+            return sql;
         }
 
         private static System.Collections.Generic.IEnumerable<(string text, bool quoted)> Segments(string sql)

@@ -63,8 +63,8 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Extensions
             {
                 case 1: return PaymentMethod.Cash;
                 case 2: return PaymentMethod.Cheque;
-                case 3: return PaymentMethod.BACS;
-                case 4: return PaymentMethod.BankGiro;
+                case 3: return PaymentMethod.Bacs;
+                case 4: return PaymentMethod.Credit;
             }
             // Unknown codes, including 0, fall back to Cash, the same as code 1.
             return PaymentMethod.Cash;
@@ -78,13 +78,13 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Extensions
         public static HoursNormallyWorked ToHoursNormallyWorked(this decimal input)
         {
             // Zero hours is treated as not recorded and maps to Other rather than Under16.
-            if (input == 0) return HoursNormallyWorked.Other;
-            if (input < 16) return HoursNormallyWorked.Under16;
+            if (input == 0) return HoursNormallyWorked.NotRegular;
+            if (input < 16) return HoursNormallyWorked.LessThan16;
             // Each bound is exclusive at the top: 16 maps to From16To24 and 24 to From24To30; 30
             // or more maps to Over30.
-            if (input < 24) return HoursNormallyWorked.From16To24;
-            if (input < 30) return HoursNormallyWorked.From24To30;
-            return HoursNormallyWorked.Over30;
+            if (input < 24) return HoursNormallyWorked.MoreThan16;
+            if (input < 30) return HoursNormallyWorked.MoreThan24;
+            return HoursNormallyWorked.MoreThan30;
         }
 
         /// <summary>
@@ -183,28 +183,28 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Extensions
         {
             switch (input)
             {
-                case Services.SourceService.AttachmentOrderType.CouncilTax: return AttachmentOrderType.CouncilTax;
+                case Services.SourceService.AttachmentOrderType.CouncilTax: return AttachmentOrderType.Ctaeo;
                 case Services.SourceService.AttachmentOrderType.EarningsArrestmentScotland:
-                    return AttachmentOrderType.EarningsArrestmentScotland;
-                case Services.SourceService.AttachmentOrderType.DEO:return AttachmentOrderType.EarningsArrestment;
-                case Services.SourceService.AttachmentOrderType.Fine: return AttachmentOrderType.Fine;
-                case Services.SourceService.AttachmentOrderType.PriorityOrder: return AttachmentOrderType.PriorityOrder;
-                case Services.SourceService.AttachmentOrderType.NonPriorityOrder: return AttachmentOrderType.NonPriorityOrder;
-                case Services.SourceService.AttachmentOrderType.DEOPEP: return AttachmentOrderType.DEOPEP;
+                    return AttachmentOrderType.Ea;
+                case Services.SourceService.AttachmentOrderType.DEO:return AttachmentOrderType.Ea;
+                case Services.SourceService.AttachmentOrderType.Fine: return AttachmentOrderType.Mcaeo;
+                case Services.SourceService.AttachmentOrderType.PriorityOrder: return AttachmentOrderType.AeoP;
+                case Services.SourceService.AttachmentOrderType.NonPriorityOrder: return AttachmentOrderType.AeoNp;
+                case Services.SourceService.AttachmentOrderType.DEOPEP: return AttachmentOrderType.Csa2012;
                 case Services.SourceService.AttachmentOrderType.DEA:
                     {
                         // Only a DEA order whose limit text is "ACTIVE" in any case maps to the
                         // limited variant; a null or any other text gives the plain attachment of
                         // debt.
                         if (deaLimit.EqualsString("ACTIVE", StringComparison.CurrentCultureIgnoreCase))
-                            return AttachmentOrderType.AttachmentOfDebtRequestLimited;
+                            return AttachmentOrderType.DeaHigher;
                         else
-                            return AttachmentOrderType.AttachmentOfDebt;
+                            return AttachmentOrderType.Dea;
                     }
-                case Services.SourceService.AttachmentOrderType.DEAFixed: return AttachmentOrderType.AttachmentOfDebtRequestFixedLimited;
-                case Services.SourceService.AttachmentOrderType.CouncilTaxWales: return AttachmentOrderType.CouncilTaxWales;
+                case Services.SourceService.AttachmentOrderType.DEAFixed: return AttachmentOrderType.DeaFixed;
+                case Services.SourceService.AttachmentOrderType.CouncilTaxWales: return AttachmentOrderType.CtaeoWales;
                 // Unmapped source order types fall back to a non-priority order.
-                default: return AttachmentOrderType.NonPriorityOrder;
+                default: return AttachmentOrderType.AeoNp;
             }
         }
 
@@ -228,43 +228,43 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Extensions
             {
                 // Several source categories have no shared counterpart and map to Unused, as does
                 // any value not listed.
-                case IPB_P11dCategory.None: return P11dCategory.Unused;
-                case IPB_P11dCategory.Unspecified: return P11dCategory.Unused;
-                case IPB_P11dCategory.InterestFreeLoan: return P11dCategory.Loans;
-                case IPB_P11dCategory.LowInterestLoan: return P11dCategory.Loans;
-                case IPB_P11dCategory.NonQualifyingRelocationExpense: return P11dCategory.PersonalIncidentalExpenses;
+                case IPB_P11dCategory.None: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.Unspecified: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.InterestFreeLoan: return P11dCategory.Loan;
+                case IPB_P11dCategory.LowInterestLoan: return P11dCategory.Loan;
+                case IPB_P11dCategory.NonQualifyingRelocationExpense: return P11dCategory.NonQualifyingRelocationExpenses;
                 case IPB_P11dCategory.AssetsTransferredToYou: return P11dCategory.AssetsTransferred;
-                case IPB_P11dCategory.PaymentMadeForYou: return P11dCategory.PaymentsOnYourBehalf;
-                case IPB_P11dCategory.AssetsProvidedForPrivateUse: return P11dCategory.Unused;
-                case IPB_P11dCategory.LivingAccommodation: return P11dCategory.LivingAccommodationAndExpenses;
-                case IPB_P11dCategory.LivingExpense: return P11dCategory.LivingAccommodationAndExpenses;
-                case IPB_P11dCategory.ChauffeursWages: return P11dCategory.Unused;
-                case IPB_P11dCategory.NurseryPlace: return P11dCategory.OtherNonClass1A;
+                case IPB_P11dCategory.PaymentMadeForYou: return P11dCategory.PaymentsOnBehalf;
+                case IPB_P11dCategory.AssetsProvidedForPrivateUse: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.LivingAccommodation: return P11dCategory.Accommodation;
+                case IPB_P11dCategory.LivingExpense: return P11dCategory.Accommodation;
+                case IPB_P11dCategory.ChauffeursWages: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.NurseryPlace: return P11dCategory.OtherNonClass1AItems;
                 case IPB_P11dCategory.Vouchers: return P11dCategory.Vouchers;
-                case IPB_P11dCategory.CreditCards: return P11dCategory.Unused;
-                case IPB_P11dCategory.ServicesProvided: return P11dCategory.ServicesSuppliedEmployee;
+                case IPB_P11dCategory.CreditCards: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.ServicesProvided: return P11dCategory.Services;
                 case IPB_P11dCategory.MileageAllowance: return P11dCategory.MileageAllowance;
-                case IPB_P11dCategory.CompanyVan: return P11dCategory.Van;
-                case IPB_P11dCategory.PrivateMedicalDentalInsurance: return P11dCategory.PrivateMedicalDentalInsurance;
-                case IPB_P11dCategory.EducationalAssistance: return P11dCategory.Other;
-                case IPB_P11dCategory.SubscriptionsAndFees: return P11dCategory.Other;
-                case IPB_P11dCategory.TravelAndSubsistence: return P11dCategory.TravelAndSubsistence;
+                case IPB_P11dCategory.CompanyVan: return P11dCategory.Vans;
+                case IPB_P11dCategory.PrivateMedicalDentalInsurance: return P11dCategory.Medical;
+                case IPB_P11dCategory.EducationalAssistance: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.SubscriptionsAndFees: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.TravelAndSubsistence: return P11dCategory.TravellingAndSubsistence;
                 case IPB_P11dCategory.Entertainment: return P11dCategory.Entertainment;
-                case IPB_P11dCategory.OtherExpenses: return P11dCategory.Unused;
-                case IPB_P11dCategory.Unused: return P11dCategory.Unused;
-                case IPB_P11dCategory.HomeTelephoneCharges: return P11dCategory.HomeTelephoneCharges;
-                case IPB_P11dCategory.HomeTelephoneRental: return P11dCategory.HomeTelephoneCharges;
-                case IPB_P11dCategory.IncomeTaxPaidDirectorsOnly: return P11dCategory.IncomeTaxPaidByEmployerDirectorsOnly;
-                case IPB_P11dCategory.ShareOptions: return P11dCategory.Unused;
-                case IPB_P11dCategory.BalancingCharges: return P11dCategory.Unused;
-                case IPB_P11dCategory.OtherBenefits: return P11dCategory.Unused;
-                case IPB_P11dCategory.CarBenefit: return P11dCategory.Unused;
-                case IPB_P11dCategory.FuelBenefit: return P11dCategory.Unused;
-                case IPB_P11dCategory.QualifyingRelocationExpenses: return P11dCategory.QualifyingRelocationExpensesMoreThan8000;
-                case IPB_P11dCategory.GeneralExpensesAllowanceForBusinessTravel: return P11dCategory.Unused;
-                case IPB_P11dCategory.GiftsInKind: return P11dCategory.Unused;
-                case IPB_P11dCategory.VanFuelBenefit: return P11dCategory.Unused;
-                default: return P11dCategory.Unused;
+                case IPB_P11dCategory.OtherExpenses: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.Unused: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.HomeTelephoneCharges: return P11dCategory.HomeTelephone;
+                case IPB_P11dCategory.HomeTelephoneRental: return P11dCategory.HomeTelephone;
+                case IPB_P11dCategory.IncomeTaxPaidDirectorsOnly: return P11dCategory.DirectorTax;
+                case IPB_P11dCategory.ShareOptions: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.BalancingCharges: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.OtherBenefits: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.CarBenefit: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.FuelBenefit: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.QualifyingRelocationExpenses: return P11dCategory.QualifyingRelocationExpenses;
+                case IPB_P11dCategory.GeneralExpensesAllowanceForBusinessTravel: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.GiftsInKind: return P11dCategory.OtherExpenses;
+                case IPB_P11dCategory.VanFuelBenefit: return P11dCategory.OtherExpenses;
+                default: return P11dCategory.OtherExpenses;
             }
         }
 
@@ -272,7 +272,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Extensions
         {
             switch (calculationBasis)
             {
-                case AdjustmentCalculationBasis.OnActualValue: return CalculationMethod.ActualValue;
+                case AdjustmentCalculationBasis.OnActualValue: return CalculationMethod.OnActualValue;
                 case AdjustmentCalculationBasis.PercentageHierarchical: return CalculationMethod.PercentageHierarchical;
                 case AdjustmentCalculationBasis.PercentageOfSpecified: return CalculationMethod.PercentageOfSpecified;
                 case AdjustmentCalculationBasis.DisplayOnlyRatePerUnit: return CalculationMethod.DisplayOnlyRatePerUnit;
@@ -281,7 +281,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Extensions
                 case AdjustmentCalculationBasis.ValueTimesPeriodsPaid: return CalculationMethod.ValueTimesPeriodsPaid;
                 case AdjustmentCalculationBasis.ValueTimesSpecifiedRate: return CalculationMethod.ValueTimesSpecifiedRate;
                 case AdjustmentCalculationBasis.Programmable: return CalculationMethod.Programmable;
-                default: return CalculationMethod.ActualValue;
+                default: return CalculationMethod.OnActualValue;
             }
         }
 
@@ -289,15 +289,15 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Extensions
         {
             switch (leaveType)
             {
-                case BusinessStatutoryLeaveTypes.Adoption: return StatutoryLeaveType.StatutoryAdoption;
+                case BusinessStatutoryLeaveTypes.Adoption: return StatutoryLeaveType.Adoption;
                 // The source value holding both "none" and shared parental maps to shared
                 // parental, so "none" cannot be told apart after mapping.
-                case BusinessStatutoryLeaveTypes.NoneOrSharedParental: return StatutoryLeaveType.StatutoryShardParental;
-                case BusinessStatutoryLeaveTypes.Paternity: return StatutoryLeaveType.StatutoryPaternity;
-                case BusinessStatutoryLeaveTypes.Paternity_Adoption: return StatutoryLeaveType.StatutoryPaternityAdptoion;
+                case BusinessStatutoryLeaveTypes.NoneOrSharedParental: return StatutoryLeaveType.SharedParental;
+                case BusinessStatutoryLeaveTypes.Paternity: return StatutoryLeaveType.Paternity;
+                case BusinessStatutoryLeaveTypes.Paternity_Adoption: return StatutoryLeaveType.PaternityAdoption;
                 // Maternity is the fallback for every other value, including values not listed
                 // here.
-                default: return StatutoryLeaveType.StatutoryMaternity;
+                default: return StatutoryLeaveType.Maternity;
             }
         }
 

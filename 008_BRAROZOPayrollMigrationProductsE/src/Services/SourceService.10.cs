@@ -2,13 +2,11 @@ using System.Data.OleDb;
 using Microsoft.Win32;
 using BRAROZO.Payroll.Migration.Products.EldaFen.Extensions;
 using CommonUtils = BRAROZO.Payroll.Migration.CommonAPI.CommonUtils;
-using FormEventArgs = BRAROZO.Payroll.Migration.CommonAPI.Validation.FormEventArgs;
 using Path = System.IO.Path;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
-using BRAROZO.Payroll.Migration.CommonAPI.UI;
 
 namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 {

@@ -7,10 +7,8 @@ using BRAROZO.Payroll.Migration.CommonAPI.PayrollShared;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using System.Collections.Generic;
-using static BRAROZO.Payroll.Migration.CommonAPI.Payroll.CommonPayCode;
 using Microsoft.CSharp.RuntimeBinder;
 using BRAROZO.Payroll.Migration.Products.EldaFen.Extensions;
-using BRAROZO.Payroll.Migration.Utils;
 
 namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 {

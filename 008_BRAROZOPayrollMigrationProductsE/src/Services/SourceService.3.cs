@@ -233,7 +233,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             // Student loan orders use the student loan deduction method, and every other order
             // type uses a percentage.
             commonAttachment.DeductionPaymentMethod = commonAttachment.Type == CommonAPI.AttachmentOrderType.StudentLoanPlan1 || commonAttachment.Type == CommonAPI.AttachmentOrderType.StudentLoanPlan2
-                ? AttachmentPaymentMethod.StudentLoanType
+                ? AttachmentPaymentMethod.Standard
                 : AttachmentPaymentMethod.Percentage;
 
             // This must come after Type is set, and it overwrites the PENormal value read above
@@ -250,8 +250,8 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
         {
             switch (commonEmployeeAttachment.Type)
             {
-                case CommonAPI.AttachmentOrderType.CouncilTaxEngland:
-                case CommonAPI.AttachmentOrderType.CouncilTaxWales:
+                case CommonAPI.AttachmentOrderType.Ctaeo:
+                case CommonAPI.AttachmentOrderType.CtaeoWales:
                 case CommonAPI.AttachmentOrderType.StudentLoanPlan1:
                 case CommonAPI.AttachmentOrderType.StudentLoanPlan2:
                     commonEmployeeAttachment.ProtectedEarningsIsPercentage = true;
@@ -400,7 +400,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
             // Every migrated employee is set to hourly pay basis with unadjusted default hours,
             // whatever the source holds.
-            commonEmployee.PayBasis = PayBasis.Hours;
+            commonEmployee.PayBasis = PayBasis.Hourly;
             commonEmployee.DefaultHoursWorkedInPeriodAdjusted = false;
 
             return true;

@@ -9,8 +9,7 @@ using System.Linq;
 
 namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 {
-  [Serializable()]
-  public class SourceService
+  public partial class SourceService
   {
     private CommonBankAccount EmployeeBankAccount(CommonDataList<CommonBank, CommonCompany> banks,
       System.Data.OleDb.OleDbDataReader dataReader)
@@ -303,14 +302,14 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
         case "W":
           return MaritalStatus.Widowed;
         case "P":
-          return MaritalStatus.Pensioner;
+          return MaritalStatus.Unknown;
         case "U":
-          return MaritalStatus.Other;
+          return MaritalStatus.Unknown;
         case "O":
-          return MaritalStatus.Other;
+          return MaritalStatus.Unknown;
       }
       // Unrecognised or missing codes map to Other, the same as U and O.
-      return MaritalStatus.Other;
+      return MaritalStatus.Unknown;
     }
 
     private string StarterDeclarationFromEmployee(string businessStarterDeclaration)
@@ -335,14 +334,14 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
       switch (businessExpat)
       {
         case "A":
-          return CommonAPI.OverseasSecondmentStatus.A;
+          return CommonAPI.OverseasSecondmentStatus.MoreThan183Days;
         case "B":
-          return CommonAPI.OverseasSecondmentStatus.B;
+          return CommonAPI.OverseasSecondmentStatus.LessThan183Days;
         case "C":
-          return CommonAPI.OverseasSecondmentStatus.C;
+          return CommonAPI.OverseasSecondmentStatus.BothInAndOutOfUK;
       }
       // Any code other than A, B or C, blank included, falls back to status A.
-      return CommonAPI.OverseasSecondmentStatus.A;
+      return CommonAPI.OverseasSecondmentStatus.MoreThan183Days;
     }
 
     private bool IsEmployeeSeconded(System.Data.OleDb.OleDbDataReader dataReader)

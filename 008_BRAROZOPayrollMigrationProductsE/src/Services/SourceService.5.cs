@@ -1,4 +1,4 @@
-using DataExtensions = BRAROZO.Payroll.Migration.Products.EldaFen.Extensions.DataExtensions;
+using DataExtensions = BRAROZO.Payroll.Migration.Products.Earnie.Extensions.DataExtensions;
 using Extensions = BRAROZO.Payroll.Migration.Products.EldaFen.Extensions.Extensions;
 using System;
 using System.Linq;
@@ -321,7 +321,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
                         // Using Count + 1 as the index appends each new item after the existing
                         // ones, so items keep the order the reader returns them in. The same
                         // pattern is used for adjustments, loans and leaves.
-                        Payroll.CommonEmployeeRate commonEmployeeRate = commonEmployee.EmployeeRates.Item(commonEmployee.EmployeeRates.Count + 1, tempItem: true, tempChanges: true);
+                        Payroll.CommonEmployeeRate commonEmployeeRate = commonEmployee.EmployeeRates.Item(commonEmployee.EmployeeRates.Count + 1, create: true, add: true);
 
                         commonEmployeeRate.Hours = dataReader.Read<decimal>("Hours" + siffix);
                         commonEmployeeRate.Value = dataReader.Read<decimal>("Rate");
@@ -363,7 +363,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
             if (commonAdjustment != null)
             {
-                Payroll.CommonEmployeeAdjustment commonEmployeeAdjustment = commonEmployee.EmployeeAdjustments.Item(commonEmployee.EmployeeAdjustments.Count + 1, tempItem: true, tempChanges: true);
+                Payroll.CommonEmployeeAdjustment commonEmployeeAdjustment = commonEmployee.EmployeeAdjustments.Item(commonEmployee.EmployeeAdjustments.Count + 1, create: true, add: true);
                 commonEmployeeAdjustment.AdjustmentNo = dataReader.Read<int>("AdjustmentNo");
                 commonEmployeeAdjustment.Value = dataReader.Read<decimal>("Standard");
                 commonEmployeeAdjustment.Code = commonAdjustment.Code;
@@ -408,7 +408,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
             if (commonAdjustment != null)
             {
-                Payroll.CommonEmployeeLoan commonEmployeeLoan = commonEmployee.Loans.Item(commonEmployee.Loans.Count + 1, tempItem: true, tempChanges: true);
+                Payroll.CommonEmployeeLoan commonEmployeeLoan = commonEmployee.Loans.Item(commonEmployee.Loans.Count + 1, create: true, add: true);
                 commonEmployeeLoan.IssueDate = dataReader.Read<DateTime>("IssueDate");
                 commonEmployeeLoan.PeriodAmount = dataReader.Read<decimal>("DeductionAmount");
                 commonEmployeeLoan.LoanAmount = dataReader.Read<decimal>("OriginalAmount");
@@ -503,7 +503,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
         private void PopulateEmployeeLeave(Payroll.CommonEmployee commonEmployee, System.Data.OleDb.OleDbDataReader dataReader, BusinessStatutoryLeaveTypes leaveType)
         {
-            Payroll.CommonEmployeeStatutoryLeave commonEmployeeStatutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, tempItem: true, tempChanges: true);
+            Payroll.CommonEmployeeStatutoryLeave commonEmployeeStatutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, create: true, add: true);
             commonEmployeeStatutoryLeave.StatutoryLeaveType = leaveType.ToCommonStatutoryLeaveType();
             commonEmployeeStatutoryLeave.LeaveDates.From = dataReader.Read<DateTime>("SMPStartDate");
             int maxWeeks = dataReader.Read<int>("SMPMaxPeriods");
@@ -534,7 +534,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
             // All migrated statutory leave is set to weekly pay frequency, whatever the employee's
             // own pay frequency is.
-            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
             // The opening balance is filled in only after the type, dates and frequency are set on
             // the leave.
             PopulateEmployeeLeaveOpeningBalance(commonEmployee, commonEmployeeStatutoryLeave);
@@ -542,15 +542,15 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
         private void PopulateEmployeeSharedLeave(Payroll.CommonEmployee commonEmployee, System.Data.OleDb.OleDbDataReader dataReader)
         {
-            Payroll.CommonEmployeeStatutoryLeave commonEmployeeStatutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, tempItem: true, tempChanges: true);
-            commonEmployeeStatutoryLeave.StatutoryLeaveType = StatutoryLeaveType.ShPP;
+            Payroll.CommonEmployeeStatutoryLeave commonEmployeeStatutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, create: true, add: true);
+            commonEmployeeStatutoryLeave.StatutoryLeaveType = StatutoryLeaveType.SharedParental;
             commonEmployeeStatutoryLeave.LeaveDates.From = dataReader.Read<DateTime>("ShPPStartDate");
             int maxWeeks = dataReader.Read<int>("ShPPMaxWeeks");
             commonEmployeeStatutoryLeave.LeaveDates.To = commonEmployeeStatutoryLeave.LeaveDates.From.AddWeeksOfAbsence(maxWeeks);
             // Shared leave carries no average earnings from the source row, so it is set to zero.
             commonEmployeeStatutoryLeave.AverageEarnings = 0;
             commonEmployeeStatutoryLeave.Notes = string.Empty;
-            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
             PopulateEmployeeLeaveOpeningBalance(commonEmployee, commonEmployeeStatutoryLeave);
         }
     }

@@ -48,16 +48,16 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             // OpeningBalance they already hold.
             switch (commonEmployeeStatutoryLeave.StatutoryLeaveType)
             {
-                case StatutoryLeaveType.Statutory_Maternity:
+                case StatutoryLeaveType.Maternity:
                     commonEmployeeStatutoryLeave.OpeningBalance = dataReader.Read<decimal>("SMPPaid");
                     break;
-                case StatutoryLeaveType.Statutory_Adoption:
+                case StatutoryLeaveType.Adoption:
                     commonEmployeeStatutoryLeave.OpeningBalance = dataReader.Read<decimal>("SAPPaid");
                     break;
-                case StatutoryLeaveType.Statutory_Paternity:
+                case StatutoryLeaveType.Paternity:
                     commonEmployeeStatutoryLeave.OpeningBalance = dataReader.Read<decimal>("SPPPaid");
                     break;
-                case StatutoryLeaveType.Statutory_Paternity_Adoption:
+                case StatutoryLeaveType.PaternityAdoption:
                     commonEmployeeStatutoryLeave.OpeningBalance = dataReader.Read<decimal>("ASPPPaid");
                     break;
             }
@@ -101,7 +101,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             var startDate = dataReader.Read("StartDate", DateTime.MinValue);
             var deathDate = dataReader.Read("DeathDate", DateTime.MinValue);
 
-            employeeBereavementLeave.StatutoryLeaveType = StatutoryLeaveType.BereavementLeave_Statutory;
+            employeeBereavementLeave.StatutoryLeaveType = StatutoryLeaveType.Bereavement;
             employeeBereavementLeave.LeaveDates.From = startDate;
             // The end date comes from AddWeeksOfAbsence in C#, not the DateAdd value that the
             // query returns as EndDate.
@@ -109,7 +109,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             employeeBereavementLeave.ChildDeathDate = deathDate;
             employeeBereavementLeave.AverageEarnings = dataReader.Read<decimal>("InitialAveragePay5DP");
             employeeBereavementLeave.Notes = string.Empty;
-            employeeBereavementLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+            employeeBereavementLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
             // This value from the row is set first, then the shared opening-balance lookup runs
             // for this leave.
             employeeBereavementLeave.OpeningBalance = dataReader.Read<decimal>("SPBPPaidTP");
@@ -142,7 +142,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             PopulateItems(commonEmployee, sqlString, PopulateEmployeeNeonatalCareLeaveData);
 
             var multipleTierNeonatalCare = commonEmployee.StatutoryLeaves
-                .FindAll(l => l.StatutoryLeaveType == StatutoryLeaveType.NeonatalCareLeave_Statutory && l.SncpPaymentTier > 0);
+                .FindAll(l => l.StatutoryLeaveType == StatutoryLeaveType.NeonatalCare && l.SncpPaymentTier > 0);
 
             // Pay is only flagged as split when the in-date neonatal leaves carry more than one
             // distinct tier; leaves with tier 0 are excluded, and a single tier leaves every flag
@@ -159,7 +159,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
             var weeksToPay = dataReader.Read("WeeksToPay", 0);
             var startDate = dataReader.Read("StartDate", DateTime.MinValue);
-            employeeNeonatalCareLeaveData.StatutoryLeaveType = StatutoryLeaveType.NeonatalCareLeave_Statutory;
+            employeeNeonatalCareLeaveData.StatutoryLeaveType = StatutoryLeaveType.NeonatalCare;
             employeeNeonatalCareLeaveData.LeaveDates.From = startDate;
             employeeNeonatalCareLeaveData.LeaveDates.To = employeeNeonatalCareLeaveData.LeaveDates.From.AddWeeksOfAbsence(weeksToPay);
             employeeNeonatalCareLeaveData.NeonatalCareDate = dataReader.Read("NeonatalCareDate", DateTime.MinValue);
@@ -167,7 +167,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             employeeNeonatalCareLeaveData.BabyDueDate = dataReader.Read("ExpectedDate", DateTime.MinValue);
             employeeNeonatalCareLeaveData.AverageEarnings = dataReader.Read<decimal>("InitialAveragePay5DP");
             employeeNeonatalCareLeaveData.Notes = string.Empty;
-            employeeNeonatalCareLeaveData.PayFrequency = StatutoryPayFrequency.Weekly;
+            employeeNeonatalCareLeaveData.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
             employeeNeonatalCareLeaveData.SncpPaymentTier = dataReader.Read("Tier", 0);
             // The paid amount is read per leave through a separate query keyed on LeaveId, since
             // the main query has no payment columns; a missing LeaveId gives 0.
@@ -290,7 +290,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
                 commonEmployeeStatutoryLeave.ExpectedPlacementDate = commonEmployeeStatutoryLeave.PlacementDate;
             }
 
-            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+            commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
         }
 
         #endregion

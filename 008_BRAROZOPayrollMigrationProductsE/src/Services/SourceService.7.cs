@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
 
-using BRAROZO.Payroll.Migration.CommonAPI.Employee;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.CommonAPI.SettingTables;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using System.Xml.Serialization;
 

@@ -376,7 +376,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
             // Keying each entry by the current count plus one gives every row the next number in
             // sequence. With three histories already present, the next row is stored under 4.
-            var commonP11History = commonEmployee.P11Histories.Item(commonEmployee.P11Histories.Count + 1);
+            var commonP11History = commonEmployee.P11Histories.Item(commonEmployee.P11Histories.Count + 1, true, true);
 
             commonP11History.EmployeeNiableThisPeriod = dataReader.Read("GrossNIableTP", default(decimal));
             commonP11History.PayFrequency = FrequencyFromPeriodDetails(dataReader.Read("WeeklyPay", default(bool)),
@@ -495,7 +495,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             // The calendar year depends on the company's year-end state. If the company is set to
             // the new tax year, DatabaseYearVersion is used. Otherwise the previous year's
             // calendar is read.
-            var year = commonCompany.TaxYearCompletionState == TaxYearCompletionState.SetToNewTaxYear
+            var year = commonCompany.TaxYearCompletionState == TaxYearCompletionState.All
                 ? commonCompany.DatabaseYearVersion
                 : commonCompany.DatabaseYearVersion - 1;
 
@@ -516,7 +516,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             // across calls, and each distinct frequency row gets the next id.
             payrollId++;
 
-            var commonPayroll = commonCompany.Payrolls.Item(payrollId);
+            var commonPayroll = commonCompany.Payrolls.Item(payrollId, true, true);
             // The same PayFrequency string is read twice, once to build the display name and once
             // to set the frequency value.
             commonPayroll.Name = dataReader.Read("PayFrequency", default(string)).ToPayFrequencyDescription();
@@ -543,13 +543,13 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
                 case 1:
                     return PaymentDateType.Following;
                 case 2:
-                    return PaymentDateType.Precding;
+                    return PaymentDateType.Preceding;
                 case 3:
-                    return PaymentDateType.Calendar;
+                    return PaymentDateType.SameDate;
                 default:
                     return (monthlyCalendarPayDay >= 4 && monthlyCalendarPayDay <= 10)
-                        ? PaymentDateType.Working
-                        : PaymentDateType.Calendar;
+                        ? PaymentDateType.SameDateWorkingDay
+                        : PaymentDateType.SameDate;
             }
         }
     }

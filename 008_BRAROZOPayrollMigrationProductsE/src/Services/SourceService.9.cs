@@ -6,7 +6,6 @@ using BRAROZO.Payroll.Migration.Products.EldaFen.Extensions;
 using System;
 using System.Data.OleDb;
 using System.Linq;
-using static BRAROZO.Payroll.Migration.CommonAPI.Base.Essentials;
 
 namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 {
@@ -200,7 +199,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
             // Only a bank account that counts as populated is paid by direct credit. Any other
             // fund is marked DoNotPay.
-            commonPensionFund.PayMethod = commonPensionFund.BankAccount.Populated ? PaymentMethod.DirectCredit : PaymentMethod.DoNotPay;
+            commonPensionFund.PayMethod = commonPensionFund.BankAccount.Populated ? PaymentMethod.Credit : PaymentMethod.Unknown;
         }
 
         private void PopulateProviderDetails(OleDbDataReader dataReader, CommonPensionFund commonPensionFund)
@@ -220,7 +219,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
             // NEST funds take their payment source from the first row of NESTSources. TOP 1 has no
             // ORDER BY, so when there are several rows, which one is returned is not fixed.
-            if (commonPensionFund.PensionProvider == PensionProvider.NEST)
+            if (commonPensionFund.PensionProvider == PensionProvider.Nest)
             {
                 commonPensionFund.PaymentSource = DataExtensions.SelectDBValue<string>(ref _connection, "SELECT TOP 1 Description FROM NESTSources", null);
             }
@@ -355,31 +354,31 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             switch (provider)
             {
                 case IPBPensionProvider.None:
-                    return CommonAPI.PensionProvider.None;
+                    return CommonAPI.PensionProvider.NotSet;
                 case IPBPensionProvider.NEST:
-                    return CommonAPI.PensionProvider.NEST;
+                    return CommonAPI.PensionProvider.Nest;
                 case IPBPensionProvider.Aegon:
                     return CommonAPI.PensionProvider.Aegon;
                 case IPBPensionProvider.Aviva:
                     return CommonAPI.PensionProvider.Aviva;
                 case IPBPensionProvider.FriendsLife:
-                    return CommonAPI.PensionProvider.Friends_Life;
+                    return CommonAPI.PensionProvider.FriendsLife;
                 case IPBPensionProvider.NowPensions:
-                    return CommonAPI.PensionProvider.Now_Pensions;
+                    return CommonAPI.PensionProvider.Now;
                 case IPBPensionProvider.PeoplesPension:
-                    return CommonAPI.PensionProvider.Peoples_Pension;
+                    return CommonAPI.PensionProvider.PeoplePension;
                 case IPBPensionProvider.ScottishWidows:
-                    return CommonAPI.PensionProvider.Scottish_Widows;
+                    return CommonAPI.PensionProvider.ScottishWidows;
                 case IPBPensionProvider.StandardLifeG2G:
-                    return CommonAPI.PensionProvider.Standard_Life;
+                    return CommonAPI.PensionProvider.StandardLife;
                 case IPBPensionProvider.RoyalLondon:
                     return CommonAPI.PensionProvider.RoyalLondon;
                 case IPBPensionProvider.ISLPencoms:
-                    return CommonAPI.PensionProvider.None;
+                    return CommonAPI.PensionProvider.NotSet;
                 case IPBPensionProvider.StandardLifeWPH:
-                    return CommonAPI.PensionProvider.Standard_Life;
+                    return CommonAPI.PensionProvider.StandardLife;
                 default:
-                    return CommonAPI.PensionProvider.None;
+                    return CommonAPI.PensionProvider.NotSet;
             }
         }
 

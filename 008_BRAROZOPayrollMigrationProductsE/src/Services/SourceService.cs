@@ -10,7 +10,6 @@ using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.PayrollShared;
 
 using BRAROZO.Payroll.Migration.Products.EldaFen.Extensions;
-using BRAROZO.Payroll.Migration.CommonAPI.Help;
 
 namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 {
@@ -123,7 +122,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
                                     commonCompany.NumberOfPayrolls = GetNumberOfPayrolls(companyDbConnection, false);
                                     commonCompany.NumberOfIncompletePayrollsTaxYear = GetNumberOfPayrolls(companyDbConnection, true);
 
-                                    if (commonCompany.TaxYearCompletionState != TaxYearCompletionState.Incomplete)
+                                    if (commonCompany.TaxYearCompletionState != TaxYearCompletionState.Some)
                                     {
                                         // DatabaseYearVersion goes up by one when the tax year is
                                         // not Incomplete. A company whose configured year is 2020

@@ -1,4 +1,3 @@
-using BRAROZO.Payroll.Migration.CommonAPI.Imports;
 
 namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services.Destination
 {
