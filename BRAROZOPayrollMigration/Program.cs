@@ -65,18 +65,21 @@ namespace BRAROZO.Payroll.Migration
         }
 
         /// <summary>
-        /// Passes the product's own checks and loads its companies; null, with the reason printed,
-        /// when a check refuses.
+        /// Picks the product by its name or one of its rebrands, passes the product's own checks and
+        /// loads its companies; null, with the reason printed, when a check refuses.
         /// </summary>
         private static IProductAPI Login(Dictionary<string, string> options, APIAuditUpgrade audit, TextWriter output)
         {
             var name = Option(options, "product");
-            var productAPI = SourceProducts(audit).FirstOrDefault(p => p.ProductName == name);
+            var productAPI = SourceProducts(audit).FirstOrDefault(p => p.ProductName == name || p.Rebrands.Contains(name));
             if (productAPI == null)
             {
                 output.WriteLine($"No source product named '{name}'.");
                 return null;
             }
+
+            if (productAPI.Rebrands.Contains(name))
+                productAPI.Product.RebrandName = name;
 
             audit.EntryAdded += (sender, e) => output.WriteLine($"{e.AuditEntry.Level}: {e.AuditEntry.Message}");
 
@@ -104,7 +107,12 @@ namespace BRAROZO.Payroll.Migration
 
             productAPI.Product.LoginUserId = loginUserId;
             productAPI.Product.SourceInstallLocation = configuration.SourceInstallLocation;
-            productAPI.Product.Get(productAPI);
+            if (!productAPI.Product.Get(productAPI))
+            {
+                output.WriteLine($"{productAPI.ProductName} could not read its companies.");
+                return null;
+            }
+
             return productAPI;
         }
 

@@ -14,7 +14,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12
 
         public override AuthenticationMethod AuthMethod => AuthenticationMethod.UsernameAndPassword;
 
-        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.File;
+        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.DataFileStorage;
 
         public override bool CanHaveBlankUsername => false;
 

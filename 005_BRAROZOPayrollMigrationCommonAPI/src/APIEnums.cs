@@ -726,7 +726,8 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         SpreadEqually,
         None,
         Contingency,
-        Bacs
+        Bacs,
+        DirectDebit
     }
 
     public enum StatutoryPayFrequency

@@ -33,7 +33,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
             switch (input)
             {
                 case "Bank":
-                    return PaymentMethod.DirectCredit;
+                    return PaymentMethod.Credit;
 
                 case "Cash":
                     return PaymentMethod.Cash;
@@ -42,7 +42,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
                     return PaymentMethod.Cheque;
 
                 default:
-                    return PaymentMethod.None;
+                    return PaymentMethod.Unknown;
             }
         }
         public static StatutoryLeaveType ToCommonStatutoryLeaveType(this string input)
@@ -53,7 +53,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
                     return StatutoryLeaveType.Maternity;
 
                 case "SICKNESS":
-                    return StatutoryLeaveType.Sickness;
+                    return StatutoryLeaveType.Sick;
 
                 case "PATERNITY":
                     return StatutoryLeaveType.Paternity;
@@ -63,7 +63,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
 
                 case "SHARED":
                 case "ASHARED":
-                    return StatutoryLeaveType.ShadedParentalLeave;
+                    return StatutoryLeaveType.SharedParental;
 
                 case "BEREAVEMENT":
                     return StatutoryLeaveType.Bereavement;
@@ -73,7 +73,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
                     return StatutoryLeaveType.PaternityAdoption;
 
                 case "APADOPTION":
-                    return StatutoryLeaveType.AdoptionPayRecovery;
+                    return StatutoryLeaveType.Adoption;
 
                 default:
                     return StatutoryLeaveType.Maternity;
@@ -91,7 +91,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
                     return NonStatutoryType.Holiday;
 
                 case "COMPASSION":
-                    return NonStatutoryType.Compassionate;
+                    return NonStatutoryType.Compassion;
 
                 case "AUTHORISED":
                     return NonStatutoryType.Authorised;
@@ -106,16 +106,16 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
             switch (input)
             {
                 case "Day":
-                    return PaymentDateType.Day;
+                    return PaymentDateType.SameDate;
 
                 case "Last":
-                    return PaymentDateType.Last;
+                    return PaymentDateType.LastDay;
 
                 case "Same":
-                    return PaymentDateType.Same;
+                    return PaymentDateType.SameDate;
 
                 default:
-                    return PaymentDateType.Max;
+                    return PaymentDateType.LastDay;
             }
         }
 
@@ -147,6 +147,14 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
                 case "A": return "Year";
                 default: return "Month";
             }
+        }
+
+        /// <summary>
+        /// True for the frequencies counted in months: monthly, quarterly, half-yearly and yearly.
+        /// </summary>
+        public static bool IsMonthly(this string frequency)
+        {
+            return frequency == "M" || frequency == "Q" || frequency == "B" || frequency == "A";
         }
 
         public static int ToMultiplier(this string input)
@@ -191,11 +199,11 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
                 case "D":
                     return MaritalStatus.Divorced;
                 case "W":
-                    return MaritalStatus.Widower;
+                    return MaritalStatus.Widowed;
                 case "P":
                     return MaritalStatus.CivilPartnership;
                 default:
-                    return MaritalStatus.Unspecified;
+                    return MaritalStatus.Unknown;
             }
         }
 
@@ -261,16 +269,16 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
             switch (secondmentStatus)
             {
                 case "Stay183DaysOrMore":
-                    return OverseasSecondmentStatus.StayMoreThan183Days;
+                    return OverseasSecondmentStatus.MoreThan183Days;
 
                 case "StayLessThan183Days":
-                    return OverseasSecondmentStatus.StayLessThan183Days;
+                    return OverseasSecondmentStatus.LessThan183Days;
 
                 case "InAndOutUKLivingAbroad":
-                    return OverseasSecondmentStatus.InAndOffUKLivingAbroad;
+                    return OverseasSecondmentStatus.BothInAndOutOfUK;
 
                 default:
-                    return OverseasSecondmentStatus.StayMoreThan183Days;
+                    return OverseasSecondmentStatus.MoreThan183Days;
             }
         }
         
@@ -288,10 +296,10 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
                     return CommonAPI.DeferralPeriod.Months;
 
                 case "StartOfNextPayPeriod":
-                    return CommonAPI.DeferralPeriod.StartOfNextPayPeriod;
+                    return CommonAPI.DeferralPeriod.StartofNextPayPeriod;
 
                 case "StartOfNextPlus1PayPeriod":
-                    return CommonAPI.DeferralPeriod.StartOfNextPlus1PayPeriod;
+                    return CommonAPI.DeferralPeriod.StartofNextPayPeriodPlusOne;
 
                 default:
                     return CommonAPI.DeferralPeriod.None;
@@ -308,8 +316,8 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
                     return false;
 
                 case CommonAPI.DeferralPeriod.Months:                    
-                case CommonAPI.DeferralPeriod.StartOfNextPayPeriod :
-                case CommonAPI.DeferralPeriod.StartOfNextPlus1PayPeriod:
+                case CommonAPI.DeferralPeriod.StartofNextPayPeriod :
+                case CommonAPI.DeferralPeriod.StartofNextPayPeriodPlusOne:
                 default:
                     return true;
             }
@@ -319,19 +327,19 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
             switch (input)
             {
                 case "EligibleJobholder":
-                    return AEWorkerStatus.EligibleJobholder;
+                    return AEWorkerStatus.EligibleJobHolder;
 
                 case "NonEligibleJobholder":
-                    return AEWorkerStatus.NonEligibleJobholder;
+                    return AEWorkerStatus.NonEligibleJobHolder;
 
                 case "EntitledWorker":
-                    return AEWorkerStatus.EntitledJobholder;
+                    return AEWorkerStatus.EntitledWorker;
 
                 case "ExcludedFromAE":
-                    return AEWorkerStatus.AEExcluded;
+                    return AEWorkerStatus.Exclude;
 
                 default:
-                    return AEWorkerStatus.None;
+                    return AEWorkerStatus.NotSet;
             }
         }
         public static string RemoveUnwantedCharacters(this string input, string allowSpecialCharacters = "")
@@ -351,17 +359,17 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
             switch (input)
             {
                 case "LessThan16":
-                    return HoursNormallyWorked.LessThan16NeverClassed;
+                    return HoursNormallyWorked.LessThan16;
 
                 case "LessThan24":
-                    return HoursNormallyWorked.LessThan24;
+                    return HoursNormallyWorked.MoreThan16;
 
                 case "LessThan30":
-                    return HoursNormallyWorked.LessThan30;
+                    return HoursNormallyWorked.MoreThan24;
 
                 case "Actual":
                 case "Other":
-                    return HoursNormallyWorked.ActualWeekly;
+                    return HoursNormallyWorked.NotRegular;
 
                 default:
                     return HoursNormallyWorked.MoreThan30;
@@ -373,16 +381,16 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
             switch (input)
             {
                 case "High":
-                    return CISTaxStatus.FullyTaxed;
+                    return CISTaxStatus.NetOfHigherDeduction;
 
                 case "Low":
-                    return CISTaxStatus.LowerRateDeduction;
+                    return CISTaxStatus.NetOfStandardDeduction;
 
                 case "Gross":
-                    return CISTaxStatus.GrossPayment;
+                    return CISTaxStatus.Gross;
 
                 default:
-                    return CISTaxStatus.FullyTaxed;
+                    return CISTaxStatus.NetOfHigherDeduction;
             }
         }
 
@@ -417,39 +425,39 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
             switch (input)
             {
                 case "AOE":
-                    return AttachmentOrderType.AttachmentOfEarnings;
+                    return AttachmentOrderType.Aeo;
 
                 case "AEO":
-                    return AttachmentOrderType.AttachmentOfEarningsOrder;
+                    return AttachmentOrderType.AeoP;
 
                 case "DOE":
-                    return AttachmentOrderType.DeductionFromEarningsOrder;
+                    return AttachmentOrderType.Deo;
 
                 case "CMA":
-                    return AttachmentOrderType.ChildMaintenance_Agreement;
+                    return AttachmentOrderType.Cma;
 
                 case "EA":
-                    return AttachmentOrderType.EarningArrangement;
+                    return AttachmentOrderType.Ea;
 
                 case "DEA":
-                    return AttachmentOrderType.DisplacedEarningArrangement;
+                    return AttachmentOrderType.Dea;
 
                 case "HDEA":
-                    return AttachmentOrderType.HardshipDEA;
+                    return AttachmentOrderType.DeaFixed;
 
                 case "AOENP":
-                    return AttachmentOrderType.AttachmentOfStudentLoanArrangement;
+                    return AttachmentOrderType.AeoNp;
 
                 case "CTPRE07":
                 case "CTPRE98":
                 case "CTPOST07":
-                    return AttachmentOrderType.PilotCourtOrders;
+                    return AttachmentOrderType.Ctaeo;
 
                 case "CTWALES":
-                    return AttachmentOrderType.CourtWalesOrder;
+                    return AttachmentOrderType.CtaeoWales;
 
                 default:
-                    return AttachmentOrderType.AttachmentOfStudentLoanArrangement;
+                    return AttachmentOrderType.AeoNp;
             }
         }
 

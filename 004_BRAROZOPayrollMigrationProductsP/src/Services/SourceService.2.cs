@@ -114,8 +114,8 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
              attachment.Shortfall = Math.Abs(dataReader.Read("ArrearsCF", default(decimal)));
             // Only the two attachment-of-earnings types go by direct debit; every other order
             // type, including ones the conversion cannot map, falls through to Bacs.
-            attachment.DeductionPaymentMethod = attachment.Type == AttachmentOrderType.AttachmentOfEarningsForMaintenance ||
-                                                attachment.Type == AttachmentOrderType.AttachmentOfEarningsCousts
+            attachment.DeductionPaymentMethod = attachment.Type == AttachmentOrderType.AeoP ||
+                                                attachment.Type == AttachmentOrderType.Aeo
                 ? AttachmentPaymentMethod.DirectDebit
                 : AttachmentPaymentMethod.Bacs;
             // This must run after ProtectedEarnings is set above, because for
@@ -130,13 +130,13 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
         {
             switch (commonEmployeeAttachment.Type)
             {
-                case AttachmentOrderType.ChildSupportArrears:
+                case AttachmentOrderType.Cma:
                     commonEmployeeAttachment.ProtectedEarningsIsPercentage = ProtectedPercent;
                     break;
                 // Types not listed here keep ProtectedEarningsIsPercentage at whatever the
                 // attachment item started with, and the ProtectedPercent flag is ignored.
-                case AttachmentOrderType.AttachmentOfEarningsForMaintenance:
-                case AttachmentOrderType.AttachmentOfEarningsCousts:
+                case AttachmentOrderType.AeoP:
+                case AttachmentOrderType.Aeo:
                     commonEmployeeAttachment.ProtectedEarningsIsPercentage = true;
                     // For these types the read ProtectedNet value is discarded and replaced by a
                     // 60 percent protected rate, whatever the source held.

@@ -26,8 +26,8 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
             // Parental bereavement leave always goes through the two-part path. From company year
             // 2024, paternity and adoption paternity leave also go through it. Every other leave
             // type, and those two types in earlier years, is stored as one period.
-            if (absenceType != StatutoryLeaveType.SPBP &&
-                (commonEmployee.Company.Year < 2024 || (absenceType != StatutoryLeaveType.SPP && absenceType != StatutoryLeaveType.ASPP)))
+            if (absenceType != StatutoryLeaveType.Bereavement &&
+                (commonEmployee.Company.Year < 2024 || (absenceType != StatutoryLeaveType.Paternity && absenceType != StatutoryLeaveType.PaternityAdoption)))
             {
                 var commonEmployeeStatutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
 
@@ -40,7 +40,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
 
             // For bereavement leave, the amount already paid comes from summed pay elements keyed
             // on the absence start date. Other types take the reader's SXPValuePaid column.
-            var amountAlreadyPaid = absenceType == StatutoryLeaveType.SPBP
+            var amountAlreadyPaid = absenceType == StatutoryLeaveType.Bereavement
                 ? GetSPBPValuePaid(absenceFromDate)
                 : dataReader.Read("SXPValuePaid", 0.0M);
 
@@ -141,33 +141,33 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
             switch (commonEmployeeStatutoryLeave.StatutoryLeaveType)
             {
                 
-                case StatutoryLeaveType.SPP:
+                case StatutoryLeaveType.Paternity:
                     commonEmployeeStatutoryLeave.BabyDueDate = dataReader.Read("SXPBabyDueDate", DateTime.MinValue);
                     commonEmployeeStatutoryLeave.BabyBornDate = dataReader.Read("SXPBabyBornDate", DateTime.MinValue);
                     // A part-week pay setting maps to weekly frequency; otherwise the frequency is
                     // monthly. The same rule applies to the other family leave types below.
-                    commonEmployeeStatutoryLeave.PayFrequency = partWeek ? StatutoryPayFrequency.Weekly : StatutoryPayFrequency.Monthly;
+                    commonEmployeeStatutoryLeave.PayFrequency = partWeek ? StatutoryPayFrequency.WeeksInPeriod : StatutoryPayFrequency.DaysInPeriod;
                     break;
                 
-                case StatutoryLeaveType.SMP:
-                case StatutoryLeaveType.ShPP:
-                case StatutoryLeaveType.SNCP:
+                case StatutoryLeaveType.Maternity:
+                case StatutoryLeaveType.SharedParental:
+                case StatutoryLeaveType.NeonatalCare:
                     commonEmployeeStatutoryLeave.BabyDueDate = dataReader.Read("SXPBabyDueDate", DateTime.MinValue);
-                    commonEmployeeStatutoryLeave.PayFrequency = partWeek ? StatutoryPayFrequency.Weekly : StatutoryPayFrequency.Monthly;
+                    commonEmployeeStatutoryLeave.PayFrequency = partWeek ? StatutoryPayFrequency.WeeksInPeriod : StatutoryPayFrequency.DaysInPeriod;
                     break;
                 
-                case StatutoryLeaveType.SAP:
-                case StatutoryLeaveType.ASPP:
+                case StatutoryLeaveType.Adoption:
+                case StatutoryLeaveType.PaternityAdoption:
                     commonEmployeeStatutoryLeave.MatchingDate = dataReader.Read("SAPDateMatchNotified", DateTime.MinValue);
                     commonEmployeeStatutoryLeave.PlacementDate = dataReader.Read("SAPChildPlacedDate", DateTime.MinValue);
                     commonEmployeeStatutoryLeave.ExpectedPlacementDate = dataReader.Read("SAPChildExpectedDate", DateTime.MinValue);
-                    commonEmployeeStatutoryLeave.PayFrequency = partWeek ? StatutoryPayFrequency.Weekly : StatutoryPayFrequency.Monthly;
+                    commonEmployeeStatutoryLeave.PayFrequency = partWeek ? StatutoryPayFrequency.WeeksInPeriod : StatutoryPayFrequency.DaysInPeriod;
                     break;
                 
-                case StatutoryLeaveType.SPBP:
+                case StatutoryLeaveType.Bereavement:
                     commonEmployeeStatutoryLeave.ChildDeathDate = dataReader.Read("ChildDeathDate", DateTime.MinValue);
                     // Bereavement pay frequency is always monthly, and PayPartWeek is ignored.
-                    commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.Monthly;
+                    commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.DaysInPeriod;
                     break;
             }
 

@@ -5,6 +5,7 @@ using BRAROZO.Payroll.Migration.Products.Pay12.Extensions;
 using System;
 using System.Data.OleDb;
 using System.Linq;
+using JetBrains.Annotations;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 
 namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
@@ -259,7 +260,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
 			commonPensionFund.Website = dataReader.Read<string>("Website");
 			commonPensionFund.EmployeePortal = dataReader.Read<string>("Portal");
 
-			if (commonPensionFund.PensionProvider == PensionProvider.NEST)
+			if (commonPensionFund.PensionProvider == PensionProvider.Nest)
 			{
 				// Only NEST funds take a payment source, read from the payroll defaults.
 				commonPensionFund.PaymentSource = GetDefaultAEDefaultFromPayroll("AEPaymentSource");
@@ -328,25 +329,25 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
 			{
 				case "NOW":
 				case "NOW1.3":
-					return PensionProvider.NOW;
+					return PensionProvider.Now;
 				case "NEST":
-					return PensionProvider.NEST;
+					return PensionProvider.Nest;
 				case "PEOPLESPENSION":
 				case "PEOPLESPENSIONV8.1":
-					return PensionProvider.PEOPLESPENSION;
+					return PensionProvider.PeoplePension;
 				case "SCOTTISHWIDOWS":
 				case "SCOTTISHWIDOWSONLINE":
 				case "SCOTTISHWIDOWSV3":
-					return PensionProvider.SCOTTISHWIDOWS;
+					return PensionProvider.ScottishWidows;
 				case "STANDARDLIFE":
 				case "STANDARDLIFEG2G":
-					return PensionProvider.STANDARDLIFE;
+					return PensionProvider.StandardLife;
 				case "AVIVA":
-					return PensionProvider.AVIVA;
+					return PensionProvider.Aviva;
 				case "FRIENDSLIFE":
-					return PensionProvider.FRIENDSLIFE;
+					return PensionProvider.FriendsLife;
 				default:
-					return PensionProvider.OTHERS;
+					return PensionProvider.Papdis;
 			}
 		}
 

@@ -6,11 +6,6 @@ using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.PayrollShared;
-using BRAROZO.Payroll.Migration.CommonAPI.Process;
-using BRAROZO.Payroll.Migration.CommonAPI.SourceSystem;
-using BRAROZO.Payroll.Migration.CommonAPI.Util;
-using BRAROZO.Payroll.Migration.CommonAPI.Validation;
-using BRAROZO.Payroll.Migration.CommonAPI.XmlServices;
 using BRAROZO.Payroll.Migration.Products.Pay12.Extensions;
 
 namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
@@ -97,11 +92,11 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
                 case "AllEmployees":
                     return PensionFundFileTypeInclude.AllEmployees;
                 case "ThisFundOnly":
-                    return PensionFundFileTypeInclude.ThisFund;
+                    return PensionFundFileTypeInclude.ThisFundOnly;
                 case "ThisFundAndNoFund":
-                    return PensionFundFileTypeInclude.ThisFundAndNoneSelected;
+                    return PensionFundFileTypeInclude.ThisFundAndNoFund;
                 default:
-                    return PensionFundFileTypeInclude.NoneSelected;
+                    return PensionFundFileTypeInclude.None;
             }
         }
 
@@ -120,7 +115,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
         {
             // Every BankAccount row writes into item 0, so with several rows only the last one
             // read remains.
-            var commonBankAccount = commonCompany.BankAccounts.Item(0);
+            var commonBankAccount = commonCompany.BankAccounts.Item(0, true, true);
 
             commonBankAccount.Bank.SortCode = dataReader.Read<string>("SortCode"); //Map this value to the SortCode property of the CommonBankAccount class
             commonBankAccount.AccountName = dataReader.Read<string>("AccountName");
@@ -146,7 +141,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
         {
             // The employee entry is keyed by the source EmployeeID, and GetPeriodSalary later
             // queries by commonEmployee.Id.
-            var commonEmployee = commonPayroll.Employees.Item(dataReader.Read<int>("EmployeeID"));
+            var commonEmployee = commonPayroll.Employees.Item(dataReader.Read<int>("EmployeeID"), true, true);
             commonEmployee.Code = dataReader.Read<string>("EmployeeCode");
 	        commonEmployee.EmployeeNo = dataReader.Read<string>("EmployeeCode");
 	        commonEmployee.Forename = dataReader.Read<string>("Forenames").GetFirstname();
@@ -206,7 +201,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
             // Departments must already be loaded.
             commonEmployee.Department = commonPayroll.Company.Departments.FirstOrDefault(dept => dept.Name == dataReader.Read<string>("Department"));
 
-            commonEmployee.PayBasis = PayBasis.Salaried;
+            commonEmployee.PayBasis = PayBasis.Monthly;
             // Salary is computed before the frequency-dependent steps that follow, and it relies
             // on Payroll.Frequency set above.
             commonEmployee.PeriodSalary = GetPeriodSalary(commonEmployee);

@@ -369,7 +369,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
             // Jun plus 1 - 7 days).
             return p_Frequency.IsMonthly()
                        ? p_LastWorkDay.AddDays( 1 ).AddMonths( -p_Frequency.ToMultiplier() )
-                       : p_LastWorkDay.AddDays( 1 - p_Frequency.ToDaysInFrequency() );
+                       : p_LastWorkDay.AddDays( 1 - p_Frequency.To12PayFrequency().ToDaysInFrequency() );
         }
 
         public bool GetCompany( CommonCompany commonCompany )

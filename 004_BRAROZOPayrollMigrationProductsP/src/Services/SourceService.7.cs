@@ -52,11 +52,11 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
         /// </summary>
         /// <param name="config">Configuration object containing source's specific information</param>
         /// <param name="commonAudit">AUdit Collection for process level</param>
-        public SourceService(ProductAPI.IConfig config, Audit.IAPIAuditUpgrade commonAudit)
+        public SourceService(CommonAPI.ProductAPI.IConfig config, CommonAPI.Audit.IAPIAuditUpgrade commonAudit)
         {
             // Set Private variables
             _commonAudit = commonAudit;
-            _commonAudit.Add("Connected To 12Pay", APIAuditLevel.NORMAL);
+            _commonAudit.Add("Connected To 12Pay", APIAuditLevel.Information);
             _configuration = config;
         }
 

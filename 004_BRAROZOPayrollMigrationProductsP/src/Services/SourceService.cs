@@ -9,9 +9,7 @@ using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
-using BRAROZO.Payroll.Migration.CommonAPI.Services;
 using BRAROZO.Payroll.Migration.Products.Pay12.Extensions;
-using BRAROZO.Payroll.Migration.Products.Pay12.Model;
 
 namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
 {
@@ -23,7 +21,6 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
         private IConfig _configuration;
         private IAPIAuditUpgrade _commonAudit;
         private OleDbConnection _connection;
-        private int _12PayTaxYear { get; }
 
         #endregion
 
@@ -79,13 +76,13 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
             // The collection is indexed from 1. Asking for Count + 1 appends a new adjustment for
             // each row read.
             var commonAdjustment =
-                commonCompany.CompanyAdjustments.Item(commonCompany.CompanyAdjustments.Count + 1);
+                commonCompany.CompanyAdjustments.Item(commonCompany.CompanyAdjustments.Count + 1, true, true);
 
             commonAdjustment.Name = dataReader.Read<string>("Description");
             commonAdjustment.Description = dataReader.Read<string>("Description");
             commonAdjustment.Code = dataReader.Read<string>("ElementCode");
             commonAdjustment.StandardValue = dataReader.Read("StandardRate", decimal.Zero);
-            commonAdjustment.CalculationMethod = CalculationMethod.Amount;
+            commonAdjustment.CalculationMethod = CalculationMethod.OnActualValue;
             commonAdjustment.PensionFundCode = dataReader.Read<string>("AEPensionFund");
             commonAdjustment.IsTaxable = dataReader.Read("BeforeTax", false);
             commonAdjustment.IsNiable = dataReader.Read("BeforeNI", false);
@@ -152,7 +149,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
 
         private bool PopulateCompanyFactors(CommonCompany commonCompany, OleDbDataReader dataReader)
         {
-            var commonFactor = commonCompany.CompanyFactors.Item(commonCompany.CompanyFactors.Count + 1);
+            var commonFactor = commonCompany.CompanyFactors.Item(commonCompany.CompanyFactors.Count + 1, true, true);
             commonFactor.Code = dataReader.Read<string>("ElementCode");
             commonFactor.Description = dataReader.Read<string>("Description");
             commonFactor.Name = commonFactor.Description;
@@ -161,8 +158,8 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
             // MultiplierIsDaily only selects which calculation method applies.
             commonFactor.DailyMultiplier = commonFactor.Multiplier;
             commonFactor.CalculationMethod = dataReader.Read("MultiplierIsDaily", false)
-                ? CalculationMethod.DailyMultiplier
-                : CalculationMethod.Multiplier;
+                ? CalculationMethod.MultipleOfDailyRate
+                : CalculationMethod.MultipleOfHourlyRate;
             return true;
         }
 
@@ -190,7 +187,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
             
             // Only one defaults record exists (index 1), and every payroll in the source shares
             // it.
-            var employeeDefaults = commonCompany.EmployeeDefaults.Item(1);
+            var employeeDefaults = commonCompany.EmployeeDefaults.Item(1, true, true);
             // The source frequency is copied only when there is exactly one payroll. With several
             // payrolls the frequencies may differ, so PayFrequency is left as it was.
             if (dataReader.Read<int>("NumberOfPayrolls") == 1)
