@@ -15,8 +15,8 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria
     {
         public override string ProductName => "Lanviria Payroll";
 
-        public override AuthenticationMethod AuthMethod => AuthenticationMethod.ServiceLogon;
-        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.Computer;
+        public override AuthenticationMethod AuthMethod => AuthenticationMethod.UsernameAndPassword;
+        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.DataFileStorage;
         public override bool CanHaveBlankUsername => false;
         public override bool CanHaveBlankPassword => false;
         public override string InvalidSourceLoginMessage => "Invalid username and/or password.";

@@ -29,7 +29,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria
 
         private static axsStrongBox SetupRijndaelDecryptor()
         {
-            axsStrongBox box = (axsStrongBox)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("486C3C1B-0081-4CD1-A2B2-27E4CA83E156")));
+            axsStrongBox box = new axsStrongBoxClass();
             box.License(
                 CommonUtils
                     .GetAppSettingsValueFromConfig("x.LanviriaDecryptorLicence")); //secret Licence to enable encryptor use

@@ -16,7 +16,7 @@ namespace System.Data.OleDb
         {
             if (_registered)
                 return;
-            foreach (var function in new[] { typeof(IIf), typeof(CDate), typeof(DateSerial), typeof(DateAdd), typeof(Left), typeof(Len), typeof(Now) })
+            foreach (var function in new[] { typeof(IIf), typeof(CDate), typeof(DateSerial), typeof(DateAdd), typeof(Left), typeof(Len), typeof(UCase), typeof(Now) })
                 SqliteFunction.RegisterFunction(function);
             _registered = true;
         }
@@ -168,6 +168,12 @@ namespace System.Data.OleDb
         private sealed class Len : SqliteFunction
         {
             public override object Invoke(object[] args) => args[0] == null || args[0] is DBNull ? (object)null : Convert.ToString(args[0], CultureInfo.InvariantCulture).Length;
+        }
+
+        [SqliteFunction(Name = "UCASE", Arguments = 1, FuncType = FunctionType.Scalar)]
+        private sealed class UCase : SqliteFunction
+        {
+            public override object Invoke(object[] args) => args[0] == null || args[0] is DBNull ? (object)null : Convert.ToString(args[0], CultureInfo.InvariantCulture).ToUpperInvariant();
         }
 
         [SqliteFunction(Name = "NOW", Arguments = 0, FuncType = FunctionType.Scalar)]

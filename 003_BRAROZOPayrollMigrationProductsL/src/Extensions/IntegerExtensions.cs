@@ -34,18 +34,18 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Extensions
             switch (input)
             {
                 case 1:
-                    return HoursNormallyWorked.Two;
+                    return HoursNormallyWorked.LessThan16;
 
                 case 2:
-                    return HoursNormallyWorked.TwoThreeQuarters;
+                    return HoursNormallyWorked.MoreThan16;
                 case 3:
-                    return HoursNormallyWorked.ThreeAndThreeQuarters;
+                    return HoursNormallyWorked.MoreThan24;
                 case 4:
-                    return HoursNormallyWorked.Four;
+                    return HoursNormallyWorked.MoreThan30;
                 default:
                     // Every code outside 1 to 4, including 0, maps to FourAndHalf rather than to
                     // an unset value.
-                    return HoursNormallyWorked.FourAndHalf;
+                    return HoursNormallyWorked.NotRegular;
             }
         }
 
@@ -56,13 +56,13 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Extensions
             switch (input)
             {
                 case 1:
-                    return OverseasSecondmentStatus.HomeCountry;
+                    return OverseasSecondmentStatus.MoreThan183Days;
                 case 0:
-                    return OverseasSecondmentStatus.OverseasSecondment;
+                    return OverseasSecondmentStatus.LessThan183Days;
                 case 2:
-                    return OverseasSecondmentStatus.LocalTaxYear;
+                    return OverseasSecondmentStatus.BothInAndOutOfUK;
                 default:
-                    return OverseasSecondmentStatus.HomeCountry;
+                    return OverseasSecondmentStatus.MoreThan183Days;
             }
         }
     }

@@ -85,17 +85,17 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Extensions
             switch (input)
             {
                 case "BACS":
-                    return PaymentMethod.BankTransfer;
+                    return PaymentMethod.Bacs;
 
                 case "TRAN":
-                    return PaymentMethod.CashOnline;
+                    return PaymentMethod.Credit;
                 case "CASH":
                     return PaymentMethod.Cash;
                 case "CHEK":
                     return PaymentMethod.Cheque;
                 default:
 
-					return PaymentMethod.Unspecified ;    
+					return PaymentMethod.Unknown ;    
             }
         }
 
@@ -107,23 +107,23 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Extensions
                 // characters wide. "OT" without padding only matches a trimmed value, and any
                 // other value falls to OtherOrder anyway.
                 case "CC ":
-                    return AttachmentOrderType.ChildSupportAgency;
+                    return AttachmentOrderType.Csa;
 
                 case "MO ":
-                    return AttachmentOrderType.MagistratesOrder;
+                    return AttachmentOrderType.Mcaeo;
                 case "EA ":
-                    return AttachmentOrderType.ChildMaintenanceEnforcedByAgency;
+                    return AttachmentOrderType.Cma;
                 case "DEA":
-                    return AttachmentOrderType.DeductionFromDEA;
+                    return AttachmentOrderType.Dea;
                 case "HEA":
-                    return AttachmentOrderType.DeductionFromHMRCAttachmentOrder;
+                    return AttachmentOrderType.InlandRevenueGeneric;
                 case "OT":
-                    return AttachmentOrderType.OtherOrder;
+                    return AttachmentOrderType.AeoNp;
 
                 case "CTW":
-                    return AttachmentOrderType.CouncilTaxWithoutAttachmentOrder;
+                    return AttachmentOrderType.Ctaeo;
                 default:
-                    return AttachmentOrderType.OtherOrder;
+                    return AttachmentOrderType.AeoNp;
             }
         }
 
@@ -132,20 +132,20 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Extensions
             switch (input)
             {
                 case "H":
-                    return StatutoryLeaveType.AdoptionPay;
+                    return StatutoryLeaveType.Adoption;
 
                 case "A":
-                    return StatutoryLeaveType.StatutoryParentalBereavementPay;
+                    return StatutoryLeaveType.Bereavement;
                 case "M":
-                    return StatutoryLeaveType.SSP;
+                    return StatutoryLeaveType.Sick;
                 case "P":
-                    return StatutoryLeaveType.SMP;
+                    return StatutoryLeaveType.Maternity;
                 case "B":
-                    return StatutoryLeaveType.ShPP;
+                    return StatutoryLeaveType.SharedParental;
                 default:
                     // Unknown codes default to SSP, so they are indistinguishable from an explicit
                     // "M".
-                    return StatutoryLeaveType.SSP;
+                    return StatutoryLeaveType.Sick;
             }
         }
 
@@ -174,14 +174,14 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Extensions
                 case "1":
                     return MaritalStatus.Married;
                 case "2":
-                    return MaritalStatus.StateRetirementPension;
+                    return MaritalStatus.Divorced;
                 case "3":
-                    return MaritalStatus.FullNIContribution;
+                    return MaritalStatus.Widowed;
                 default:
 
                     // Any code other than 0 to 3 maps to ReducedNIContribution, including null and
                     // empty input.
-                    return MaritalStatus.ReducedNIContribution;
+                    return MaritalStatus.Unknown;
             }
         }
     }

@@ -45,17 +45,17 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.LanviriaModels
                     case LanviRiaPensionProviders.LegalAndGeneral:
                         return PensionProvider.NotSet;
                     case LanviRiaPensionProviders.NEST:
-                        return PensionProvider.NEST;
+                        return PensionProvider.Nest;
                     case LanviRiaPensionProviders.Now:
                         return PensionProvider.Now;
                     case LanviRiaPensionProviders.PeoplePension:
-                        return PensionProvider.PeoplesPension;
+                        return PensionProvider.PeoplePension;
                     case LanviRiaPensionProviders.ScottishLife:
-                        return PensionProvider.ReliancePensions;
+                        return PensionProvider.ScottishLife;
                     case LanviRiaPensionProviders.ScottishWidows:
                         return PensionProvider.ScottishWidows;
                     case LanviRiaPensionProviders.StandardLife:
-                        return PensionProvider.SLAL;
+                        return PensionProvider.StandardLife;
                     case LanviRiaPensionProviders.AvivaAME:
                         return PensionProvider.Aviva;
                     case LanviRiaPensionProviders.Aviva:

@@ -97,7 +97,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
             {
                 Message = $"Employee [{commonEmployee.Code}] Car [{commonCarAllocation.Car?.Code ?? string.Empty}] has been added. Manual changes are required in [NextGenName] due to how Car Benefits are managed. Please see upgrade guide for more information.".ReplaceProductNames(),
                 Level = APIAuditLevel.Warning,
-                HelpCentreCategory = HelpCentreCategory.CarAndVanBenefits
+                HelpCentreCategory = HelpCentreCategory.Benefits
             });
 
             return true;
@@ -242,7 +242,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
                     IsTaxable = payDed.Tax,
                     IsNiable = payDed.Niable,
                     SubtractBasicRateTax = payDed.SubtractBasicTax,
-                    CalculationMethod = CalculationMethod.OneTime
+                    CalculationMethod = CalculationMethod.OnActualValue
                 };
                 if (payDed.IsPension)
                 {
@@ -363,13 +363,13 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
                 {
                     switch (commonEmployee.PensionDetails.AutoEnrolmentStatus)
                     {
-                        case (AEWorkerStatus.JoinerEqualToOrGreaterThan22):
-                        case (AEWorkerStatus.FullTimeOrNonExcepted):
+                        case (AEWorkerStatus.EligibleJobHolder):
+                        case (AEWorkerStatus.NonEligibleJobHolder):
                             {
                                 commonEmployee.PensionDetails.OptInDate = dataReader.Read<DateTime>("AEASSESMENTINDATE");
                                 break;
                             }
-                        case (AEWorkerStatus.PostponedInScheme):
+                        case (AEWorkerStatus.EntitledWorker):
                             {
                                 commonEmployee.PensionDetails.JoinDate = dataReader.Read<DateTime>("AEASSESMENTINDATE");
                                 break;
@@ -388,7 +388,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
             if (commonEmployee.PensionDetails.PensionFundNo > 0)
             {
 
-                if (aeWorkerStatus == AEWorkerStatus.JoinerEqualToOrGreaterThan22 || aeWorkerStatus == AEWorkerStatus.FullTimeOrNonExcepted || aeWorkerStatus == AEWorkerStatus.PostponedInScheme)
+                if (aeWorkerStatus == AEWorkerStatus.EligibleJobHolder || aeWorkerStatus == AEWorkerStatus.NonEligibleJobHolder || aeWorkerStatus == AEWorkerStatus.EntitledWorker)
                     commonEmployee.PensionDetails.MemberOfQualifyingScheme = true;
             }
             commonEmployee.PensionDetails.DeferralDate = dataReader.Read<DateTime>("DEFERDATE");
@@ -589,7 +589,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
                     commonEmployee.DefaultHourlyAmount = empAdj.Amount;
                     commonEmployee.DefaultHoursWorkedInPeriod = empAdj.Quantity;
                     commonEmployee.DefaultHoursPayCode = empAdjCode;
-                    commonEmployee.PayBasis = PayBasis.HourlyPay;
+                    commonEmployee.PayBasis = PayBasis.Hourly;
                 }
                 else
                 {
@@ -772,7 +772,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
                 commonEmployeeStatutoryLeave.StatutoryLeaveType = dataReader.Read<string>("Type").ToCommonStatutoryLeaveType();
                 commonEmployeeStatutoryLeave.AverageEarnings = dataReader.Read<decimal>("AveragePay");
                 commonEmployeeStatutoryLeave.OpeningBalance = dataReader.Read<decimal>("AmountPaid");
-                commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+                commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
 
 
 
@@ -780,15 +780,13 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
                 {
                     case StatutoryLeaveType.Maternity:
                     case StatutoryLeaveType.Paternity:
-                    case StatutoryLeaveType.ShPP:
-                    case StatutoryLeaveType.SPBP:
-                    case StatutoryLeaveType.SPP:
+                    case StatutoryLeaveType.SharedParental:
                         commonEmployeeStatutoryLeave.BabyDueDate = dataReader.Read<DateTime>("DateofBirth");
                         break;
                     case StatutoryLeaveType.Adoption:
                         commonEmployeeStatutoryLeave.MatchingDate = dataReader.Read<DateTime>("DateofBirth");
                         break;
-                    case StatutoryLeaveType.ParentalBereavement:
+                    case StatutoryLeaveType.Bereavement:
                         commonEmployeeStatutoryLeave.ChildDeathDate = dataReader.Read<DateTime>("DateEcw");
                         break;
                     default:
@@ -798,7 +796,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
                 commonEmployeeStatutoryLeave.LeaveDates.From = dataReader.Read<DateTime>("DateStart");
                 //for births and adoption need to subtract a day off the end date as Lanviria uses BabyDueDate (First day on page) as End Date
                 // for Maternity etc End Date is used as the first day of the next pay period so need to take a day off
-                if (commonEmployeeStatutoryLeave.StatutoryLeaveType != StatutoryLeaveType.ParentalBereavement)
+                if (commonEmployeeStatutoryLeave.StatutoryLeaveType != StatutoryLeaveType.Bereavement)
                 {
                     // The stored return date is the first day back, so one day is taken off. For
                     // example, a return date of 3 June 2024 ends the leave on 2 June 2024.
@@ -809,20 +807,20 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
                     // For bereavement, an unset second date means the return date minus a day is
                     // used. Otherwise the first block is fixed at one week, From plus 6 days, and
                     // the second block comes from AddAnExtraLeave.
-                    if (commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.ParentalBereavement && dataReader.Read<DateTime>("DateofBirth") == DateTime.MinValue)//If we are on Parental Bereavement then need to check if the date has been set
+                    if (commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.Bereavement && dataReader.Read<DateTime>("DateofBirth") == DateTime.MinValue)//If we are on Parental Bereavement then need to check if the date has been set
                         commonEmployeeStatutoryLeave.LeaveDates.To = dataReader.Read<DateTime>("ReturnDate").AddDays(-1);
-                    else if (commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.ParentalBereavement)
+                    else if (commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.Bereavement)
                         commonEmployeeStatutoryLeave.LeaveDates.To = commonEmployeeStatutoryLeave.LeaveDates.From.AddDays(6);
                 }
 
                 //from 2024 Paternity and XPP need to have an extra leave.
-                DateTime dateOfBirth = commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.ParentalBereavement ? dataReader.Read<DateTime>("DateofBirth") : dataReader.Read<DateTime>("DateStart2");
+                DateTime dateOfBirth = commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.Bereavement ? dataReader.Read<DateTime>("DateofBirth") : dataReader.Read<DateTime>("DateStart2");
 
                 if (dateOfBirth != DateTime.MinValue)
                 {
                     // A second leave is added only for bereavement, or for paternity and XPP from
                     // 2024 onwards, and only when the second start date is set.
-                    if (commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.ParentalBereavement || (commonEmployee.Company.Year >= (int)ELanviriaTaxYear.Year2024 && (commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.Paternity || commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.XPP)))
+                    if (commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.Bereavement || (commonEmployee.Company.Year >= (int)ELanviriaTaxYear.Year2024 && (commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.Paternity || commonEmployeeStatutoryLeave.StatutoryLeaveType == StatutoryLeaveType.PaternityAdoption)))
                     {
                         AddAnExtraLeave(commonEmployee, dataReader, commonEmployeeStatutoryLeave);
                     }
@@ -835,14 +833,14 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
         private static void AddAnExtraLeave(CommonEmployee commonEmployee, System.Data.OleDb.OleDbDataReader dataReader, CommonEmployeeStatutoryLeave commonEmployeeStatutoryLeave)
         {
             StatutoryLeaveType statutoryLeaveType = dataReader.Read<string>("Type").ToCommonStatutoryLeaveType();
-            if (statutoryLeaveType != StatutoryLeaveType.ParentalBereavement && statutoryLeaveType != StatutoryLeaveType.Paternity && statutoryLeaveType != StatutoryLeaveType.XPP)
+            if (statutoryLeaveType != StatutoryLeaveType.Bereavement && statutoryLeaveType != StatutoryLeaveType.Paternity && statutoryLeaveType != StatutoryLeaveType.PaternityAdoption)
                 return;
 
             CommonEmployeeStatutoryLeave commonEmployeeStatutoryLeaveAdditional = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
             commonEmployeeStatutoryLeaveAdditional.StatutoryLeaveType = statutoryLeaveType;
             commonEmployeeStatutoryLeaveAdditional.AverageEarnings = dataReader.Read<decimal>("AveragePay");
 
-            if (commonEmployeeStatutoryLeaveAdditional.StatutoryLeaveType == StatutoryLeaveType.ParentalBereavement)
+            if (commonEmployeeStatutoryLeaveAdditional.StatutoryLeaveType == StatutoryLeaveType.Bereavement)
             {
                 commonEmployeeStatutoryLeaveAdditional.ChildDeathDate = dataReader.Read<DateTime>("DateEcw");
                 commonEmployeeStatutoryLeaveAdditional.LeaveDates.From = dataReader.Read<DateTime>("DateofBirth");
@@ -1110,7 +1108,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
                     EmployeesTaxRelief = pensionFund.EEs_Limit,
                     EmployersTaxRelief = pensionFund.ERs_Limit,
                     PensionProvider = pensionFund.PensionProvider,
-                    FileTypeInclude = PensionFundFileTypeInclude.Detail,
+                    FileTypeInclude = PensionFundFileTypeInclude.ThisFundOnly,
                     Taxable = pensionFund.Taxable,
                     Niable = pensionFund.NIable,
                     TaxReliefAtSource = pensionFund.TaxReliefAtSource,
@@ -1120,7 +1118,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
                     CanOverrideContributions = pensionFund.PensionType == LanviRia_PensionFund.LanviriaPensionType.Individual,
                     CompanyBasedWorkerGroups = false,
                     RequiresWorkerGroups = pensionFund.ProviderRefNo == LanviRia_PensionFund.LanviRiaPensionProviders.NEST ? true : false,
-                    PayMethod = PaymentMethod.BACS
+                    PayMethod = PaymentMethod.Bacs
                 };
 
                 //specific settings for specific providers
@@ -1488,7 +1486,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
             commonEmployee.OverseasSecondmentStatus = dataReader.Read<int>("InOUtUk").ToOverseasSecondmentStatus();
             // Every employee starts on period pay. A later call to GetEmployeeRates may switch
             // them to hourly pay when a BASW rate is found.
-            commonEmployee.PayBasis = PayBasis.PeriodPay;
+            commonEmployee.PayBasis = PayBasis.Monthly;
             commonEmployee.DefaultHoursWorkedInPeriodAdjusted = false;
 
             // The year-dependent columns are read only for database years that select them in
@@ -1662,7 +1660,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
             commonPayroll.Name = dataReader.Read<string>("DESC");
             commonPayroll.Frequency = dataReader.Read<string>("CODE").ToPayFrequency();
             commonPayroll.Year = commonCompany.DatabaseYearVersion;
-            commonPayroll.PaymentDateType = PaymentDateType.ChangingPaymentDate;
+            commonPayroll.PaymentDateType = PaymentDateType.SameDate;
             return true;
         }
         #endregion
@@ -2211,7 +2209,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
         public SourceService(IConfig config, IAPIAuditUpgrade commonAudit)
         {
             _commonAudit = commonAudit;
-            _commonAudit.Add("Connected To LanviRia", APIAuditLevel.Status);
+            _commonAudit.Add("Connected To LanviRia", APIAuditLevel.Information);
             _configuration = config;
         }
 
@@ -2282,7 +2280,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
                             // When the tax year is not incomplete, the migration targets the
                             // following year. This later drives which year-dependent columns are
                             // selected.
-                            if (commonCompany.TaxYearCompletionState != TaxYearCompletionState.Incomplete)
+                            if (commonCompany.TaxYearCompletionState != TaxYearCompletionState.Some)
                             {
                                 ++commonCompany.DatabaseYearVersion;
                             }
@@ -2330,10 +2328,10 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
             /*  PERIOD_TYPE  
                     MONT (Monthly)  12
                     WEEK (Weekly)  52
-                    FORT (Fortnightly) 26
+                    FORN (Fortnightly) 26
                     LUNA (Lunar) 13
                       */
-            Dictionary<string, int> periodRatesDictionary = new Dictionary<string, int>() { { "MONT", 12 }, { "WEEK", 52 }, { "FORT", 26 }, { "LUNA", 13 } };
+            Dictionary<string, int> periodRatesDictionary = new Dictionary<string, int>() { { "MONT", 12 }, { "WEEK", 52 }, { "FORN", 26 }, { "LUNA", 13 } };
             int noOfIncompletePayrolls = 0;
             string sql = string.Format(@"SELECT Period_Type, MAX(Period_Number) AS MaxPeriodNo FROM SYS_Payroll WHERE TAXYEAR = {0} AND [Status] In (0,99) GROUP BY Period_Type", _configuration.TaxYear);
 

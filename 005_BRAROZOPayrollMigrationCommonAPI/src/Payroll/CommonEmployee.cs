@@ -102,6 +102,10 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
         public bool P45Sent { get; set; }
         public bool OnHold { get; set; }
         public bool Apprentice { get; set; }
+        public CommonDateRange ApprenticeshipDates { get; set; } = new CommonDateRange();
+        public int DirectorshipPeriod { get; set; }
+        public bool PayAnnually { get; set; }
+        public decimal WeeklyContractedHours { get; set; }
         public bool IsDirector { get; set; }
         public bool IsAlternativeDirector { get; set; }
         public DateTime DirectorStartDate { get; set; }

@@ -237,7 +237,12 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
             /// <summary>
             /// The pay day is the last work day of the month (based on first and last work day of the week).
             /// </summary>
-            LastSpecifiedDay
+            LastSpecifiedDay,
+
+            /// <summary>
+            /// The pay date steps on by the frequency alone, as a weekly pay date does.
+            /// </summary>
+            Weekly
         }
 
         #endregion

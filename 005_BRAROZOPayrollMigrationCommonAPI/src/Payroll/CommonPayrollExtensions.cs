@@ -15,9 +15,9 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
             // monthly rules below then adjust it.
             DateTime nextDate = payrollPeriod.NextPayDate();
 
-            // Weekly periods keep the plain step, so the recurrence rule and payDay are ignored
-            // for them.
-            if (payrollPeriod.IsWeekly())
+            // Weekly periods, and the Weekly rule, keep the plain step, so the recurrence rule and
+            // payDay are ignored for them.
+            if (payrollPeriod.IsWeekly() || payDateRecurrance == CommonPayroll.PayDateRecurrance.Weekly)
                 return nextDate;
 
             // LastDay passes Sunday to Saturday as the working week, so every day counts as a work
