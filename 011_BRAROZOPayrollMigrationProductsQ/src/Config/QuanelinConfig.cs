@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
 
@@ -24,7 +25,8 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Config
         public int TaxYear { get; set; }
 
         /// <summary>
-        /// The file location argument is accepted but not read here.
+        /// The settings file, where there is one, gives the API address (SourceInstallLocation) and
+        /// the tax year.
         /// </summary>
         public QuanelinConfig(string migrationConfigFileLocation)
         {
@@ -32,6 +34,12 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Config
             SourceInstallLocation = "c:\\paywrite";
             // Defaults to the tax year of the current date on the machine running the migration.
             TaxYear = System.DateTime.Now.TaxYear();
+            if (File.Exists(migrationConfigFileLocation))
+            {
+                dynamic json = File.ReadAllText(migrationConfigFileLocation).JConvert<dynamic>();
+                SourceInstallLocation = CommonUtils.GetPropertyValueFromDynamic(json, nameof(SourceInstallLocation), SourceInstallLocation);
+                TaxYear = CommonUtils.GetPropertyValueFromDynamic(json, nameof(TaxYear), TaxYear);
+            }
         }
         private string GetWindowsProgramFilesFolder()
         {

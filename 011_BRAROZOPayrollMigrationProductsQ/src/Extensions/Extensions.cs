@@ -4,7 +4,7 @@ using System;
 using System.Text.RegularExpressions;
 using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
-using BRAROZO.Payroll.Migration.CommonAPI.Payroll.CommonCar;
+using static BRAROZO.Payroll.Migration.CommonAPI.Payroll.CommonCar;
 
 namespace BRAROZO.Payroll.Migration.Products.Quanelin.Extensions
 {
@@ -42,7 +42,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Extensions
                 case "R":
                     return PaymentMethod.Cheque;
                 case "Q":
-                    return PaymentMethod.DirectorsCheque;
+                    return PaymentMethod.Cheque;
                 default:
                     return PaymentMethod.Cash;
             }
@@ -59,9 +59,9 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Extensions
                 "S" => MaritalStatus.Single,
                 "M" => MaritalStatus.Married,
                 "D" => MaritalStatus.Divorced,
-                "W" => MaritalStatus.WidowWidower,
+                "W" => MaritalStatus.Widowed,
                 "V" => MaritalStatus.CivilPartnership,
-                _ => MaritalStatus.Other
+                _ => MaritalStatus.Unknown
             };
         }
 
@@ -72,12 +72,12 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Extensions
         public static DeferralPeriod ToDeferralPeriod(this string strDeferralPeriod)
         {
             if (strDeferralPeriod == "D")
-                return DeferralPeriod.Daily;
+                return DeferralPeriod.Days;
             if (strDeferralPeriod == "W")
-                return DeferralPeriod.Weekly;
+                return DeferralPeriod.Weeks;
             if (strDeferralPeriod == "M")
-                return DeferralPeriod.Monthly;
-            return DeferralPeriod.Daily;
+                return DeferralPeriod.Months;
+            return DeferralPeriod.Days;
         }
 
         /// <summary>
@@ -87,11 +87,11 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Extensions
         {
             return input switch
             {
-                0 or 1 => AEWorkerStatus.JobHolder,
-                2 => AEWorkerStatus.Foreigner,
-                3 => AEWorkerStatus.MemberOfPensionSchemeNewEntrant,
-                4 => AEWorkerStatus.MemberOfPensionSchemeJoiner,
-                _ => AEWorkerStatus.JobHolder
+                0 or 1 => AEWorkerStatus.EligibleJobHolder,
+                2 => AEWorkerStatus.Exclude,
+                3 => AEWorkerStatus.NonEligibleJobHolder,
+                4 => AEWorkerStatus.EntitledWorker,
+                _ => AEWorkerStatus.EligibleJobHolder
             };
         }
 
@@ -116,8 +116,8 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Extensions
             return rateIndicator switch
             {
                 "H" => CommonAPI.PayBasis.Hourly,
-                "S" => CommonAPI.PayBasis.Weekly,
-                _ => CommonAPI.PayBasis.Weekly
+                "S" => CommonAPI.PayBasis.Monthly,
+                _ => CommonAPI.PayBasis.Monthly
             };
         }
 
@@ -132,17 +132,17 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Extensions
                 // This case must stay before the "< 16" case or zero would be banded as
                 // OneToFifteen.
                 case 0:
-                    return HoursNormallyWorked.Other;
+                    return HoursNormallyWorked.NotRegular;
                 // Bands are half-open: 15.5 gives OneToFifteen, 16 gives SixteenToTwentyThree, and
                 // 30 and above give ThirtyOrMore.
                 case < 16:
-                    return HoursNormallyWorked.OneToFifteen;
+                    return HoursNormallyWorked.LessThan16;
                 case < 24:
-                    return HoursNormallyWorked.SixteenToTwentyThree;
+                    return HoursNormallyWorked.MoreThan16;
                 case < 30:
-                    return HoursNormallyWorked.TwentyFourToTwentyNine;
+                    return HoursNormallyWorked.MoreThan24;
                 default:
-                    return HoursNormallyWorked.ThirtyOrMore;
+                    return HoursNormallyWorked.MoreThan30;
             }
         }
 
@@ -192,12 +192,12 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Extensions
         {
             return fuelType switch
             {
-                "A"=>EFuelType.Electricity,
+                "A"=>EFuelType.Electric,
                 "D"=>EFuelType.Diesel,
-                "F"=>EFuelType.Unleaded,
+                "F"=>EFuelType.Petrol,
                 "H"=>EFuelType.Hybrid,
-                "E" => EFuelType.LPGOrCNG,
-                _ => EFuelType.Electricity
+                "E" => EFuelType.Gas,
+                _ => EFuelType.Electric
             };
         }
 
@@ -209,23 +209,23 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Extensions
         {
             switch (pensionProvider)
             {
-                case 25: return PensionProvider.Affinity;
-                case 16: return PensionProvider.Epas;
-                case 15: return PensionProvider.Eset;
+                case 25: return PensionProvider.Papdis;
+                case 16: return PensionProvider.Papdis;
+                case 15: return PensionProvider.Papdis;
                 case 18:
                 case 26:
                 case 44:
-                case 11: return PensionProvider.FutureAssured;
+                case 11: return PensionProvider.Papdis;
                 case 10:
-                case 24: return PensionProvider.LifesightCrystal;
+                case 24: return PensionProvider.Papdis;
                 case 8:
-                case 23: return PensionProvider.LloydsOfLondon;
+                case 23: return PensionProvider.Papdis;
                 case 7:
-                case 20: return PensionProvider.Mps;
+                case 20: return PensionProvider.Papdis;
                 case 5:
-                case 6: return PensionProvider.NestPensions;
-                case 4: return PensionProvider.CushonLifePensionsDirect;
-                case 17: return PensionProvider.TescoPensions;
+                case 6: return PensionProvider.Nest;
+                case 4: return PensionProvider.Papdis;
+                case 17: return PensionProvider.Papdis;
                 default:
                     // Unknown numbers return -1 cast to the enum, which need not be a named
                     // member; callers should test for it.

@@ -1,4 +1,4 @@
-using BRAROZO.Payroll.Migration.CommonAPI.Payroll.CommonEmployee;
+using static BRAROZO.Payroll.Migration.CommonAPI.Payroll.CommonEmployee;
 using Newtonsoft.Json;
 using System;
 

@@ -1,18 +1,13 @@
 using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
-using BRAROZO.Payroll.Migration.CommonAPI.Exceptions;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.CommonAPI.Validation;
 using BRAROZO.Payroll.Migration.Products.Quanelin.Extensions;
 using BRAROZO.Payroll.Migration.Products.Quanelin.Objects;
-using BRAROZO.Payroll.Migration.Products.Quanelin.Resources;
-using BRAROZO.Payroll.Migration.Products.Quanelin.Validation;
 using System;
 using System.Xml.XPath;
 using System.Linq;
-using BRAROZO.Payroll.Migration.Products.Quanelin.Base;
 
 namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
 {
@@ -138,7 +133,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 mainAttachment.IssueDate = mainAttachment.ApplyFrom;
                 mainAttachment.TotalAmountToPay = getEmployeesExport.ExportVariableValues[325].Value.ToDecimal();//Total Amount To Pay
                 mainAttachment.AmountPreviouslyPaid = getEmployeesExport.ExportVariableValues[326].Value.ToDecimal();//Amount Previously Paid
-                mainAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Payroll;
+                mainAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Standard;
                 mainAttachment.Deduction = getEmployeesExport.ExportVariableValues[327].Value.ToDecimal();//Deduction
                 // This must run after Type is set, because the protected earnings rule depends on
                 // the mapped common type.
@@ -159,7 +154,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 newEmployeeAttachment.IssueDate = newEmployeeAttachment.ApplyFrom;
                 newEmployeeAttachment.TotalAmountToPay = getEmployeesExport.ExportVariableValues[333].Value.ToDecimal();//Total Amount To Pay 2
                 newEmployeeAttachment.AmountPreviouslyPaid = getEmployeesExport.ExportVariableValues[334].Value.ToDecimal();//Amount Previously Paid 2
-                newEmployeeAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Payroll;
+                newEmployeeAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Standard;
                 newEmployeeAttachment.Deduction = getEmployeesExport.ExportVariableValues[335].Value.ToDecimal();//Deduction 2
                 PopulateProtectedEarningsIsPercentageAndAmount(newEmployeeAttachment, getEmployeesExport.ExportVariableValues[336].Value.ToDecimal());//Protected Earnings 2
                 newEmployeeAttachment.WarnIfCalcMethodCanBeStandardInProduct = true;
@@ -178,7 +173,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 newEmployeeAttachment.IssueDate = newEmployeeAttachment.ApplyFrom;
                 newEmployeeAttachment.TotalAmountToPay = getEmployeesExport.ExportVariableValues[341].Value.ToDecimal();//Total Amount To Pay 3
                 newEmployeeAttachment.AmountPreviouslyPaid = getEmployeesExport.ExportVariableValues[342].Value.ToDecimal();//Amount Previously Paid 3
-                newEmployeeAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Payroll;
+                newEmployeeAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Standard;
                 newEmployeeAttachment.Deduction = getEmployeesExport.ExportVariableValues[343].Value.ToDecimal();//Deduction 3
                 PopulateProtectedEarningsIsPercentageAndAmount(newEmployeeAttachment, getEmployeesExport.ExportVariableValues[344].Value.ToDecimal());//Protected Earnings 3
                 newEmployeeAttachment.WarnIfCalcMethodCanBeStandardInProduct = true;
@@ -197,7 +192,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 newEmployeeAttachment.IssueDate = newEmployeeAttachment.ApplyFrom;
                 newEmployeeAttachment.TotalAmountToPay = getEmployeesExport.ExportVariableValues[349].Value.ToDecimal();//Total Amount To Pay 4
                 newEmployeeAttachment.AmountPreviouslyPaid = getEmployeesExport.ExportVariableValues[350].Value.ToDecimal();//Amount Previously Paid 4
-                newEmployeeAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Payroll;
+                newEmployeeAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Standard;
                 newEmployeeAttachment.Deduction = getEmployeesExport.ExportVariableValues[351].Value.ToDecimal();//Deduction 4
                 PopulateProtectedEarningsIsPercentageAndAmount(newEmployeeAttachment, getEmployeesExport.ExportVariableValues[352].Value.ToDecimal());//Protected Earnings 4
                 newEmployeeAttachment.WarnIfCalcMethodCanBeStandardInProduct = true;
@@ -216,7 +211,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 newEmployeeAttachment.IssueDate = newEmployeeAttachment.ApplyFrom;
                 newEmployeeAttachment.TotalAmountToPay = getEmployeesExport.ExportVariableValues[357].Value.ToDecimal();//Total Amount To Pay 5
                 newEmployeeAttachment.AmountPreviouslyPaid = getEmployeesExport.ExportVariableValues[358].Value.ToDecimal();//Amount Previously Paid 5
-                newEmployeeAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Payroll;
+                newEmployeeAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Standard;
                 newEmployeeAttachment.Deduction = getEmployeesExport.ExportVariableValues[359].Value.ToDecimal();//Deduction 5
                 PopulateProtectedEarningsIsPercentageAndAmount(newEmployeeAttachment, getEmployeesExport.ExportVariableValues[360].Value.ToDecimal());//Protected Earnings 5
                 newEmployeeAttachment.WarnIfCalcMethodCanBeStandardInProduct = true;
@@ -235,7 +230,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 newEmployeeAttachment.IssueDate = newEmployeeAttachment.ApplyFrom;
                 newEmployeeAttachment.TotalAmountToPay = getEmployeesExport.ExportVariableValues[365].Value.ToDecimal();//Total Amount To Pay 6
                 newEmployeeAttachment.AmountPreviouslyPaid = getEmployeesExport.ExportVariableValues[366].Value.ToDecimal();//Amount Previously Paid 6
-                newEmployeeAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Payroll;
+                newEmployeeAttachment.DeductionPaymentMethod = AttachmentPaymentMethod.Standard;
                 newEmployeeAttachment.Deduction = getEmployeesExport.ExportVariableValues[367].Value.ToDecimal();//Deduction
                 PopulateProtectedEarningsIsPercentageAndAmount(newEmployeeAttachment, getEmployeesExport.ExportVariableValues[368].Value.ToDecimal());//Protected Earnings 6
                 newEmployeeAttachment.WarnIfCalcMethodCanBeStandardInProduct = true;
@@ -253,9 +248,9 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
         {
             switch (commonEmployeeAttachment.Type)
             {
-                case AttachmentOrderType.ChildSupportPriority:
-                case AttachmentOrderType.DWPLowerEarnings:
-                case AttachmentOrderType.DWPHigherEarnings:
+                case AttachmentOrderType.Csa2012:
+                case AttachmentOrderType.Dea:
+                case AttachmentOrderType.DeaHigher:
                     commonEmployeeAttachment.ProtectedEarningsIsPercentage = true;
                     commonEmployeeAttachment.ProtectedEarnings = 60;
                     break;
@@ -270,50 +265,50 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
         {
             // Any Quanelin type not listed below, including undefined numeric values, maps to a
             // plain AttachmentOrder.
-            AttachmentOrderType commonAttachmentType = AttachmentOrderType.AttachmentOrder;
+            AttachmentOrderType commonAttachmentType = AttachmentOrderType.Aeo;
             switch (quanelinAttachmentType)
             {
                 case QuanelinAttachmentType.CCAEO:
-                    commonAttachmentType = AttachmentOrderType.ChildSupport33per;
+                    commonAttachmentType = AttachmentOrderType.CcPost92;
                     break;
                 case QuanelinAttachmentType.CTO:
-                    commonAttachmentType = AttachmentOrderType.ChildSupport50per;
+                    commonAttachmentType = AttachmentOrderType.Ctaeo;
                     break;
                 case QuanelinAttachmentType.ScottishAE:
-                    commonAttachmentType = AttachmentOrderType.ChildSupport20per;
+                    commonAttachmentType = AttachmentOrderType.Ea;
                     break;
                 case QuanelinAttachmentType.Fine:
-                    commonAttachmentType = AttachmentOrderType.AttachmentOrder;
+                    commonAttachmentType = AttachmentOrderType.Aeo;
                     break;
                 case QuanelinAttachmentType.DWPLower:
-                    commonAttachmentType = AttachmentOrderType.DWPLowerEarnings;
+                    commonAttachmentType = AttachmentOrderType.Dea;
                     break;
                 case QuanelinAttachmentType.DWPHigher:
-                    commonAttachmentType = AttachmentOrderType.DWPHigherEarnings;
+                    commonAttachmentType = AttachmentOrderType.DeaHigher;
                     break;
                 case QuanelinAttachmentType.WelshAE:
-                    commonAttachmentType = AttachmentOrderType.ChildSupport55per;
+                    commonAttachmentType = AttachmentOrderType.CtaeoWales;
                     break;
                 case QuanelinAttachmentType.AEOPriority:
-                    commonAttachmentType = AttachmentOrderType.PriorityAttachmentOrder;
+                    commonAttachmentType = AttachmentOrderType.AeoP;
                     break;
                 case QuanelinAttachmentType.AEONon:
-                    commonAttachmentType = AttachmentOrderType.ChildSupportNonPriority;
+                    commonAttachmentType = AttachmentOrderType.AeoNp;
                     break;
                 case QuanelinAttachmentType.CSA:
-                    commonAttachmentType = AttachmentOrderType.ConsolidatedAttachmentOrder;
+                    commonAttachmentType = AttachmentOrderType.Csa;
                     break;
                 // Both the taxed and untaxed Scottish variants map to the same common type, so
                 // that distinction is lost in the mapping.
                 case QuanelinAttachmentType.ScottishCMATax:
                 case QuanelinAttachmentType.ScottishCMANoTax:
-                    commonAttachmentType = AttachmentOrderType.CMSAttachmentOrder;
+                    commonAttachmentType = AttachmentOrderType.Cma;
                     break;
                 case QuanelinAttachmentType.CMEC:
-                    commonAttachmentType = AttachmentOrderType.ChildSupportPriority;
+                    commonAttachmentType = AttachmentOrderType.Csa2012;
                     break;
                 case QuanelinAttachmentType.DWP:
-                    commonAttachmentType = AttachmentOrderType.DWPEarnings;
+                    commonAttachmentType = AttachmentOrderType.DeaFixed;
                     break;
             }
             return commonAttachmentType;

@@ -213,12 +213,12 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 if (filteredResponse.ExportVariableValues[274].Value.ToDateTime() != DateTime.MinValue)
                 {
                     var mate = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
-                    mate.StatutoryLeaveType = StatutoryLeaveType.MaternityLeave;
+                    mate.StatutoryLeaveType = StatutoryLeaveType.Maternity;
                     mate.AverageEarnings = filteredResponse.ExportVariableValues[275].Value.ToDecimal();
                     mate.LeaveDates.From = filteredResponse.ExportVariableValues[276].Value.ToDateTime();
                     mate.LeaveDates.To = filteredResponse.ExportVariableValues[277].Value.ToDateTime();
                     mate.OpeningBalance = filteredResponse.ExportVariableValues[278].Value.ToDecimal();
-                    mate.PayFrequency = StatutoryPayFrequency.Weekly;
+                    mate.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
                     mate.BabyDueDate = filteredResponse.ExportVariableValues[279].Value.ToDateTime();
                 }
                 // Paternity leave is detected by the date at 280, which is only used as a presence
@@ -226,12 +226,12 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 if (filteredResponse.ExportVariableValues[280].Value.ToDateTime() != DateTime.MinValue)
                 {
                     var pate = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
-                    pate.StatutoryLeaveType = StatutoryLeaveType.PaternityLeave;
+                    pate.StatutoryLeaveType = StatutoryLeaveType.Paternity;
                     pate.AverageEarnings = filteredResponse.ExportVariableValues[281].Value.ToDecimal();
                     pate.LeaveDates.From = filteredResponse.ExportVariableValues[282].Value.ToDateTime();
                     pate.LeaveDates.To = filteredResponse.ExportVariableValues[283].Value.ToDateTime();
                     pate.OpeningBalance = filteredResponse.ExportVariableValues[284].Value.ToDecimal();
-                    pate.PayFrequency = StatutoryPayFrequency.Weekly;
+                    pate.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
                     pate.BabyDueDate = filteredResponse.ExportVariableValues[285].Value.ToDateTime();
                     pate.BabyBornDate = filteredResponse.ExportVariableValues[286].Value.ToDateTime();
 
@@ -267,12 +267,12 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 if (filteredResponse.ExportVariableValues[287].Value.ToDateTime() != DateTime.MinValue)
                 {
                     var adop = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
-                    adop.StatutoryLeaveType = StatutoryLeaveType.AdoptionLeave;
+                    adop.StatutoryLeaveType = StatutoryLeaveType.Adoption;
                     adop.AverageEarnings = filteredResponse.ExportVariableValues[288].Value.ToDecimal();
                     adop.LeaveDates.From = filteredResponse.ExportVariableValues[289].Value.ToDateTime();
                     adop.LeaveDates.To = filteredResponse.ExportVariableValues[290].Value.ToDateTime();
                     adop.OpeningBalance = filteredResponse.ExportVariableValues[291].Value.ToDecimal();
-                    adop.PayFrequency = StatutoryPayFrequency.Weekly;
+                    adop.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
                     adop.MatchingDate = filteredResponse.ExportVariableValues[292].Value.ToDateTime();
                     // The placement and expected placement values are read in the reverse order of
                     // their export positions: 294 holds the placement date and 293 the expected
@@ -283,12 +283,12 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 if (filteredResponse.ExportVariableValues[295].Value.ToDateTime() != DateTime.MinValue)
                 {
                     var pateAdop = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
-                    pateAdop.StatutoryLeaveType = StatutoryLeaveType.PaternityAdoptionLeave;
+                    pateAdop.StatutoryLeaveType = StatutoryLeaveType.PaternityAdoption;
                     pateAdop.AverageEarnings = filteredResponse.ExportVariableValues[296].Value.ToDecimal();
                     pateAdop.LeaveDates.From = filteredResponse.ExportVariableValues[297].Value.ToDateTime();
                     pateAdop.LeaveDates.To = filteredResponse.ExportVariableValues[298].Value.ToDateTime();
                     pateAdop.OpeningBalance = filteredResponse.ExportVariableValues[299].Value.ToDecimal();
-                    pateAdop.PayFrequency = StatutoryPayFrequency.Weekly;
+                    pateAdop.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
                     pateAdop.MatchingDate = filteredResponse.ExportVariableValues[300].Value.ToDateTime();
                     // These placement fields are swapped in the same way as for adoption leave:
                     // 302 is the placement date and 301 the expected placement date.
@@ -321,12 +321,12 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 if (shppDueDate != DateTime.MinValue)
                 {
                     var shpp = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
-                    shpp.StatutoryLeaveType = StatutoryLeaveType.SharedParentalLeave;
+                    shpp.StatutoryLeaveType = StatutoryLeaveType.SharedParental;
                     shpp.AverageEarnings = filteredResponse.ExportVariableValues[304].Value.ToDecimal();
                     shpp.LeaveDates.From = filteredResponse.ExportVariableValues[305].Value.ToDateTime();
                     shpp.LeaveDates.To = filteredResponse.ExportVariableValues[306].Value.ToDateTime();
                     shpp.OpeningBalance = filteredResponse.ExportVariableValues[307].Value.ToDecimal();
-                    shpp.PayFrequency = StatutoryPayFrequency.Weekly;
+                    shpp.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
                     shpp.BabyDueDate = shppDueDate;
                 }
                 // For shared adoption leave, the presence test date is the expected placement date
@@ -335,12 +335,12 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 if (shpaExpectedPlacement != DateTime.MinValue)
                 {
                     var shpa = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
-                    shpa.StatutoryLeaveType = StatutoryLeaveType.SharedParentalAdoptionLeave;
+                    shpa.StatutoryLeaveType = StatutoryLeaveType.SharedParentalAdoption;
                     shpa.AverageEarnings = filteredResponse.ExportVariableValues[309].Value.ToDecimal();
                     shpa.LeaveDates.From = filteredResponse.ExportVariableValues[310].Value.ToDateTime();
                     shpa.LeaveDates.To = filteredResponse.ExportVariableValues[311].Value.ToDateTime();
                     shpa.OpeningBalance = filteredResponse.ExportVariableValues[312].Value.ToDecimal();
-                    shpa.PayFrequency = StatutoryPayFrequency.Weekly;
+                    shpa.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
                     shpa.MatchingDate = filteredResponse.ExportVariableValues[313].Value.ToDateTime();
                     shpa.PlacementDate = filteredResponse.ExportVariableValues[314].Value.ToDateTime();
                     shpa.ExpectedPlacementDate = shpaExpectedPlacement;
@@ -348,12 +348,12 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 if (filteredResponse.ExportVariableValues[315].Value.ToDateTime() != DateTime.MinValue)
                 {
                     var bereavement = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
-                    bereavement.StatutoryLeaveType = StatutoryLeaveType.ParentalBereavementLeave;
+                    bereavement.StatutoryLeaveType = StatutoryLeaveType.Bereavement;
                     bereavement.AverageEarnings = filteredResponse.ExportVariableValues[316].Value.ToDecimal();
                     bereavement.LeaveDates.From = filteredResponse.ExportVariableValues[317].Value.ToDateTime();
                     bereavement.LeaveDates.To = filteredResponse.ExportVariableValues[318].Value.ToDateTime();
                     bereavement.OpeningBalance = filteredResponse.ExportVariableValues[319].Value.ToDecimal();
-                    bereavement.PayFrequency = StatutoryPayFrequency.Weekly;
+                    bereavement.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
                     bereavement.ChildDeathDate = filteredResponse.ExportVariableValues[320].Value.ToDateTime();
                 }
                 var sickBalance = filteredResponse.ExportVariableValues[373].Value.ToDecimal();
@@ -364,22 +364,22 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 if (sickBalance > 0 || sickStart != DateTime.MinValue)
                 {
                     var sick = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
-                    sick.StatutoryLeaveType = StatutoryLeaveType.SickLeave;
+                    sick.StatutoryLeaveType = StatutoryLeaveType.Sick;
                     sick.LeaveDates.From = sickStart;
                     sick.LeaveDates.To = filteredResponse.ExportVariableValues[372].Value.ToDateTime();
                     sick.OpeningBalance = sickBalance;
-                    sick.PayFrequency = StatutoryPayFrequency.Daily;
+                    sick.PayFrequency = StatutoryPayFrequency.DaysInPeriod;
                 }
                 var neonatalBornDate = filteredResponse.ExportVariableValues[377].Value.ToDateTime();
                 if (neonatalBornDate != DateTime.MinValue)
                 {
                     var neonatal = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
-                    neonatal.StatutoryLeaveType = StatutoryLeaveType.NeoNatalCare;
+                    neonatal.StatutoryLeaveType = StatutoryLeaveType.NeonatalCare;
                     neonatal.AverageEarnings = filteredResponse.ExportVariableValues[378].Value.ToDecimal();
                     neonatal.LeaveDates.From = filteredResponse.ExportVariableValues[379].Value.ToDateTime();
                     neonatal.LeaveDates.To = filteredResponse.ExportVariableValues[380].Value.ToDateTime();
                     neonatal.OpeningBalance = filteredResponse.ExportVariableValues[381].Value.ToDecimal();
-                    neonatal.PayFrequency = StatutoryPayFrequency.Weekly;
+                    neonatal.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
                     neonatal.NeonatalCareDate = filteredResponse.ExportVariableValues[382].Value.ToDateTime();
                     neonatal.BabyBornDate = neonatalBornDate;
 

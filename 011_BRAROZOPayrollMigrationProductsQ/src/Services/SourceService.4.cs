@@ -171,9 +171,9 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
                         // PopulatePayrollPeriod is called once per period block with the same
                         // offset, so it reads the same 7-value slice as the history fields above.
                         this.PopulatePayrollPeriod(
-                            payroll: commonEmployee.Payroll,
-                            quanelinPayrollExport: employeesExport,
-                            valueOffset: valueOffset);
+                            commonPayroll: commonEmployee.Payroll,
+                            getEmployeesExport: employeesExport,
+                            startIndex: valueOffset);
                     }
                 }
             }
@@ -310,10 +310,10 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
                             Reference1 = pension.ExportVariableValues[15].Value
                         };
 
-                        commonPensionFund.PayMethod = CommonAPI.PaymentMethod.Bank;
+                        commonPensionFund.PayMethod = CommonAPI.PaymentMethod.Bacs;
                         break;
                     default: // No bank account for this pension
-                        commonPensionFund.PayMethod = CommonAPI.PaymentMethod.Manual;
+                        commonPensionFund.PayMethod = CommonAPI.PaymentMethod.Cash;
                         break;
                 }
             }

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net.Http;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
-using BRAROZO.Payroll.Migration.CommonAPI.File;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.Products.Quanelin.Objects;
 using BRAROZO.Payroll.Migration.Products.Quanelin.Extensions;
@@ -34,7 +33,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
             {
                 // The employee is keyed by the numeric id in index 0, and a value that does not
                 // parse falls back to 0. Which record that returns depends on Item.
-                var commonEmployee = commonPayroll.Employees.Item(employee.ExportVariableValues[0].Value.ToInt(0));
+                var commonEmployee = commonPayroll.Employees.Item(employee.ExportVariableValues[0].Value.ToInt(0), true, true);
                 commonEmployee.Code = employee.ExportVariableValues[1].Value;
                 commonEmployee.EmployeeNo = employee.ExportVariableValues[1].Value;
                 commonEmployee.Forename = employee.ExportVariableValues[3].Value;

@@ -4,7 +4,6 @@ using System.Linq;
 using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.CommonAPI.Utilities;
 using BRAROZO.Payroll.Migration.Products.Quanelin.Extensions;
 using BRAROZO.Payroll.Migration.Products.Quanelin.Objects;
 
@@ -524,7 +523,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 {
                     // Periods start from the earliest pay date seen across all employees in this
                     // frequency, not from the start of the tax year.
-                    commonPayroll.GeneratePeriods(dtOldestDate, CommonPayroll.PayDateRecurrance.None, DayOfWeek.Monday, DayOfWeek.Friday);
+                    commonPayroll.GeneratePeriods(dtOldestDate, CommonPayroll.PayDateRecurrance.SameDate, DayOfWeek.Monday, DayOfWeek.Friday);
                 }
             }
             catch (Exception exception)

@@ -291,10 +291,10 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
         // L1 codes 24 and 25 are declared by tax year; every other code, including an unreadable
         // one (read as 0), is treated as P8D.
         int l1Code = getEmployeesExport.ExportVariableValues[i + 4].Value.ToInt(0);
-        BenefitDeclarationType declType = BenefitDeclarationType.P8D;
+        BenefitDeclarationType declType = BenefitDeclarationType.P11D;
         if ((l1Code == 24) || (l1Code == 25))
         {
-          declType = BenefitDeclarationType.TaxYear;
+          declType = BenefitDeclarationType.Paye;
         }
 
         CommonEmployeeBenefit commonEmployeeBenefit = new CommonEmployeeBenefit()

@@ -1,6 +1,5 @@
 using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
-using BRAROZO.Payroll.Migration.CommonAPI.Log;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.Products.Quanelin.Extensions;
 using BRAROZO.Payroll.Migration.Products.Quanelin.Objects;
@@ -23,13 +22,13 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
             switch (p11dCodeQuanelin)
             {
                 case "A":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.CompanyCar;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.AssetsTransferred;
                     // Descriptions must match exactly. An unmatched description sets the category
                     // but leaves AssetType untouched.
                     switch (p11dDescriptionQuanelin)
                     {
                         case "CARS":
-                            commonEmployeeBenefit.AssetType = BenefitDetailsAssetType.Car;
+                            commonEmployeeBenefit.AssetType = BenefitDetailsAssetType.Cars;
                             break;
                         case "PROPERTY":
                             commonEmployeeBenefit.AssetType = BenefitDetailsAssetType.Property;
@@ -46,25 +45,25 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                     break;
 
                 case "B1":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.CarFuel;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.PaymentsOnBehalf;
                     // For B1 the description selects a payment type. Unmatched text leaves
                     // PaymentType unchanged.
                     switch (p11dDescriptionQuanelin)
                     {
                         case "DOMESTIC BILLS":
-                            commonEmployeeBenefit.PaymentType = BenefitDetailsPaymentType.DomesticibleEmployer;
+                            commonEmployeeBenefit.PaymentType = BenefitDetailsPaymentType.DomesticBills;
                             break;
                         case "ACCOUNTANCY FEES":
-                            commonEmployeeBenefit.PaymentType = BenefitDetailsPaymentType.AccountancyEquivalent;
+                            commonEmployeeBenefit.PaymentType = BenefitDetailsPaymentType.AccountancyFees;
                             break;
                         case "PRIVATE EDUCATION":
                             commonEmployeeBenefit.PaymentType = BenefitDetailsPaymentType.PrivateEducation;
                             break;
                         case "PRIVATE CAR EXPENSES":
-                            commonEmployeeBenefit.PaymentType = BenefitDetailsPaymentType.PrivateCarExp;
+                            commonEmployeeBenefit.PaymentType = BenefitDetailsPaymentType.PrivateCarExpenses;
                             break;
                         case "SEASON TICKETS":
-                            commonEmployeeBenefit.PaymentType = BenefitDetailsPaymentType.SeasonTicket;
+                            commonEmployeeBenefit.PaymentType = BenefitDetailsPaymentType.SeasonTickets;
                             break;
                         case "Other":
                             commonEmployeeBenefit.PaymentType = BenefitDetailsPaymentType.Other;
@@ -73,35 +72,35 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                     break;
 
                 case "B2":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.VanFuel;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.UnborneTax;
                     break;
 
                 case "C":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.CarMileage;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.Vouchers;
                     break;
 
                 case "D":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.Car;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.Accommodation;
                     break;
 
                 case "E":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.Van;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.MileageAllowance;
                     break;
 
                 case "I":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.MedicalInsurance;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.Medical;
                     break;
 
                 case "J":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.Care;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.QualifyingRelocationExpenses;
                     break;
 
                 case "K":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.Low;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.Services;
                     break;
 
                 case "L":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.UseOfAsset;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.AssetsAtEmployeeDisposal;
                     // For L the description selects the use-of-asset type. Unmatched text leaves
                     // UseOfAssetType unchanged.
                     switch (p11dDescriptionQuanelin)
@@ -110,7 +109,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                             commonEmployeeBenefit.UseOfAssetType = BenefitDetailsUseOfAssetType.HolidayAccommodation;
                             break;
                         case "TIMESHARE ACCOMMODATION":
-                            commonEmployeeBenefit.UseOfAssetType = BenefitDetailsUseOfAssetType.TimeShareAccommodation;
+                            commonEmployeeBenefit.UseOfAssetType = BenefitDetailsUseOfAssetType.TimeshareAccommodation;
                             break;
                         case "AIRCRAFT":
                             commonEmployeeBenefit.UseOfAssetType = BenefitDetailsUseOfAssetType.Aircraft;
@@ -128,7 +127,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                     break;
 
                 case "M3":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.Class1Annex;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.OtherClass1AItems;
                     // M3 descriptions set Class1AType, and M4 descriptions below set
                     // NonClass1AType. Each code touches only its own sub-type.
                     switch (p11dDescriptionQuanelin)
@@ -140,7 +139,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                             commonEmployeeBenefit.Class1AType = BenefitDetailsClass1AType.EducationalAssitance;
                             break;
                         case "NON-QUALIFYING RELOCATION BEN":
-                            commonEmployeeBenefit.Class1AType = BenefitDetailsClass1AType.NonQualifyingRelocationBenefits;
+                            commonEmployeeBenefit.Class1AType = BenefitDetailsClass1AType.NonQualifyingRelocationBenefit;
                             break;
                         case "STOP LOSS CHARGES":
                             commonEmployeeBenefit.Class1AType = BenefitDetailsClass1AType.StopLossCharges;
@@ -152,17 +151,17 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                     break;
 
                 case "M4":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.NonClass1Annex;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.OtherNonClass1AItems;
                     switch (p11dDescriptionQuanelin)
                     {
                         case "SUBS AND PROFESSIONAL FEES":
-                            commonEmployeeBenefit.NonClass1AType = BenefitDetailsNonClass1AType.SubscriptionsAndProfessionalFees;
+                            commonEmployeeBenefit.NonClass1AType = BenefitDetailsNonClass1AType.SubscriptionsAndFees;
                             break;
                         case "NURSERY PLACES":
                             commonEmployeeBenefit.NonClass1AType = BenefitDetailsNonClass1AType.NurseryPlaces;
                             break;
                         case "EDUCATIONAL ASSISTANCE":
-                            commonEmployeeBenefit.NonClass1AType = BenefitDetailsNonClass1AType.EducationalAssistance;
+                            commonEmployeeBenefit.NonClass1AType = BenefitDetailsNonClass1AType.EducationalAssitance;
                             break;
                         case "LOANS WRITTEN OR WAIVED":
                             commonEmployeeBenefit.NonClass1AType = BenefitDetailsNonClass1AType.LoansWrittenOrWaived;
@@ -174,27 +173,27 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                     break;
 
                 case "M5":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.MultipleBenefit;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.DirectorTax;
                     break;
 
                 case "N1":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.Excluded;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.TravellingAndSubsistence;
                     break;
 
                 case "N2":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.Foreign;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.Entertainment;
                     break;
 
                 case "N4":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.Mileage;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.HomeTelephone;
                     break;
 
                 case "N5":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.Qualifying;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.NonQualifyingRelocationExpenses;
                     break;
 
                 case "N6":
-                    commonEmployeeBenefit.P11dCategory = P11dCategory.Travelling;
+                    commonEmployeeBenefit.P11dCategory = P11dCategory.OtherExpenses;
                     break;
             }
         }

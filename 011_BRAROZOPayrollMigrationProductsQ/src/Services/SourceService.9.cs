@@ -12,8 +12,7 @@ using BRAROZO.Payroll.Migration.Products.Quanelin.Objects;
 #endregion usings
 
 namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
-    [Serializable]
-    public class SourceService {
+    public partial class SourceService {
 
         private List<string> _adjustmentCodes = new List<string>();
         private Dictionary<int, int> _componentNumberToAdjustmentId =
@@ -22,11 +21,6 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
         private Dictionary<int, int> _deductionNumberToAdjustmentId =
             new Dictionary<int, int>();
 
-        /// <summary>
-        /// The maximum number of employees sent in a single car-details request.
-        /// </summary>
-        private const int _employeeBatchSize = 100;
-        
         private string _niLetters = "ABCDEFHIJKLMNSZVRTWQGYP";
         
         private string _payFrequencies = "";
@@ -40,15 +34,8 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
             }
         }
 
-        private IAPIAuditUpgrade _commonAudit;
-
         private Dictionary<string, GetEmployeesExport> _employeeNumberToCar =
             new Dictionary<string, GetEmployeesExport>();
-
-        private IConfig
-            _configuration;
-
-        private QuanelinGetAllEmployeesResponse _quanelinAllEmployees;
 
         #region Companies
 
@@ -122,7 +109,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
                     "Exception getting company details from " +
                     "Quanelin payroll number {0}. Exception message: {1}",
                     payrollNumber,
-                    e.GetAllExceptionMessages()), APIAuditLevel.Warn);
+                    e.GetAllExceptionMessages()), APIAuditLevel.Warning);
                 quanelinCompanyDetails = null;
             }
 
@@ -390,7 +377,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
                     "Exception getting company cars from " +
                     "Quanelin payroll number {0}. Exception message: {1}",
                     payrollNumber,
-                    e.GetAllExceptionMessages()), APIAuditLevel.Warn);
+                    e.GetAllExceptionMessages()), APIAuditLevel.Warning);
                 // Any failure, including a failure in a later batch, discards the rows from
                 // earlier batches. The caller then sees the same null as when nothing was found.
                 payrollWideEmployeesCarDetails = null;
@@ -478,7 +465,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
                     "Exception getting departments from " +
                     "Quanelin payroll number {0}. Exception message: {1}",
                     payrollNumber,
-                    e.GetAllExceptionMessages()), APIAuditLevel.Warn);
+                    e.GetAllExceptionMessages()), APIAuditLevel.Warning);
                 quanelinDepartments = null;
             }
 
@@ -516,7 +503,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
             _commonAudit = commonAudit;
             // The audit is written before the configuration is assigned, so nothing at this point
             // depends on _configuration.
-            _commonAudit.Add("Connected To Quanelin", APIAuditLevel.Info);
+            _commonAudit.Add("Connected To Quanelin", APIAuditLevel.Information);
             _configuration = config;
         }
 
@@ -600,7 +587,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
                 _commonAudit.Add(
                     "Exception getting collection of all payrolls " +
                     "from Quanelin. Exception message: " +
-                    e.GetAllExceptionMessages(), APIAuditLevel.Warn);
+                    e.GetAllExceptionMessages(), APIAuditLevel.Warning);
                 // A failure while listing payrolls stops the loop. Companies already added stay on
                 // commonProduct even though false is returned.
                 return false;
@@ -652,7 +639,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
                     "Exception getting tax year and payrun status " +
                     "from Quanelin payroll number {0}. Exception message: {1}",
                     payrollNumber,
-                    e.GetAllExceptionMessages()), APIAuditLevel.Warn);
+                    e.GetAllExceptionMessages()), APIAuditLevel.Warning);
                 quanelinCompanyDetails = null;
             }
 

@@ -76,7 +76,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                         var benefitType = car.ExportVariableValues[15].Value.ToInt(0);
                         // Any positive value marks the benefit as declared; a blank or non-numeric
                         // value parses as 0 and counts as not declared.
-                        carAllocation.BenefitDeclarationType = benefitType > 0 ? BenefitDeclarationType.Declared : BenefitDeclarationType.NotDeclared;
+                        carAllocation.BenefitDeclarationType = benefitType > 0 ? BenefitDeclarationType.Paye : BenefitDeclarationType.P11D;
                         carAllocation.CarContribution = car.ExportVariableValues[16].Value.ToDecimal();
                         // The source flag is inverted before it is stored, so a true source value
                         // means free fuel is not reinstated.
@@ -255,7 +255,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
 
                 // Every migrated component is set to a fixed value whatever its source calculation
                 // type.
-                newAdjustment.CalculationMethod = CalculationMethod.FixedValue;
+                newAdjustment.CalculationMethod = CalculationMethod.OnActualValue;
 
                 newAdjustment.IsNetToGross = componentPayrollObject.ExportVariableValues[7].Value.ToBool(); 
                 newAdjustment.BenefitInKind = componentPayrollObject.ExportVariableValues[8].Value.ToBool();
@@ -355,7 +355,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
 
                 newAdjustment.Multiplier = 1;
                 newAdjustment.MultiplierType = PayCodeMultiplierType.Cash;
-                newAdjustment.CalculationMethod = CalculationMethod.FixedValue;
+                newAdjustment.CalculationMethod = CalculationMethod.OnActualValue;
 
                 newAdjustment.IsNetToGross = false;
                 newAdjustment.BenefitInKind = false;

@@ -1,0 +1,171 @@
+// Stand-in for the Quanelin API, which can't be had here: a small HTTP server on 127.0.0.1 that
+// answers the payroll and employee calls from a folder holding payrolls.json and employees.json.
+// Each payroll and employee keeps its values by variable number ("310", or "3330:2" for a cross
+// reference); an export answers the values of the variables it asks for, in the order asked.
+// A payroll's "objects" lists, by base file type, the objects an export of that type returns.
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace QuanelinApi
+{
+    public class QuanelinApiServer : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly string _dataFolder;
+        private Thread _thread;
+
+        public QuanelinApiServer(int port, string dataFolder)
+        {
+            _dataFolder = dataFolder;
+            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        }
+
+        public static void Main(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.WriteLine("usage: QuanelinApi PORT DATAFOLDER");
+                return;
+            }
+            using (var server = new QuanelinApiServer(int.Parse(args[0]), args[1]))
+            {
+                server.Start();
+                Console.WriteLine($"Quanelin API stand-in on http://127.0.0.1:{args[0]}/ serving {args[1]}");
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+
+        public void Start()
+        {
+            _listener.Start();
+            _thread = new Thread(() =>
+            {
+                while (_listener.IsListening)
+                {
+                    try { Handle(_listener.GetContext()); }
+                    catch (HttpListenerException) { }
+                    catch (ObjectDisposedException) { }
+                }
+            }) { IsBackground = true };
+            _thread.Start();
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            var body = new StreamReader(context.Request.InputStream).ReadToEnd();
+            var path = context.Request.Url.AbsolutePath.Trim('/');
+            JToken answer = null;
+            try
+            {
+                var request = body.Length > 0 ? JObject.Parse(body) : new JObject();
+                switch (context.Request.HttpMethod + " " + path)
+                {
+                    case "GET payroll/GetAll":
+                        answer = new JObject { ["getAllPayrollsResponse"] = new JArray(Items("payrolls").Select(p => Without(p, "variables", "objects"))) };
+                        break;
+                    case "POST payroll":
+                        answer = ExportPayroll(request);
+                        break;
+                    case "POST employee/GetAll":
+                        answer = new JObject { ["getAllEmployeesResponse"] = new JArray(Employees(request, request).Select(e => Without(e, "variables", "status", "payrollNumber"))) };
+                        break;
+                    case "POST employee":
+                        answer = ExportEmployees(request);
+                        break;
+                }
+            }
+            catch (JsonException)
+            {
+            }
+
+            var bytes = Encoding.UTF8.GetBytes(answer?.ToString(Formatting.None) ?? "");
+            context.Response.StatusCode = answer == null ? 400 : 200;
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+
+        private JObject ExportPayroll(JObject request)
+        {
+            var payroll = Items("payrolls").FirstOrDefault(p => (long)p["payrollNumber"] == (long)request["payrollNumber"]);
+            var layout = (JObject)request["exportLayoutPayroll"];
+            if (payroll == null)
+                return new JObject { ["payrollNumber"] = request["payrollNumber"], ["successIndicator"] = false, ["errorMessage"] = "No such payroll." };
+
+            var objects = payroll["objects"]?[(string)layout["baseFileType"]] as JArray ?? new JArray(payroll["variables"] ?? new JObject());
+            return new JObject
+            {
+                ["payrollNumber"] = payroll["payrollNumber"],
+                ["successIndicator"] = true,
+                ["payrollObjects"] = new JArray(objects.Select(o => new JObject { ["exportVariableValues"] = Values((JObject)o, layout) }))
+            };
+        }
+
+        private JObject ExportEmployees(JObject request)
+        {
+            var layout = (JObject)request["exportLayout"];
+            var employees = Employees(request, new JObject { ["getLive"] = layout["includeLive"], ["getLeaver"] = layout["includeLeaver"], ["getArchived"] = layout["includeArchived"] }).ToList();
+            var wanted = (request["getEmployees"] as JArray)?.Select(e => (string)e["employeeNumber"]).ToList();
+            return new JObject
+            {
+                ["getEmployeesExport"] = new JArray(employees.Where(e => wanted == null || wanted.Contains((string)e["employeeNumber"])).Select(e => new JObject
+                {
+                    ["quanelinEmployeeID"] = e["quanelinEmployeeID"],
+                    ["employeeNumber"] = e["employeeNumber"],
+                    ["niNumber"] = e["niNumber"],
+                    ["dateOfBirth"] = e["dateOfBirth"],
+                    ["successIndicator"] = true,
+                    ["exportVariableValues"] = Values((JObject)e["variables"] ?? new JObject(), layout)
+                }))
+            };
+        }
+
+        /// <summary>
+        /// The employees of the request's payroll whose status the flags ask for.
+        /// </summary>
+        private System.Collections.Generic.IEnumerable<JObject> Employees(JObject request, JObject flags)
+        {
+            return Items("employees").Where(e => (long)e["payrollNumber"] == (long)request["payrollNumber"]
+                && ((string)e["status"] == "leaver" ? (bool?)flags["getLeaver"] == true
+                    : (string)e["status"] == "archived" ? (bool?)flags["getArchived"] == true
+                    : (bool?)flags["getLive"] != false));
+        }
+
+        private static JArray Values(JObject values, JObject layout)
+        {
+            return new JArray(((JArray)layout["exportVariables"]).Select(v =>
+            {
+                if (v.Type == JTokenType.Null)
+                    return new JObject { ["value"] = "" };
+                var key = (long)v["variableNumberXRef"] == 0 ? (string)v["variableNumber"] : $"{v["variableNumber"]}:{v["variableNumberXRef"]}";
+                return new JObject { ["value"] = (string)values[key] ?? "" };
+            }));
+        }
+
+        private JObject[] Items(string file)
+        {
+            return JArray.Parse(File.ReadAllText(Path.Combine(_dataFolder, file + ".json"))).Children<JObject>().ToArray();
+        }
+
+        private static JObject Without(JObject item, params string[] names)
+        {
+            var copy = (JObject)item.DeepClone();
+            foreach (var name in names)
+                copy.Remove(name);
+            return copy;
+        }
+
+        public void Dispose()
+        {
+            _listener.Stop();
+            _listener.Close();
+            _thread?.Join();
+        }
+    }
+}
