@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using QuanelinApi;
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Xunit;
@@ -9,7 +10,8 @@ using Xunit;
 namespace BRAROZO.Payroll.Migration.Tests
 {
     /// <summary>
-    /// Two Quanelin payrolls served by the Quanelin API stand-in, with Quanelin.config pointing at it.
+    /// Three Quanelin payrolls, one with two employees, served by the Quanelin API stand-in, with
+    /// Quanelin.config pointing at it.
     /// </summary>
     public sealed class QuanelinStandIn : IDisposable
     {
@@ -18,8 +20,9 @@ namespace BRAROZO.Payroll.Migration.Tests
         public QuanelinStandIn()
         {
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "quanelin-" + Guid.NewGuid())).FullName;
-            File.WriteAllText(Path.Combine(folder, "payrolls.json"), new JArray(Payroll(1, "Hazel Print", 1, "2025"), Payroll(2, "Ivy Cafe", 1, "2024"), Payroll(3, "Juniper Farm", 0, "2025")).ToString());
-            File.WriteAllText(Path.Combine(folder, "employees.json"), "[]");
+            var data = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Quanelin.json")));
+            File.WriteAllText(Path.Combine(folder, "payrolls.json"), data["payrolls"].ToString());
+            File.WriteAllText(Path.Combine(folder, "employees.json"), data["employees"].ToString());
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -29,19 +32,17 @@ namespace BRAROZO.Payroll.Migration.Tests
             _server.Start();
         }
 
-        private static JObject Payroll(int number, string name, int importExport, string taxYear) => new JObject
-        {
-            ["payrollNumber"] = number, ["payrollName"] = name, ["payrollImportExportSetting"] = importExport,
-            ["variables"] = new JObject { ["5450"] = taxYear }
-        };
-
         public void Dispose() => _server.Dispose();
     }
 
-    public class QuanelinTests : IClassFixture<QuanelinStandIn>
+    [Collection("Stand-ins")]
+    public class QuanelinTests : IClassFixture<QuanelinStandIn>, IClassFixture<TeltatroStandIn>
     {
-        public QuanelinTests(QuanelinStandIn standIn)
+        private readonly TeltatroStandIn _teltatro;
+
+        public QuanelinTests(QuanelinStandIn quanelin, TeltatroStandIn teltatro)
         {
+            _teltatro = teltatro;
         }
 
         [Fact]
@@ -52,6 +53,22 @@ namespace BRAROZO.Payroll.Migration.Tests
             Assert.Contains("1\tHazel Print", output);
             Assert.DoesNotContain("Ivy Cafe", output);
             Assert.DoesNotContain("Juniper Farm", output);
+        }
+
+        [Fact]
+        public void UpgradeMigratesThePayrollsEmployees()
+        {
+            var (exitCode, output) = ProgramTests.Run("upgrade", "--product", "Quanelin", "--company", "Hazel Print", "--email", TeltatroStandIn.Email, "--apikey", TeltatroStandIn.ApiKey);
+            Assert.True(exitCode == 0, output);
+
+            var store = _teltatro.Server.Store();
+            var employer = store.Properties().Single(p => p.Name.Split('/').Length == 2 && (string)p.Value["name"] == "Hazel Print").Name;
+            var employees = store.Properties().Where(p => p.Name.StartsWith(employer + "/employees/") && p.Name.Split('/').Length == 4).Select(p => p.Value).ToList();
+            var nia = employees.Single(e => (string)e["employmentDetails"]["payrollCode"] == "H01");
+            Assert.Equal("Evans", (string)nia["personalDetails"]["lastName"]);
+            Assert.Equal(2400m, (decimal)nia["payOptions"]["payAmount"]);
+            Assert.Equal("1257L", (string)nia["payOptions"]["taxAndNi"]["taxCode"]);
+            Assert.Equal("BR", (string)employees.Single(e => (string)e["employmentDetails"]["payrollCode"] == "H02")["payOptions"]["taxAndNi"]["taxCode"]);
         }
     }
 }

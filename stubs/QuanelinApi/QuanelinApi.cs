@@ -2,7 +2,8 @@
 // answers the payroll and employee calls from a folder holding payrolls.json and employees.json.
 // Each payroll and employee keeps its values by variable number ("310", or "3330:2" for a cross
 // reference); an export answers the values of the variables it asks for, in the order asked.
-// A payroll's "objects" lists, by base file type, the objects an export of that type returns.
+// A payroll's "objects" lists, by base file type, the objects an export of that type returns. An
+// item's "blank" is the value its unset variables answer (the API gives "0000-00-00" for a blank date).
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -67,13 +68,13 @@ namespace QuanelinApi
                 switch (context.Request.HttpMethod + " " + path)
                 {
                     case "GET payroll/GetAll":
-                        answer = new JObject { ["getAllPayrollsResponse"] = new JArray(Items("payrolls").Select(p => Without(p, "variables", "objects"))) };
+                        answer = new JObject { ["getAllPayrollsResponse"] = new JArray(Items("payrolls").Select(p => Without(p, "variables", "objects", "blank"))) };
                         break;
                     case "POST payroll":
                         answer = ExportPayroll(request);
                         break;
                     case "POST employee/GetAll":
-                        answer = new JObject { ["getAllEmployeesResponse"] = new JArray(Employees(request, request).Select(e => Without(e, "variables", "status", "payrollNumber"))) };
+                        answer = new JObject { ["getAllEmployeesResponse"] = new JArray(Employees(request, request).Select(e => Without(e, "variables", "status", "payrollNumber", "blank"))) };
                         break;
                     case "POST employee":
                         answer = ExportEmployees(request);
@@ -103,7 +104,7 @@ namespace QuanelinApi
             {
                 ["payrollNumber"] = payroll["payrollNumber"],
                 ["successIndicator"] = true,
-                ["payrollObjects"] = new JArray(objects.Select(o => new JObject { ["exportVariableValues"] = Values((JObject)o, layout) }))
+                ["payrollObjects"] = new JArray(objects.Select(o => new JObject { ["exportVariableValues"] = Values((JObject)o, layout, (string)payroll["blank"]) }))
             };
         }
 
@@ -121,7 +122,7 @@ namespace QuanelinApi
                     ["niNumber"] = e["niNumber"],
                     ["dateOfBirth"] = e["dateOfBirth"],
                     ["successIndicator"] = true,
-                    ["exportVariableValues"] = Values((JObject)e["variables"] ?? new JObject(), layout)
+                    ["exportVariableValues"] = Values((JObject)e["variables"] ?? new JObject(), layout, (string)e["blank"])
                 }))
             };
         }
@@ -137,14 +138,14 @@ namespace QuanelinApi
                     : (bool?)flags["getLive"] != false));
         }
 
-        private static JArray Values(JObject values, JObject layout)
+        private static JArray Values(JObject values, JObject layout, string blank)
         {
             return new JArray(((JArray)layout["exportVariables"]).Select(v =>
             {
                 if (v.Type == JTokenType.Null)
-                    return new JObject { ["value"] = "" };
+                    return new JObject { ["value"] = blank ?? "" };
                 var key = (long)v["variableNumberXRef"] == 0 ? (string)v["variableNumber"] : $"{v["variableNumber"]}:{v["variableNumberXRef"]}";
-                return new JObject { ["value"] = (string)values[key] ?? "" };
+                return new JObject { ["value"] = (string)values[key] ?? blank ?? "" };
             }));
         }
 
