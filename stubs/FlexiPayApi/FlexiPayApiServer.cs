@@ -1,29 +1,23 @@
 // Stand-in for the FlexiPay online API, which can't be had here: a small HTTP server on 127.0.0.1
 // that serves the company data of a folder of JSON files (one folder a directory, one file a
 // resource), filtered by the path and query as the API does, to a Bearer token it was started with.
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
-using System.Threading;
 
 namespace FlexiPayApi
 {
-    public class FlexiPayApiServer : IDisposable
+    public class FlexiPayApiServer : StandIns.JsonStandInServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly string _dataFolder;
         private readonly string _authorization;
-        private Thread _thread;
 
-        public FlexiPayApiServer(int port, string token, string dataFolder)
+        public FlexiPayApiServer(int port, string token, string dataFolder) : base(port)
         {
             _dataFolder = dataFolder;
             _authorization = "Bearer " + token;
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         }
 
         public static void Main(string[] args)
@@ -33,40 +27,13 @@ namespace FlexiPayApi
                 Console.WriteLine("usage: FlexiPayApi PORT TOKEN DATAFOLDER");
                 return;
             }
-            using (var server = new FlexiPayApiServer(int.Parse(args[0]), args[1], args[2]))
-            {
-                server.Start();
-                Console.WriteLine($"FlexiPay API stand-in on http://127.0.0.1:{args[0]}/ serving {args[2]}");
-                Thread.Sleep(Timeout.Infinite);
-            }
+            Serve(new FlexiPayApiServer(int.Parse(args[0]), args[1], args[2]), $"FlexiPay API stand-in on http://127.0.0.1:{args[0]}/ serving {args[2]}");
         }
 
-        public void Start()
+        protected override int Respond(HttpListenerRequest request, out JToken answer)
         {
-            _listener.Start();
-            _thread = new Thread(() =>
-            {
-                while (_listener.IsListening)
-                {
-                    try { Handle(_listener.GetContext()); }
-                    catch (HttpListenerException) { }
-                    catch (ObjectDisposedException) { }
-                }
-            }) { IsBackground = true };
-            _thread.Start();
-        }
-
-        private void Handle(HttpListenerContext context)
-        {
-            var request = context.Request;
-            JToken answer = null;
-            int status = request.Headers["Authorization"] != _authorization ? 401 : Answer(request, out answer);
-
-            var bytes = Encoding.UTF8.GetBytes(answer?.ToString(Formatting.None) ?? "");
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            answer = null;
+            return request.Headers["Authorization"] != _authorization ? 401 : Answer(request, out answer);
         }
 
         /// <summary>
@@ -100,13 +67,6 @@ namespace FlexiPayApi
             else
                 answer = new JArray(items);
             return answer == null ? 404 : 200;
-        }
-
-        public void Dispose()
-        {
-            _listener.Stop();
-            _listener.Close();
-            _thread?.Join();
         }
     }
 }

@@ -10,21 +10,16 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
-using System.Threading;
 
 namespace QuanelinApi
 {
-    public class QuanelinApiServer : IDisposable
+    public class QuanelinApiServer : StandIns.JsonStandInServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly string _dataFolder;
-        private Thread _thread;
 
-        public QuanelinApiServer(int port, string dataFolder)
+        public QuanelinApiServer(int port, string dataFolder) : base(port)
         {
             _dataFolder = dataFolder;
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         }
 
         public static void Main(string[] args)
@@ -34,38 +29,18 @@ namespace QuanelinApi
                 Console.WriteLine("usage: QuanelinApi PORT DATAFOLDER");
                 return;
             }
-            using (var server = new QuanelinApiServer(int.Parse(args[0]), args[1]))
-            {
-                server.Start();
-                Console.WriteLine($"Quanelin API stand-in on http://127.0.0.1:{args[0]}/ serving {args[1]}");
-                Thread.Sleep(Timeout.Infinite);
-            }
+            Serve(new QuanelinApiServer(int.Parse(args[0]), args[1]), $"Quanelin API stand-in on http://127.0.0.1:{args[0]}/ serving {args[1]}");
         }
 
-        public void Start()
+        protected override int Respond(HttpListenerRequest httpRequest, out JToken answer)
         {
-            _listener.Start();
-            _thread = new Thread(() =>
-            {
-                while (_listener.IsListening)
-                {
-                    try { Handle(_listener.GetContext()); }
-                    catch (HttpListenerException) { }
-                    catch (ObjectDisposedException) { }
-                }
-            }) { IsBackground = true };
-            _thread.Start();
-        }
-
-        private void Handle(HttpListenerContext context)
-        {
-            var body = new StreamReader(context.Request.InputStream).ReadToEnd();
-            var path = context.Request.Url.AbsolutePath.Trim('/');
-            JToken answer = null;
+            var body = new StreamReader(httpRequest.InputStream).ReadToEnd();
+            var path = httpRequest.Url.AbsolutePath.Trim('/');
+            answer = null;
             try
             {
                 var request = body.Length > 0 ? JObject.Parse(body) : new JObject();
-                switch (context.Request.HttpMethod + " " + path)
+                switch (httpRequest.HttpMethod + " " + path)
                 {
                     case "GET payroll/GetAll":
                         answer = new JObject { ["getAllPayrollsResponse"] = new JArray(Items("payrolls").Select(p => Without(p, "variables", "objects", "blank"))) };
@@ -85,11 +60,7 @@ namespace QuanelinApi
             {
             }
 
-            var bytes = Encoding.UTF8.GetBytes(answer?.ToString(Formatting.None) ?? "");
-            context.Response.StatusCode = answer == null ? 400 : 200;
-            context.Response.ContentType = "application/json";
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            return answer == null ? 400 : 200;
         }
 
         private JObject ExportPayroll(JObject request)
@@ -160,13 +131,6 @@ namespace QuanelinApi
             foreach (var name in names)
                 copy.Remove(name);
             return copy;
-        }
-
-        public void Dispose()
-        {
-            _listener.Stop();
-            _listener.Close();
-            _thread?.Join();
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Teltatro online payroll API, which can't be had here: a small HTTP server on
 // 127.0.0.1 that checks the API key, stores what is posted and put, and answers reads from that store.
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -8,22 +7,18 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading;
 
 namespace TeltatroApi
 {
-    public class TeltatroApiServer : IDisposable
+    public class TeltatroApiServer : StandIns.JsonStandInServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly string _authorization;
         private readonly Dictionary<string, JToken> _store = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
-        private Thread _thread;
 
-        public TeltatroApiServer(int port, string apiKey, string email)
+        public TeltatroApiServer(int port, string apiKey, string email) : base(port)
         {
             _authorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("MigrationTool:" + apiKey));
             _store["account"] = new JObject { ["emailAddress"] = email };
-            _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         }
 
         public static void Main(string[] args)
@@ -33,27 +28,7 @@ namespace TeltatroApi
                 Console.WriteLine("usage: TeltatroApi PORT APIKEY EMAIL");
                 return;
             }
-            using (var server = new TeltatroApiServer(int.Parse(args[0]), args[1], args[2]))
-            {
-                server.Start();
-                Console.WriteLine($"Teltatro API stand-in on http://127.0.0.1:{args[0]}/ (GET /_store shows what it holds)");
-                Thread.Sleep(Timeout.Infinite);
-            }
-        }
-
-        public void Start()
-        {
-            _listener.Start();
-            _thread = new Thread(() =>
-            {
-                while (_listener.IsListening)
-                {
-                    try { Handle(_listener.GetContext()); }
-                    catch (HttpListenerException) { }
-                    catch (ObjectDisposedException) { }
-                }
-            }) { IsBackground = true };
-            _thread.Start();
+            Serve(new TeltatroApiServer(int.Parse(args[0]), args[1], args[2]), $"Teltatro API stand-in on http://127.0.0.1:{args[0]}/ (GET /_store shows what it holds)");
         }
 
         /// <summary>
@@ -65,29 +40,18 @@ namespace TeltatroApi
                 return new JObject(_store.Select(item => new JProperty(item.Key, item.Value.DeepClone())));
         }
 
-        private void Handle(HttpListenerContext context)
+        protected override int Respond(HttpListenerRequest request, out JToken answer)
         {
-            var request = context.Request;
-            int status;
-            JToken answer;
             if (request.Headers["Authorization"] != _authorization)
             {
-                status = 401;
                 answer = new JObject { ["error"] = "Unauthorized" };
-            }
-            else
-            {
-                var path = request.Url.AbsolutePath.Trim('/');
-                string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
-                lock (_store)
-                    status = Answer(request.HttpMethod, path, body.Length == 0 ? null : JToken.Parse(body), out answer);
+                return 401;
             }
 
-            var bytes = Encoding.UTF8.GetBytes(answer?.ToString(Formatting.None) ?? "");
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            var path = request.Url.AbsolutePath.Trim('/');
+            string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
+            lock (_store)
+                return Answer(request.HttpMethod, path, body.Length == 0 ? null : JToken.Parse(body), out answer);
         }
 
         private int Answer(string method, string path, JToken body, out JToken answer)
@@ -149,13 +113,6 @@ namespace TeltatroApi
         {
             var prefix = collection + "/";
             return _store.Keys.Where(key => key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) && key.IndexOf('/', prefix.Length) < 0).ToList();
-        }
-
-        public void Dispose()
-        {
-            _listener.Stop();
-            _listener.Close();
-            _thread?.Join();
         }
     }
 }
