@@ -5,8 +5,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace BRAROZO.Payroll.Migration.Tests
@@ -34,10 +32,7 @@ namespace BRAROZO.Payroll.Migration.Tests
                 ["addition"] = new JArray(new JObject { ["system_code"] = false, ["name"] = "Bonus", ["period_value_field"] = new JObject { ["display_name"] = "Bonus payment", ["short_name"] = "BONUS" }, ["taxable"] = true, ["subject_to_ni"] = true, ["pension_calculated"] = false })
             });
             Write(directory, "employees", Employee(1, "1", "Ann", "Smith", 2500m, "1257L", 10000m, 1200m), Employee(1, "2", "Bob", "Jones", 3100m, "BR", 12400m, 2480m), Employee(2, "7", "Cara", "Brown", 1800m, "1257L", 7200m, 500m), UnknownPayGroup(Employee(1, "9", "Dan", "Gray", 900m, "1257L", 3600m, 0m)));
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = TeltatroStandIn.FreePort();
             File.WriteAllText("FlexiPay.config", new JObject { ["SourceInstallLocation"] = $"http://127.0.0.1:{port}/", ["TaxYear"] = 2025, ["SkipPayCodes"] = false }.ToString());
             _server = new FlexiPayApiServer(port, Token, folder);
             _server.Start();

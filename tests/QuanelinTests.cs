@@ -3,8 +3,6 @@ using QuanelinApi;
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace BRAROZO.Payroll.Migration.Tests
@@ -23,10 +21,7 @@ namespace BRAROZO.Payroll.Migration.Tests
             var data = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Quanelin.json")));
             File.WriteAllText(Path.Combine(folder, "payrolls.json"), data["payrolls"].ToString());
             File.WriteAllText(Path.Combine(folder, "employees.json"), data["employees"].ToString());
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = TeltatroStandIn.FreePort();
             File.WriteAllText("Quanelin.config", new JObject { ["SourceInstallLocation"] = $"http://127.0.0.1:{port}/", ["TaxYear"] = 2025 }.ToString());
             _server = new QuanelinApiServer(port, folder);
             _server.Start();

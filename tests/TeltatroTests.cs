@@ -24,13 +24,22 @@ namespace BRAROZO.Payroll.Migration.Tests
 
         public TeltatroStandIn()
         {
+            var port = TeltatroStandIn.FreePort();
+            File.WriteAllText("Teltatro.config", $"{{\"Environment\": \"Custom\", \"CustomApiUrl\": \"http://127.0.0.1:{port}/\"}}");
+            Server = new TeltatroApiServer(port, ApiKey, Email);
+            Server.Start();
+        }
+
+        /// <summary>
+        /// A port of this machine that nothing listens on, for a stand-in to take.
+        /// </summary>
+        public static int FreePort()
+        {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            File.WriteAllText("Teltatro.config", $"{{\"Environment\": \"Custom\", \"CustomApiUrl\": \"http://127.0.0.1:{port}/\"}}");
-            Server = new TeltatroApiServer(port, ApiKey, Email);
-            Server.Start();
+            return port;
         }
 
         public void Dispose() => Server.Dispose();
