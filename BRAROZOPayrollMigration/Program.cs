@@ -106,6 +106,7 @@ namespace BRAROZO.Payroll.Migration
             }
 
             productAPI.Product.LoginUserId = loginUserId;
+            productAPI.Product.SqlDatabasePassword = Option(options, "password");
             productAPI.Product.SourceInstallLocation = configuration.SourceInstallLocation;
             if (!productAPI.Product.Get(productAPI))
             {

@@ -727,7 +727,8 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         None,
         Contingency,
         Bacs,
-        DirectDebit
+        DirectDebit,
+        Cheque
     }
 
     public enum StatutoryPayFrequency

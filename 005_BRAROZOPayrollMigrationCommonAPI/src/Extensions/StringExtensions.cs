@@ -22,6 +22,15 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Extensions
         return key?.GetValue(valueName) as string;
     }
 
+    /// <summary>
+    /// A text value of a key under HKEY_LOCAL_MACHINE, or null where the key or the value is missing.
+    /// </summary>
+    public static string LocalMachineRegistryValueString(this string keyPath, string valueName)
+    {
+      using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyPath))
+        return key?.GetValue(valueName) as string;
+    }
+
     public static bool IsBlank(this string value)
     {
       return string.IsNullOrWhiteSpace(value);

@@ -19,8 +19,8 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ
         #region Overrides
 
         public override string ProductName => "Earnie IQ";
-        public override AuthenticationMethod AuthMethod => AuthenticationMethod.source;
-        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.Server;
+        public override AuthenticationMethod AuthMethod => AuthenticationMethod.UsernameAndPassword;
+        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.DataFileStorage;
         public override bool CanHaveBlankUsername => false;
         public override bool CanHaveBlankPassword => false;
 

@@ -163,7 +163,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
         /// This relies on OpenReader having set reader. If the connection is closed, reader stays
         /// null and HasRows throws.
         /// </summary>
-        public static T ReadValueQuery<T>(SqlConnection connection, string sql, string fieldName)
+        public static T ReadValueQuery<T>(this SqlConnection connection, string sql, string fieldName)
         {
             SqlDataReader reader = null;
             T returnVal = default(T);
@@ -177,7 +177,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
             reader.Close();
             return returnVal;
         }
-        public static bool HasRows(SqlConnection connection, string sql)
+        public static bool HasRows(this SqlConnection connection, string sql)
         {
             SqlDataReader reader = null;
 

@@ -42,9 +42,9 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
             switch (input)
             {
                 case eIQPaymentMethod.Bacs:
-                    return PaymentMethod.Electronic;
+                    return PaymentMethod.Bacs;
                 case eIQPaymentMethod.BankCredit:
-                    return PaymentMethod.Automate;
+                    return PaymentMethod.Credit;
                 case eIQPaymentMethod.Cash:
                     return PaymentMethod.Cash;
                 case eIQPaymentMethod.Cheque:
@@ -61,13 +61,13 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
         public static HoursNormallyWorked ToHoursNormallyWorked(this decimal hoursWorked)
         {
             decimal hours = hoursWorked;
-            if (hours == 0) return HoursNormallyWorked.Other;
+            if (hours == 0) return HoursNormallyWorked.NotRegular;
 
-            if (hours < 16) return HoursNormallyWorked.Below16Hours;
-            if (hours < 24) return HoursNormallyWorked.Between16And24Hours;
-            if (hours < 30) return HoursNormallyWorked.Between24and30Hours;
+            if (hours < 16) return HoursNormallyWorked.LessThan16;
+            if (hours < 24) return HoursNormallyWorked.MoreThan16;
+            if (hours < 30) return HoursNormallyWorked.MoreThan24;
 
-            return HoursNormallyWorked.Above30Hours;
+            return HoursNormallyWorked.MoreThan30;
         }
 
         /// <summary>
@@ -127,29 +127,29 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
             switch (input)
             {
                 case SourceService.AttachmentOrderType.CommCharge1992:
-                    return AttachmentOrderType.CouncilTax;
+                    return AttachmentOrderType.Ctaeo;
                 case SourceService.AttachmentOrderType.CouncilTaxEW:
-                    return AttachmentOrderType.Ctax20072012;
+                    return AttachmentOrderType.Ctaeo;
                 case SourceService.AttachmentOrderType.CouncilTaxWales:
-                    return AttachmentOrderType.CommChargeCivilJail;
+                    return AttachmentOrderType.CcPre92;
                 case SourceService.AttachmentOrderType.CSA:
-                    return AttachmentOrderType.CSA;
+                    return AttachmentOrderType.Csa;
                 case SourceService.AttachmentOrderType.CSA2012:
-                    return AttachmentOrderType.CSA2012;
+                    return AttachmentOrderType.Csa2012;
                 case SourceService.AttachmentOrderType.DEA:
-                    return AttachmentOrderType.DEA;
+                    return AttachmentOrderType.Dea;
                 case SourceService.AttachmentOrderType.DEAHigh:
-                    return AttachmentOrderType.DEAHigherRate;
+                    return AttachmentOrderType.DeaHigher;
                 case SourceService.AttachmentOrderType.DEAFixed:
-                    return AttachmentOrderType.DEAHigherRateFixed;
+                    return AttachmentOrderType.DeaFixed;
                 case SourceService.AttachmentOrderType.EarningsArrestScotland:
-                    return AttachmentOrderType.EarningsArrestScotland;
+                    return AttachmentOrderType.Ea;
                 case SourceService.AttachmentOrderType.Fine:
-                    return AttachmentOrderType.Penalty;
+                    return AttachmentOrderType.Mcaeo;
                 case SourceService.AttachmentOrderType.PriorityOrder:
-                    return AttachmentOrderType.MagsOrder;
+                    return AttachmentOrderType.Mcaeo;
                 default:
-                    return AttachmentOrderType.Unknown;
+                    return AttachmentOrderType.AeoNp;
             }
         }
 
@@ -168,7 +168,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
                 case "Hours":
                     return HolidayPeriodType.Hours;
                 case "AccrualMoney":
-                    return HolidayPeriodType.AccrualMoney;
+                    return HolidayPeriodType.AccrualAmount;
                 case "AccrualDays":
                     return HolidayPeriodType.AccrualDays;
                 case "AccrualHours":
@@ -198,7 +198,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
             }
 
             // for eIQ "Not Specified Or Registered Civil Partner"
-            return MaritalStatus.None;
+            return MaritalStatus.Unknown;
 
         }
 
@@ -211,14 +211,14 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
             switch (expatDeclaration)
             {
                 case "A":
-                    return OverseasSecondmentStatus.PartOneA;
+                    return OverseasSecondmentStatus.MoreThan183Days;
                 case "B":
-                    return OverseasSecondmentStatus.PartOneB;
+                    return OverseasSecondmentStatus.LessThan183Days;
                 case "C":
-                    return OverseasSecondmentStatus.PartOneC;
+                    return OverseasSecondmentStatus.BothInAndOutOfUK;
             }
 
-            return OverseasSecondmentStatus.PartOneA;
+            return OverseasSecondmentStatus.MoreThan183Days;
 
         }
 
@@ -253,13 +253,13 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
             switch (input)
             {
                 case 20:
-                    return CISTaxStatus.GrossUnderDirect;
+                    return CISTaxStatus.Gross;
                 case 22:
-                    return CISTaxStatus.NetDiscretionary;
+                    return CISTaxStatus.NetOfStandardDeduction;
                 case 21:
-                    return CISTaxStatus.GrossDiscretionary;
+                    return CISTaxStatus.Gross;
                 default:
-                    return CISTaxStatus.GrossUnderDirect;
+                    return CISTaxStatus.Gross;
             }
         }
 
@@ -268,15 +268,15 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
             switch (calculationBasis)
             {
                 case AdjustmentCalculationBasis.OnActualValue:
-                    return CalculationMethod.MoneyValue;
+                    return CalculationMethod.OnActualValue;
                 case AdjustmentCalculationBasis.PercentageHierarchical:
-                    return CalculationMethod.Percentage;
+                    return CalculationMethod.PercentageHierarchical;
                 case AdjustmentCalculationBasis.PercentageOfSpecified:
                     return CalculationMethod.PercentageOfSpecified;
                 case AdjustmentCalculationBasis.DisplayOnlyRatePerUnit:
-                    return CalculationMethod.OneOffUnitCalc;
+                    return CalculationMethod.DisplayOnlyRatePerUnit;
                 case AdjustmentCalculationBasis.BasedOnPreviousDisplayedRate:
-                    return CalculationMethod.BasedOnDisplayOnlyRate;
+                    return CalculationMethod.BasedOnPreviousDisplayedRate;
                 case AdjustmentCalculationBasis.SSPContra:
                     return CalculationMethod.SSPContra;
                 case AdjustmentCalculationBasis.ValueTimesPeriodsPaid:
@@ -286,7 +286,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
                 case AdjustmentCalculationBasis.Programmable:
                     return CalculationMethod.Programmable;
                 default:
-                    return CalculationMethod.MoneyValue;
+                    return CalculationMethod.OnActualValue;
             }
         }
 
@@ -334,10 +334,10 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
                 case PostponementType.Days:  return BRAROZO.Payroll.Migration.CommonAPI.DeferralPeriod.Days;
                 case PostponementType.Weeks: return BRAROZO.Payroll.Migration.CommonAPI.DeferralPeriod.Weeks;
                 case PostponementType.Months:  return BRAROZO.Payroll.Migration.CommonAPI.DeferralPeriod.Months;
-                case PostponementType.NextPeriod: return BRAROZO.Payroll.Migration.CommonAPI.DeferralPeriod.NextPeriod;
-                case PostponementType.NextPlusOne: return BRAROZO.Payroll.Migration.CommonAPI.DeferralPeriod.NextPlusOne;
-                case PostponementType.NextPlusTwo: return BRAROZO.Payroll.Migration.CommonAPI.DeferralPeriod.NextPlusTwo;
-                default: return DeferralPeriod.Unknown;
+                case PostponementType.NextPeriod: return BRAROZO.Payroll.Migration.CommonAPI.DeferralPeriod.StartofNextPayPeriod;
+                case PostponementType.NextPlusOne: return BRAROZO.Payroll.Migration.CommonAPI.DeferralPeriod.StartofNextPayPeriodPlusOne;
+                case PostponementType.NextPlusTwo: return BRAROZO.Payroll.Migration.CommonAPI.DeferralPeriod.StartofNextPayPeriodPlusTwo;
+                default: return DeferralPeriod.None;
             }
         }
 
@@ -354,10 +354,10 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
         {
             switch (monthlyCalendarPayDay)
             {
-                case 1: return PaymentDateType.First;
-                case 2: return PaymentDateType.Second;
-                case 3: return PaymentDateType.Third;
-                default: return PaymentDateType.None;
+                case 1: return PaymentDateType.Start;
+                case 2: return PaymentDateType.SecondXxxday;
+                case 3: return PaymentDateType.ThirdXxxday;
+                default: return PaymentDateType.SameDate;
             }
         }
 
@@ -387,9 +387,9 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
             switch (PayMethod)
             {
                 case "0":
-                    return PaymentMethod.Electronic;
+                    return PaymentMethod.Bacs;
                 case "1":
-                    return PaymentMethod.BACSValueAdded;
+                    return PaymentMethod.Bacs;
                 case "2":
                     return PaymentMethod.Cash;
                 case "3":

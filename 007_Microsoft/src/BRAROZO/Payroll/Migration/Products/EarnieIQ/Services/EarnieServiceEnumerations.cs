@@ -89,6 +89,14 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
    }
 
    /// <summary>
+   /// Enumeration of possible Adjustment Cleardown settings (the ClearDown column)
+   /// </summary>
+   public enum AdjustmentCleardown
+   {
+      Annually = 0
+   }
+
+   /// <summary>
    /// Enumeration of possible Adjustment Types
    /// </summary>
    public enum AdjustmentType

@@ -8,7 +8,6 @@ using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.CommonAPI.Payroll.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.PayrollShared;
 using BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions;
 

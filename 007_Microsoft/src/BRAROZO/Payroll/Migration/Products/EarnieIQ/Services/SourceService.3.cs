@@ -248,7 +248,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
                         Message =
                             $"Employee [{employee.Code}] has Pension information that can not be migrated. This information will need to be manually added into [NextGenName]. Please see upgrade guide for more information.".ReplaceProductNames(),
                         Level = APIAuditLevel.Warning,
-                        HelpCentreCategory = HelpCentreCategory.PayAndReport
+                        HelpCentreCategory = HelpCentreCategory.Pensions
                     });
                     // This returns true so the reader loop continues with the other employees.
                     return true;
@@ -268,7 +268,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
                 employee.PensionDetails.MemberOfQualifyingScheme = dataReader.Read<bool>("MemberOfQualScheme", false);
                 employee.PensionDetails.WorksOutsideUK = dataReader.Read<bool>("WorksOutsideUK", false);
                 employee.PensionDetails.EmployeeIsExempt =
-                    employee.PensionDetails.AutoEnrolmentStatus == AEWorkerStatus.Exempt;
+                    employee.PensionDetails.AutoEnrolmentStatus == AEWorkerStatus.Exclude;
                 employee.PensionDetails.WorkerGroupName =
                     dataReader.Read<string>("WorkerGroupName", null);
             }
@@ -300,7 +300,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
             switch (workerStatus)
             {
                 case EIQAEWorkerStatus.None:
-                    return AEWorkerStatus.None;
+                    return AEWorkerStatus.NotSet;
 
                 case EIQAEWorkerStatus.EligibleJobHolder:
                     return AEWorkerStatus.EligibleJobHolder;
@@ -314,11 +314,11 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
                 // The source status "ExcludedFromAE" becomes Exempt, and EmployeeIsExempt is
                 // derived from it.
                 case EIQAEWorkerStatus.ExcludedFromAE:
-                    return AEWorkerStatus.Exempt;
+                    return AEWorkerStatus.Exclude;
             }
             // Any value with no case here, including undefined integers cast from the database,
             // maps to None.
-            return AEWorkerStatus.None;
+            return AEWorkerStatus.NotSet;
         }
 
         private bool PopulateEmployeeAEPensionContributions(CommonPayroll commonPayroll)

@@ -160,7 +160,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 				commonEmployeeAttachment.Notes = dataReader.Read<string>("Description");
 				// Only debt attachments and other deductions are paid by cheque; every other type
 				// is paid by BACS.
-				commonEmployeeAttachment.DeductionPaymentMethod = (commonEmployeeAttachment.Type == CommonAPI.AttachmentOrderType.DebtAttachment || commonEmployeeAttachment.Type == CommonAPI.AttachmentOrderType.OtherDeduction) ? AttachmentPaymentMethod.Cheque : AttachmentPaymentMethod.BACS;
+				commonEmployeeAttachment.DeductionPaymentMethod = (commonEmployeeAttachment.Type == CommonAPI.AttachmentOrderType.Dea || commonEmployeeAttachment.Type == CommonAPI.AttachmentOrderType.AeoNp) ? AttachmentPaymentMethod.Cheque : AttachmentPaymentMethod.Bacs;
 
 				PopulateProtectedEarningsIsPercentageAndAmount(commonEmployeeAttachment);
 			}
@@ -172,10 +172,10 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 		{
 			switch (commonEmployeeAttachment.Type)
 			{
-				case CommonAPI.AttachmentOrderType.AttachOfEarnings:
-				case CommonAPI.AttachmentOrderType.StudentLoan:
-				case CommonAPI.AttachmentOrderType.ChildSupport2012:
-				case CommonAPI.AttachmentOrderType.HMRC:
+				case CommonAPI.AttachmentOrderType.Aeo:
+				case CommonAPI.AttachmentOrderType.ECStudentLoan:
+				case CommonAPI.AttachmentOrderType.Csa2012:
+				case CommonAPI.AttachmentOrderType.InlandRevenueGeneric:
 					// For these types, previous and total amounts are not taken from the source
 					// and are set to zero.
 					commonEmployeeAttachment.AmountPreviouslyPaid = decimal.Zero;
@@ -195,11 +195,11 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 		{
 			switch (commonEmployeeAttachment.Type)
 			{
-				case CommonAPI.AttachmentOrderType.ChildSupport2012:
-				case CommonAPI.AttachmentOrderType.ChildSupport1993:
-				case CommonAPI.AttachmentOrderType.DebtAttachment:
-				case CommonAPI.AttachmentOrderType.OtherDeduction:
-				case CommonAPI.AttachmentOrderType.ScottishAttachment:
+				case CommonAPI.AttachmentOrderType.Csa2012:
+				case CommonAPI.AttachmentOrderType.Csa:
+				case CommonAPI.AttachmentOrderType.Dea:
+				case CommonAPI.AttachmentOrderType.AeoNp:
+				case CommonAPI.AttachmentOrderType.Ea:
 					// 60 is stored with the percentage flag set. Types not listed here keep
 					// whatever protected earnings they already had.
 					commonEmployeeAttachment.ProtectedEarnings = 60;
@@ -263,7 +263,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 				{
 					Message = ("Employee [" + commonEmployee.Code + "] one or more Other Expenses benefits have been added. Manual changes are required in [NextGenName] due to how Benefits are managed. Please see upgrade guide for more information.").ReplaceProductNames(),
 					Level = APIAuditLevel.Warning,
-					HelpCentreCategory = HelpCentreCategory.UpgradingFromEarnieIQ
+					HelpCentreCategory = HelpCentreCategory.Benefits
 				});
 
 				// Set only after the message is queued, so later benefits for the same employee

@@ -1,9 +1,7 @@
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
-using BRAROZO.Payroll.Migration.CommonAPI.Processes;
 using BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.Products.EarnieIQ.Sources;
 using System;
 using System.Data.SqlClient;
 using System.Linq;

@@ -2,12 +2,8 @@ using System;
 using System.Data.SqlClient;
 using System.Linq;
 using BRAROZO.Payroll.Migration.CommonAPI;
-using BRAROZO.Payroll.Migration.CommonAPI.Common;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions;
-using BRAROZO.Payroll.Migration.Products.EarnieIQ.MappedObjects;
-using CompanyState = BRAROZO.Payroll.Migration.CommonAPI.CompanyState;
-using EmployeeState = BRAROZO.Payroll.Migration.CommonAPI.EmployeeState;
 
 namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 {
@@ -65,17 +61,16 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
                 switch (accrualBasis)
                 {
                     case "AccrualAmount":
-                        return HolidayPeriodType.Monetary;
+                        return HolidayPeriodType.AccrualAmount;
                     case "AccrualDays":
-                        return HolidayPeriodType.AccrualDaily;
+                        return HolidayPeriodType.AccrualDays;
                     case "AccrualHours":
-                        return HolidayPeriodType.AccrualHourly;
+                        return HolidayPeriodType.AccrualHours;
                     case "AccrualWeeks":
-                        // Weeks-based accrual has no matching period type in the common model, so
-                        // it maps to Other.
-                        return HolidayPeriodType.Other;
+                        // Weeks-based accrual maps to the common model's weeks accrual.
+                        return HolidayPeriodType.AccrualWeeks;
                     default:
-                        return HolidayPeriodType.AccrualDaily;
+                        return HolidayPeriodType.AccrualDays;
                 }
 
             }
@@ -84,13 +79,13 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
                 switch (rateBasis)
                 {
                     case "D":
-                        return HolidayPeriodType.Daily;
+                        return HolidayPeriodType.Days;
                     case "W":
-                        return HolidayPeriodType.Weekly;
+                        return HolidayPeriodType.Weeks;
                     case "H":
-                        return HolidayPeriodType.Hourly;
+                        return HolidayPeriodType.Hours;
                     default:
-                        return HolidayPeriodType.Daily;
+                        return HolidayPeriodType.Days;
                 }
             }
         }

@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 
 namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 {
-    [Serializable]
     public partial class SourceService
     {
         private bool GetEmployeeSncpLeaves(CommonEmployee commonEmployee)
@@ -283,7 +282,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
             // The expected placement date is set to the actual placement date, since the source
             // row carries only one.
             leave.ExpectedPlacementDate = leave.PlacementDate;
-            leave.PayFrequency = StatutoryPayFrequency.Weekly;
+            leave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
             leave.OpeningBalance = dataReader.Read<decimal>("AmountPaid", 0);
             // HasContra is NULL unless the employee has a qualifying adjustment, and the default
             // turns that into false.
@@ -301,7 +300,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
             leave.AverageEarnings = dataReader.Read<decimal>("AveragePay", 0);
             leave.Notes = string.Empty;
             leave.BabyDueDate = dataReader.Read("BabyDue", DateTime.MinValue);
-            leave.PayFrequency = StatutoryPayFrequency.Weekly;
+            leave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
             leave.OpeningBalance = dataReader.Read<decimal>("AmountPaid", 0);
             leave.OffsetPay = dataReader.Read("HasContra", false);
 
@@ -319,7 +318,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
             leave.PlacementDate = dataReader.Read("PlacementDate", DateTime.MinValue);
             leave.ExpectedPlacementDate = leave.PlacementDate;
             leave.Notes = string.Empty;
-            leave.PayFrequency = StatutoryPayFrequency.Weekly;
+            leave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
             leave.OffsetPay = dataReader.Read("HasContra", false);
 
             var secondLeaveStartDate = dataReader.Read("SecondLeaveStartDate", DateTime.MinValue);
@@ -345,7 +344,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
                 secondLeave.PlacementDate = leave.PlacementDate;
                 secondLeave.ExpectedPlacementDate = secondLeave.PlacementDate;
                 secondLeave.Notes = string.Empty;
-                secondLeave.PayFrequency = StatutoryPayFrequency.Weekly;
+                secondLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
                 secondLeave.OffsetPay = leave.OffsetPay;
 
                 var amountPaid = dataReader.Read<decimal>("AmountPaid", 0);

@@ -5,7 +5,6 @@ using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.PayrollShared;
 using BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions;
-using BRAROZO.Payroll.Migration.Products.EarnieIQ.Models;
 
 namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 {
@@ -15,12 +14,12 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
         {
             // The leave dates default to DateTime.MinValue and the amounts to 0 when the columns
             // are null.
-            var statutoryLeave = commonEmployee.StatutoryLeaves[commonEmployee.StatutoryLeaves.Count + 1];
-            statutoryLeave.StatutoryLeaveType = StatutoryLeaveType.ShppLeave;
+            var statutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
+            statutoryLeave.StatutoryLeaveType = StatutoryLeaveType.SharedParental;
             statutoryLeave.LeaveDates.From = dataReader.Read("StartDate", DateTime.MinValue);
             statutoryLeave.LeaveDates.To = dataReader.Read("EndDate", DateTime.MinValue);
             statutoryLeave.Notes = string.Empty;
-            statutoryLeave.PayFrequency = StatutoryPayFrequency.Monthly;
+            statutoryLeave.PayFrequency = StatutoryPayFrequency.DaysInPeriod;
             statutoryLeave.OpeningBalance = dataReader.Read("AmountPaid", 0m);
             statutoryLeave.OffsetPay = dataReader.Read("HasContra", false);
             return true;
@@ -28,8 +27,8 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 
         private bool PopulateEmployeeSpbpLeaves(CommonEmployee commonEmployee, SqlDataReader dataReader)
         {
-            var statutoryLeave = commonEmployee.StatutoryLeaves[commonEmployee.StatutoryLeaves.Count + 1];
-            statutoryLeave.StatutoryLeaveType = StatutoryLeaveType.SpbpLeave;
+            var statutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
+            statutoryLeave.StatutoryLeaveType = StatutoryLeaveType.Bereavement;
             statutoryLeave.LeaveDates.From = dataReader.Read("FirstLeaveStartDate", DateTime.MinValue);
             statutoryLeave.LeaveDates.To = dataReader.Read("FirstLeaveEndDate", DateTime.MinValue);
             // The child death date, average earnings and offset flag are copied onto the second
@@ -37,7 +36,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
             statutoryLeave.ChildDeathDate = dataReader.Read("DeathDate", DateTime.MinValue);
             statutoryLeave.AverageEarnings = dataReader.Read("AveragePay", 0m);
             statutoryLeave.Notes = string.Empty;
-            statutoryLeave.PayFrequency = StatutoryPayFrequency.Monthly;
+            statutoryLeave.PayFrequency = StatutoryPayFrequency.DaysInPeriod;
             statutoryLeave.OffsetPay = dataReader.Read("HasContra", false);
 
             var secondStartDate = dataReader.Read("SecondLeaveStartDate", DateTime.MinValue);
@@ -50,14 +49,14 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
             }
             else
             {
-                var statutoryLeave2 = commonEmployee.StatutoryLeaves[commonEmployee.StatutoryLeaves.Count + 1];
-                statutoryLeave2.StatutoryLeaveType = StatutoryLeaveType.SpbpLeave;
+                var statutoryLeave2 = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
+                statutoryLeave2.StatutoryLeaveType = StatutoryLeaveType.Bereavement;
                 statutoryLeave2.LeaveDates.From = secondStartDate;
                 statutoryLeave2.LeaveDates.To = dataReader.Read("SecondLeaveEndDate", DateTime.MinValue);
                 statutoryLeave2.ChildDeathDate = statutoryLeave.ChildDeathDate;
                 statutoryLeave2.AverageEarnings = statutoryLeave.AverageEarnings;
                 statutoryLeave2.Notes = string.Empty;
-                statutoryLeave2.PayFrequency = StatutoryPayFrequency.Monthly;
+                statutoryLeave2.PayFrequency = StatutoryPayFrequency.DaysInPeriod;
                 statutoryLeave2.OffsetPay = statutoryLeave.OffsetPay;
 
                 var totalAmount = dataReader.Read("AmountPaid", 0m);
@@ -84,15 +83,15 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 
             if (!firstStartDate.IsDatabaseMinDate())
             {
-                var statutoryLeave = commonEmployee.StatutoryLeaves[commonEmployee.StatutoryLeaves.Count + 1];
-                statutoryLeave.StatutoryLeaveType = StatutoryLeaveType.SncpLeave;
+                var statutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
+                statutoryLeave.StatutoryLeaveType = StatutoryLeaveType.NeonatalCare;
                 statutoryLeave.LeaveDates.From = dataReader.Read("FirstLeaveStartDate", DateTime.MinValue);
                 statutoryLeave.LeaveDates.To = dataReader.Read("FirstLeaveEndDate", DateTime.MinValue);
                 statutoryLeave.BabyBornDate = dataReader.Read("Birthdate", DateTime.MinValue);
                 statutoryLeave.NeonatalCareDate = dataReader.Read("NeonatalCareDate", DateTime.MinValue);
                 statutoryLeave.AverageEarnings = dataReader.Read("AveragePay", 0m);
                 statutoryLeave.Notes = string.Empty;
-                statutoryLeave.PayFrequency = StatutoryPayFrequency.Monthly;
+                statutoryLeave.PayFrequency = StatutoryPayFrequency.DaysInPeriod;
                 statutoryLeave.OffsetPay = dataReader.Read("HasContra", false);
                 statutoryLeave.SncpPaymentTier = 1;
                 statutoryLeave.OpeningBalance = dataReader.Read("AmountPaid", 0m);
@@ -107,15 +106,15 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 
             if (!secondStartDate.IsDatabaseMinDate())
             {
-                var statutoryLeave2 = commonEmployee.StatutoryLeaves[commonEmployee.StatutoryLeaves.Count + 1];
-                statutoryLeave2.StatutoryLeaveType = StatutoryLeaveType.SncpLeave;
+                var statutoryLeave2 = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
+                statutoryLeave2.StatutoryLeaveType = StatutoryLeaveType.NeonatalCare;
                 statutoryLeave2.LeaveDates.From = secondStartDate;
                 statutoryLeave2.LeaveDates.To = dataReader.Read("SecondLeaveEndDate", DateTime.MinValue);
                 statutoryLeave2.BabyBornDate = dataReader.Read("Birthdate", DateTime.MinValue);
                 statutoryLeave2.NeonatalCareDate = dataReader.Read("NeonatalCareDate", DateTime.MinValue);
                 statutoryLeave2.AverageEarnings = dataReader.Read("AveragePay", 0m);
                 statutoryLeave2.Notes = string.Empty;
-                statutoryLeave2.PayFrequency = StatutoryPayFrequency.Monthly;
+                statutoryLeave2.PayFrequency = StatutoryPayFrequency.DaysInPeriod;
                 statutoryLeave2.OffsetPay = dataReader.Read("HasContra", false);
                 statutoryLeave2.SncpPaymentTier = 2;
                 statutoryLeave2.OpeningBalance = dataReader.Read("AmountPaid", 0m);
@@ -133,15 +132,15 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 
         private bool PopulateEmployeeSppLeaves(CommonEmployee commonEmployee, SqlDataReader dataReader)
         {
-            var statutoryLeave = commonEmployee.StatutoryLeaves[commonEmployee.StatutoryLeaves.Count + 1];
-            statutoryLeave.StatutoryLeaveType = StatutoryLeaveType.SppLeave;
+            var statutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
+            statutoryLeave.StatutoryLeaveType = StatutoryLeaveType.Paternity;
             statutoryLeave.LeaveDates.From = dataReader.Read("StartDate", DateTime.MinValue);
             statutoryLeave.LeaveDates.To = dataReader.Read("FirstLeaveEndDate", DateTime.MinValue);
             statutoryLeave.AverageEarnings = dataReader.Read("AveragePay", 0m);
             statutoryLeave.BabyDueDate = dataReader.Read("BabyDueDate", DateTime.MinValue);
             statutoryLeave.BabyBornDate = dataReader.Read("BirthDate", DateTime.MinValue);
             statutoryLeave.Notes = string.Empty;
-            statutoryLeave.PayFrequency = StatutoryPayFrequency.Monthly;
+            statutoryLeave.PayFrequency = StatutoryPayFrequency.DaysInPeriod;
             statutoryLeave.OffsetPay = dataReader.Read("HasContra", false);
             
             var secondStartDate = dataReader.Read("SecondLeaveStartDate", DateTime.MinValue);
@@ -153,15 +152,15 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
             }
             else
             {
-                var statutoryLeave2 = commonEmployee.StatutoryLeaves[commonEmployee.StatutoryLeaves.Count + 1];
-                statutoryLeave2.StatutoryLeaveType = StatutoryLeaveType.SppLeave;
+                var statutoryLeave2 = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
+                statutoryLeave2.StatutoryLeaveType = StatutoryLeaveType.Paternity;
                 statutoryLeave2.LeaveDates.From = secondStartDate;
                 statutoryLeave2.LeaveDates.To = dataReader.Read("SecondLeaveEndDate", DateTime.MinValue);
                 statutoryLeave2.AverageEarnings = statutoryLeave.AverageEarnings;
                 statutoryLeave2.BabyDueDate = statutoryLeave.BabyDueDate;
                 statutoryLeave2.BabyBornDate = statutoryLeave.BabyBornDate;
                 statutoryLeave2.Notes = string.Empty;
-                statutoryLeave2.PayFrequency = StatutoryPayFrequency.Monthly;
+                statutoryLeave2.PayFrequency = StatutoryPayFrequency.DaysInPeriod;
                 statutoryLeave2.OffsetPay = statutoryLeave.OffsetPay;
 
                 var totalAmount = dataReader.Read("AmountPaid", 0m);
@@ -201,7 +200,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
             // The full period number holds both the tax year and the period. The two extension
             // methods split it into the parts that P11 history stores.
             var period = dataReader.Read("PeriodNo", 0);
-            var p11History = commonEmployee.P11Histories[commonEmployee.P11Histories.Count + 1];
+            var p11History = commonEmployee.P11Histories.Item(commonEmployee.P11Histories.Count + 1, true, true);
             p11History.EmployeeNiableThisPeriod = dataReader.Read("GrossNIable", 0m);
             p11History.PayFrequency = dataReader.Read<string>("PayFrequency");
             p11History.PeriodNumber = period.PeriodNumberFromFullPayrollPeriodNumber();
@@ -222,7 +221,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
         private bool PopulatePayees(CommonCompany commonCompany, SqlDataReader dataReader)
         {
             // Payees are keyed by AgencyID rather than by position.
-            var payee = commonCompany.Payees[dataReader.Read("AgencyID", 0), true];
+            var payee = commonCompany.Payees.Item(dataReader.Read("AgencyID", 0), true);
             payee.Name = dataReader.Read<string>("AgencyName");
             payee.BankAccount.Bank.Name = dataReader.Read<string>("BankName");
             payee.BankAccount.Bank.BranchName = dataReader.Read<string>("BankBranch");
@@ -261,7 +260,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 
         private bool PopulatePayrollPeriod(CommonPayroll commonPayroll, SqlDataReader dataReader)
         {
-            var period = commonPayroll.PayrollPeriods[commonPayroll.PayrollPeriods.Count + 1];
+            var period = commonPayroll.PayrollPeriods.Item(commonPayroll.PayrollPeriods.Count + 1, true, true);
             // The source query supplies only an end date, so the start of the range is left null.
             period.PeriodDates = new CommonDateRange(null, dataReader.Read("EndDate", DateTime.MinValue));
             period.Calculated = false;
@@ -291,7 +290,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 
         private bool PopulatePayroll(CommonCompany commonCompany, SqlDataReader dataReader)
         {
-            var payroll = commonCompany.Payrolls[commonCompany.Payrolls.Count + 1];
+            var payroll = commonCompany.Payrolls.Item(commonCompany.Payrolls.Count + 1, true, true);
             payroll.Name = dataReader.Read<string>("PayFrequency").ToPayFrequencyDescription();
             payroll.Frequency = dataReader.Read<string>("PayFrequency").ToPayFrequency();
             // Every payroll takes the company's database year, the same value the calendar query
@@ -304,7 +303,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
             {
                 Message = $"Please check that the 'First Payment Date' and the 'For the period ending' date are correct for the {payroll.Name} pay schedule.",
                 Level = APIAuditLevel.Warning,
-                HelpCentreCategory = HelpCentreCategory.Accuracy
+                HelpCentreCategory = HelpCentreCategory.PaySchedule
             });
             return true;
         }

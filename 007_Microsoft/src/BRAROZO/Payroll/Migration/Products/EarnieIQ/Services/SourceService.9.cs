@@ -2,12 +2,10 @@ using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
-using BRAROZO.Payroll.Migration.CommonAPI.Logging;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.PayrollShared;
 using BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions;
 using BRAROZO.Payroll.Migration.Products.EarnieIQ.Services.Destination;
-using BRAROZO.Payroll.Migration.Products.EarnieIQ.Tables;
 using System;
 using System.Data.SqlClient;
 using System.Linq;
@@ -160,13 +158,13 @@ public partial class SourceService
         };
         // A fund with no populated bank account is paid per employee; otherwise payment goes
         // through the fund.
-        commonPensionFund.PayMethod = ((!commonPensionFund.BankAccount.Populated) ? PaymentMethod.DetailedByEmployee : PaymentMethod.DetailedByPensionFund);
+        commonPensionFund.PayMethod = ((!commonPensionFund.BankAccount.Populated) ? PaymentMethod.Unknown : PaymentMethod.Bacs);
     }
 
     private void PopulateProviderDetails(SqlDataReader dataReader, CommonPensionFund commonPensionFund)
     {
         // Provider text passes through the source enum, so an unrecognised FileFormat becomes
-        // PensionProvider.None.
+        // PensionProvider.NotSet.
         commonPensionFund.PensionProvider = ToCommonPensionProvider(ToEiqPensionProvider(dataReader.Read<string>("FileFormat", null)));
         commonPensionFund.Website = dataReader.Read<string>("Website", null);
         commonPensionFund.EmployeePortal = dataReader.Read<string>("Portal", null);
@@ -197,7 +195,7 @@ public partial class SourceService
         _pensionContact.Address.Line3 = dataReader.Read<string>("Address3", null);
         _pensionContact.Address.Line4 = dataReader.Read<string>("Address4", null);
         _pensionContact.Address.Postcode = dataReader.Read<string>("Postcode", null);
-        _pensionContact.Address.Postcode = dataReader.Read<string>("PensionCountry", null);
+        _pensionContact.Address.Country = dataReader.Read<string>("PensionCountry", null);
         _pensionContact.Telephone = dataReader.Read<string>("PensionTelephone", null);
         _pensionContact.Email = dataReader.Read<string>("PensionEmail", null);
         _isLinkedToOE = dataReader.Read("LinkedToOE", false);
@@ -301,13 +299,13 @@ public partial class SourceService
         switch (provider)
         {
             case SourceService.EiqPensionProvider.StandardLife:
-                return PensionProvider.StandardLifeg2G;
+                return PensionProvider.StandardLife;
             case SourceService.EiqPensionProvider.PeoplesPension:
-                return PensionProvider.PeoplesPension;
+                return PensionProvider.PeoplePension;
             case SourceService.EiqPensionProvider.ScottishWidows:
                 return PensionProvider.ScottishWidows;
             case SourceService.EiqPensionProvider.NowPensions:
-                return PensionProvider.NowPensions;
+                return PensionProvider.Now;
             case SourceService.EiqPensionProvider.NEST:
                 return PensionProvider.Nest;
             case SourceService.EiqPensionProvider.FriendsLife:
@@ -315,7 +313,7 @@ public partial class SourceService
             case SourceService.EiqPensionProvider.Aviva:
                 return PensionProvider.Aviva;
             default:
-                return PensionProvider.None;
+                return PensionProvider.NotSet;
         }
     }
 
@@ -362,11 +360,11 @@ public partial class SourceService
         switch (provider)
         {
             case PensionProvider.Nest:
-            case PensionProvider.StandardLifeg2G:
+            case PensionProvider.StandardLife:
                 commonPensionFund.RequiresWorkerGroups = true;
                 commonPensionFund.CompanyBasedWorkerGroups = true;
                 break;
-            case PensionProvider.PeoplesPension:
+            case PensionProvider.PeoplePension:
             case PensionProvider.ScottishWidows:
                 commonPensionFund.RequiresWorkerGroups = true;
                 commonPensionFund.CompanyBasedWorkerGroups = false;

@@ -45,7 +45,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
         public SourceService(IConfig config, IAPIAuditUpgrade commonAudit)
         {
             _commonAudit = commonAudit;
-            _commonAudit.Add("Connected To EarnieIQ", APIAuditLevel.Status);
+            _commonAudit.Add("Connected To EarnieIQ", APIAuditLevel.Information);
             _configuration = config;
         }
 
