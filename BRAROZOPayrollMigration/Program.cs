@@ -118,8 +118,8 @@ namespace BRAROZO.Payroll.Migration
         }
 
         /// <summary>
-        /// Loads the company from the source product, checks the Teltatro account and migrates the
-        /// company into it.
+        /// Loads the company from the source product, unless the product's own checks skip it, checks
+        /// the Teltatro account and migrates the company into it.
         /// </summary>
         private static int Upgrade(Dictionary<string, string> options, APIAuditUpgrade audit, TextWriter output)
         {
@@ -132,6 +132,12 @@ namespace BRAROZO.Payroll.Migration
             if (company == null)
             {
                 output.WriteLine($"{productAPI.ProductName} has no company named '{name}'.");
+                return 1;
+            }
+
+            if (productAPI.CompanyNeedsToSkipUpgrade(company.FileLocation, out var reasonsSkipped, company.IsSQL, company.UseIntegratedSecurity, company.PortNumber, company.SQLServerAddressDetails))
+            {
+                reasonsSkipped.ForEach(output.WriteLine);
                 return 1;
             }
 

@@ -3,12 +3,14 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 
 namespace BRAROZO.Payroll.Migration.Tests
 {
     /// <summary>
     /// Builds the SQLite files that stand for a product's databases from a file of Data/: each table
-    /// with its columns, each row with its values and '0' in the columns it leaves out.
+    /// with its columns (a column "name:TYPE" declares its type), each row with its values and '0' in
+    /// the columns it leaves out; and the plain files of its "texts".
     /// </summary>
     public static class SourceDatabases
     {
@@ -25,13 +27,19 @@ namespace BRAROZO.Payroll.Migration.Tests
                     connection.Open();
                     foreach (var table in ((JObject)data["schemas"][(string)file.Value["schema"]]).Properties())
                     {
-                        var columns = ((string)table.Value).Split(' ');
-                        Execute(connection, $"CREATE TABLE [{table.Name}] ({string.Join(", ", columns.Select(c => $"[{c}]"))})");
+                        var declared = table.Value is JArray list ? list.Select(c => (string)c).ToArray() : ((string)table.Value).Split(' ');
+                        var columns = declared.Select(c => c.Split(':')[0]).ToArray();
+                        Execute(connection, $"CREATE TABLE [{table.Name}] ({string.Join(", ", declared.Select(c => $"[{c.Split(':')[0]}] {c.Split(':').Skip(1).FirstOrDefault()}"))})");
                         foreach (JObject row in (JArray)file.Value["rows"]?[table.Name] ?? new JArray())
                             Execute(connection, $"INSERT INTO [{table.Name}] ({string.Join(", ", columns.Select(c => $"[{c}]"))}) VALUES ({string.Join(", ", columns.Select((c, i) => "@p" + i))})",
                                 columns.Select(c => row.TryGetValue(c, out var value) ? ((JValue)value).Value : "0").ToArray());
                     }
                 }
+            }
+            foreach (var text in ((JObject)data["texts"])?.Properties() ?? Enumerable.Empty<JProperty>())
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, text.Name)));
+                File.WriteAllText(Path.Combine(folder, text.Name), (string)text.Value, Encoding.GetEncoding("ISO-8859-1"));
             }
             return folder;
         }

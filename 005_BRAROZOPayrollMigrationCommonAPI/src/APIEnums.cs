@@ -728,7 +728,8 @@ namespace BRAROZO.Payroll.Migration.CommonAPI
         Contingency,
         Bacs,
         DirectDebit,
-        Cheque
+        Cheque,
+        Cash
     }
 
     public enum StatutoryPayFrequency

@@ -47,9 +47,9 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec
 
         public override string ProductName => "GarnoTec";
 
-        public override AuthenticationMethod AuthMethod => AuthenticationMethod.PasswordAndLogin;
+        public override AuthenticationMethod AuthMethod => AuthenticationMethod.UsernameAndPassword;
 
-        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.Database;
+        public override SourceDataLocationType SourceDataLocationType => SourceDataLocationType.DataFileStorage;
 
         public override bool CanHaveBlankUsername => true;
 
@@ -186,7 +186,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec
             catch(Exception ex)
             {
                 _errorMessage = ex.GetAllExceptionMessages();
-                Audit.Add(ex.GetAllExceptionMessages(), APIAuditLevel.Fatal);
+                Audit.Add(ex.GetAllExceptionMessages(), APIAuditLevel.Error);
                 return false;
             }
         }

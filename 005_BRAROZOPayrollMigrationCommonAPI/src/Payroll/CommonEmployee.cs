@@ -54,6 +54,7 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
 
         #region Personal
         public string Title { get; set; }
+        public string Initials { get; set; }
         public string Forename { get; set; }
         public string Middlenames { get; set; }
         public string Surname { get; set; }

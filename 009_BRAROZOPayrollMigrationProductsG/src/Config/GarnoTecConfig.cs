@@ -1,3 +1,4 @@
+using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
 using BRAROZO.Payroll.Migration.Products.GarnoTec.IPPModels;
@@ -10,8 +11,8 @@ using System.Xml;
 namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Config
 {
     /// <summary>
-    /// Settings for the source product, built from its client and server ini files. The constructor
-    /// ignores the migration config path it is given.
+    /// Settings for the source product, built from its client and server ini files; the migration
+    /// config file it is given may name the install folder and the tax year.
     /// </summary>
     public class GarnoTecConfig : IConfig
     {
@@ -63,6 +64,14 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Config
 
             // Starts on the tax year for the current local date; callers may override it.
             TaxYear = DateTime.Now.TaxYear();
+
+            // The settings file, when there is one, names the install folder and the tax year.
+            if (File.Exists(migrationConfigFileLocation))
+            {
+                dynamic json = File.ReadAllText(migrationConfigFileLocation).JConvert<dynamic>();
+                SourceInstallLocation = CommonUtils.GetPropertyValueFromDynamic(json, nameof(SourceInstallLocation), SourceInstallLocation);
+                TaxYear = CommonUtils.GetPropertyValueFromDynamic(json, nameof(TaxYear), TaxYear);
+            }
         }
 
         /// <summary>

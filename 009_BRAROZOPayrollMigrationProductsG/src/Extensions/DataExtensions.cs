@@ -156,7 +156,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
             return defaultValue;
         }
 
-        public static T ReadDBValue<T>(object databaseValue, T defaultValue)
+        public static T ReadDBValue<T>(this object databaseValue, T defaultValue = default(T))
         {
             try
             {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
-using BRAROZO.Payroll.Migration.Products.GarnoTec.Services.SourceService;
+using static BRAROZO.Payroll.Migration.Products.GarnoTec.Services.SourceService;
 
 namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
 {
@@ -38,28 +38,28 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
             // This loop runs at most once because its body returns. It acts as an if for zero.
             while (caseSwitchValue == 0M)
             {
-                return CommonAPI.HoursNormallyWorked.HoursNormallyWorkedNotProvided;
+                return CommonAPI.HoursNormallyWorked.NotRegular;
             }
 
             if (input < 16)
             {
-                return CommonAPI.HoursNormallyWorked.UpTo16;
+                return CommonAPI.HoursNormallyWorked.LessThan16;
             }
             else if (input < 24)
             {
-                return CommonAPI.HoursNormallyWorked.Between16And24;
+                return CommonAPI.HoursNormallyWorked.MoreThan16;
             }
             else if (input < 30)
             {
-                return CommonAPI.HoursNormallyWorked.Between24And30;
+                return CommonAPI.HoursNormallyWorked.MoreThan24;
             }
             else if (input >= 30)
             {
-                return CommonAPI.HoursNormallyWorked.Over30;
+                return CommonAPI.HoursNormallyWorked.MoreThan30;
             }
             else
             {
-                return CommonAPI.HoursNormallyWorked.HoursNormallyWorkedNotProvided;
+                return CommonAPI.HoursNormallyWorked.NotRegular;
             }
         }
 
@@ -73,7 +73,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
                 case 0:
                     return AttachmentPaymentMethod.Cash;
                 case 1:
-                    return AttachmentPaymentMethod.BACS;
+                    return AttachmentPaymentMethod.Bacs;
                 case 2:
                     return AttachmentPaymentMethod.Cheque;
                 default:
@@ -234,10 +234,10 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
                     return PaymentMethod.Cash;
 
                 case IPPPaymentMethod.BACS:
-                    return PaymentMethod.BACS;
+                    return PaymentMethod.Bacs;
 
                 default:
-                    return PaymentMethod.None;
+                    return PaymentMethod.Unknown;
             }
         }
 
@@ -262,25 +262,25 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
             switch (caseSwitchValue)
             {
                 case IPPStatutoryLeaveType.SAP:
-                    return CommonAPI.StatutoryLeaveType.SAP;
+                    return CommonAPI.StatutoryLeaveType.Adoption;
                 case IPPStatutoryLeaveType.SMP:
-                    return CommonAPI.StatutoryLeaveType.SMP;
+                    return CommonAPI.StatutoryLeaveType.Maternity;
                 case IPPStatutoryLeaveType.OSPPA:
-                    return CommonAPI.StatutoryLeaveType.OSPPA;
+                    return CommonAPI.StatutoryLeaveType.PaternityAdoption;
                 case IPPStatutoryLeaveType.OSPPB:
-                    return CommonAPI.StatutoryLeaveType.OSPPB;
+                    return CommonAPI.StatutoryLeaveType.Paternity;
                 case IPPStatutoryLeaveType.SSP:
-                    return CommonAPI.StatutoryLeaveType.SSP;
+                    return CommonAPI.StatutoryLeaveType.Sick;
                 case IPPStatutoryLeaveType.ShPPA:
-                    return CommonAPI.StatutoryLeaveType.ShPPA;
+                    return CommonAPI.StatutoryLeaveType.SharedParentalAdoption;
                 case IPPStatutoryLeaveType.ShPPB:
-                    return CommonAPI.StatutoryLeaveType.ShPPB;
+                    return CommonAPI.StatutoryLeaveType.SharedParental;
                 case IPPStatutoryLeaveType.SPBP:
-                    return CommonAPI.StatutoryLeaveType.SPBP;
+                    return CommonAPI.StatutoryLeaveType.Bereavement;
                 case IPPStatutoryLeaveType.SNCP:
-                    return CommonAPI.StatutoryLeaveType.SNCP;
+                    return CommonAPI.StatutoryLeaveType.NeonatalCare;
                 default:
-                    return CommonAPI.StatutoryLeaveType.SMP;
+                    return CommonAPI.StatutoryLeaveType.Maternity;
             }
         }
 
@@ -339,16 +339,16 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
             switch (input)
             {
                 case 1:
-                    return PaymentDateType.WeekEnd;
+                    return PaymentDateType.SameDate;
 
                 case 2:
-                    return PaymentDateType.LastFriday;
+                    return PaymentDateType.LastXxxday;
 
                 case 3:
-                    return PaymentDateType.PaymentDateFromDateTime;
+                    return PaymentDateType.SameDate;
 
                 default:
-                    return PaymentDateType.None;
+                    return PaymentDateType.SameDate;
             }
         }
 
@@ -376,16 +376,16 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
                     return CommonAPI.MaritalStatus.Married;
 
                 case 3:
-                    return CommonAPI.MaritalStatus.WidowedOrSurviving;
+                    return CommonAPI.MaritalStatus.Widowed;
 
                 case 4:
                     return CommonAPI.MaritalStatus.Divorced;
 
                 case 5:
-                    return CommonAPI.MaritalStatus.SeparatedFromSpouse;
+                    return CommonAPI.MaritalStatus.Unknown;
 
                 default:
-                    return CommonAPI.MaritalStatus.ReclaimingAdvances;
+                    return CommonAPI.MaritalStatus.Unknown;
             }
         }
 
@@ -394,16 +394,16 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
             switch (secondmentStatus)
             {
                 case 1:
-                    return OverseasSecondmentStatus.EmployedInUK;
+                    return OverseasSecondmentStatus.MoreThan183Days;
 
                 case 2:
-                    return OverseasSecondmentStatus.WorksOffshore;
+                    return OverseasSecondmentStatus.LessThan183Days;
 
                 case 3:
-                    return OverseasSecondmentStatus.SeconedToTreaty;
+                    return OverseasSecondmentStatus.BothInAndOutOfUK;
 
                 default:
-                    return OverseasSecondmentStatus.EmployedInUK;
+                    return OverseasSecondmentStatus.MoreThan183Days;
             }
         }
 
@@ -411,9 +411,9 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
         {
             switch (deferralPeriod)
             {
-                case 0: return DeferralPeriod.Zero;
-                case 1: return DeferralPeriod.One;
-                case 2: return DeferralPeriod.Two;
+                case 0: return DeferralPeriod.Days;
+                case 1: return DeferralPeriod.Weeks;
+                case 2: return DeferralPeriod.Months;
                 default: return DeferralPeriod.None;
             }
         }
@@ -427,8 +427,8 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
             DeferralPeriod deferralPeriod = ToDeferralPeriod(postponementPeriod);
             switch (deferralPeriod)
             {
-                case DeferralPeriod.Zero:
-                case DeferralPeriod.One:
+                case DeferralPeriod.Days:
+                case DeferralPeriod.Weeks:
                     return false;
                 default:
                     return true;
@@ -454,7 +454,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
             switch (input)
             {
                 case IPPAEWorkerStatus.None:
-                    return AEWorkerStatus.None;
+                    return AEWorkerStatus.NotSet;
                 case IPPAEWorkerStatus.EligibleJobHolder:
                     return AEWorkerStatus.EligibleJobHolder;
                 case IPPAEWorkerStatus.NonEligibleJobHolder:
@@ -464,7 +464,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
                 case IPPAEWorkerStatus.Exclude:
                     return AEWorkerStatus.Exclude;
                 default:
-                    return AEWorkerStatus.None;
+                    return AEWorkerStatus.NotSet;
             }
         }
 
@@ -488,7 +488,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
             if (rateIndicator == "H")
                 return PayBasis.Hourly;
             else 
-                return PayBasis.Annually;
+                return PayBasis.Monthly;
         }
 
         //CIS
@@ -531,25 +531,25 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
             switch (maritalStatus)
             {
                 case 1:
-                    return AeExclusionCode.AgedLessThanJustBelow16;
+                    return AeExclusionCode.OutsideOfAgeRange;
 
                 case 2:
-                    return AeExclusionCode.AgedMoreThanJustPastStatePensionAge;
+                    return AeExclusionCode.OutsideOfAgeRange;
 
                 case 7:
-                    return AeExclusionCode.FailureToDeclareYouAreAnOtherEarner;
+                    return AeExclusionCode.NotKnown;
 
                 case 8:
-                    return AeExclusionCode.Employed;
+                    return AeExclusionCode.NotKnown;
 
                 case 9:
-                    return AeExclusionCode.OnESALevelZeroOrOne;
+                    return AeExclusionCode.NotKnown;
 
                 case 10:
-                    return AeExclusionCode.FailureToGiveInformation;
+                    return AeExclusionCode.NotKnown;
 
                 default:
-                    return AeExclusionCode.NoExclusion;
+                    return AeExclusionCode.NotKnown;
             }
         }
 
@@ -559,13 +559,13 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
             switch (input)
             {
                 case 1:
-                    return CISTaxStatus.Net30;
+                    return CISTaxStatus.NetOfHigherDeduction;
                 case 2:
                     return CISTaxStatus.Gross;
                 case 3:
-                    return CISTaxStatus.IntermediarySupplySIC179;
+                    return CISTaxStatus.NetOfStandardDeduction;
                 default:
-                    return CISTaxStatus.Net30;
+                    return CISTaxStatus.NetOfHigherDeduction;
             }
         }
 

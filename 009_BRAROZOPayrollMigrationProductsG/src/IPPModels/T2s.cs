@@ -210,7 +210,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.IPPModels
         private string Filename_Part(string strFileIn, enmFilePart enmFilePart)
         {
             string strOut = string.Empty;
-            int intPos = strFileIn.LastIndexOf("\\");
+            int intPos = strFileIn.LastIndexOfAny(new[] { '\\', '/' });
 
             if (intPos > 0)
             {

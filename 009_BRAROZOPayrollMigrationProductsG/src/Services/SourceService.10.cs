@@ -11,7 +11,6 @@ using System.Data;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using System.Data.Common;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
-using BRAROZO.Payroll.Migration.Products.GarnoTec.Properties;
 using System.Windows.Forms;
 
 
@@ -22,12 +21,12 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
         #region BankAccounts
 
         /// <summary>
-        /// Assumes the company already has at least one bank account; the first one receives the
-        /// sort code, account name, number and BACS reference.
+        /// The company's first bank account, made when missing, receives the sort code, account
+        /// name, number and BACS reference.
         /// </summary>
         private bool PopulateBankAccountDatafileDetails(CommonCompany commonCompany, DbDataReader dataReader)
         {
-            var commonBankAccount = commonCompany.BankAccounts[0];
+            var commonBankAccount = commonCompany.BankAccounts.Item(1, true, true);
 
             commonBankAccount.Bank.SortCode = dataReader.Read<string>("BankCode", null);
             commonBankAccount.AccountName = dataReader.Read<string>("ACName", null);
@@ -39,7 +38,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
 
         /// <summary>
         /// Looks up the bank name and branch from tblContacts using the sort code as FirstName;
-        /// nothing is queried when the sort code is null.
+        /// nothing is queried when there is no bank account or its sort code is null.
         /// </summary>
         private bool PopulateBankAccountT2DataDetails(CommonCompany commonCompany)
         {
@@ -48,8 +47,8 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
 
             try
             {
-                var commonBankAccount = commonCompany.BankAccounts[0];
-                if (commonBankAccount.Bank.SortCode != null)
+                var commonBankAccount = commonCompany.BankAccounts.Item(1);
+                if (commonBankAccount?.Bank.SortCode != null)
                 {
                     var sqlcommand = "SELECT SecondName, City FROM tblContacts WHERE FirstName = " + Utils.GetSqlStringForStringDataType(commonBankAccount.Bank.SortCode);
 
@@ -379,7 +378,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             catch (Exception ex)
             {
                 (ex.Message + Environment.NewLine + ex.StackTrace).DoTrace(DateTime.Now);
-                _commonAudit.Add(ex.Message + Environment.NewLine + ex.StackTrace, APIAuditLevel.ERROR);
+                _commonAudit.Add(ex.Message + Environment.NewLine + ex.StackTrace, APIAuditLevel.Error);
             }
             finally
             {

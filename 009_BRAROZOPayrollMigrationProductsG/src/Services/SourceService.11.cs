@@ -83,7 +83,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
 
             // Every employee is mapped as salaried; GetSalary returns 0 when no single qualifying
             // salary component exists.
-            commonEmployee.PayBasis = PayBasis.Salary;
+            commonEmployee.PayBasis = PayBasis.Monthly;
 
             commonEmployee.PeriodSalary = GetSalary(commonEmployee.Id);
             // Hours are scaled from a weekly figure using the payroll frequency, so the company
@@ -300,7 +300,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                 // * 4 / 52 ≈ 2.88 for a frequency value of 4.
                 return (hours.Value * frequencyIPP / 52).ToHoursNormallyWorked();
             }
-            return HoursNormallyWorked.Irregular;
+            return HoursNormallyWorked.NotRegular;
         }
         #endregion Persons
         

@@ -39,7 +39,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                 var bankQuery = "SELECT SecondName, City FROM tblContacts WHERE FirstName = " +
                                 Utils.GetSqlStringForStringDataType(commonEmployee.BankAccount.Bank.SortCode);
                 // If no contact row is found, the bank name and branch stay unset.
-                if(_t2dataDBConnection.OpenReader(ref _t2dataDBReader, bankQuery, this._isSQLT2Data))
+                if(_t2dataDBConnection.OpenReader(ref _t2dataDBReader, bankQuery, this._isSQLT2Data, true))
                 {
                     commonEmployee.BankAccount.Bank.Name = _t2dataDBReader.Read<string>("SecondName");
                     commonEmployee.BankAccount.Bank.BranchName = _t2dataDBReader.Read<string>("City");
@@ -331,7 +331,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             if (dataReader.Read<bool>("Weekly", false))
             {
                 payrollId++;
-                var commonPayroll = commonCompany.Payrolls.Item(payrollId, createIfMissing: true, addIfCreated: true);
+                var commonPayroll = commonCompany.Payrolls.Item(payrollId, create: true, add: true);
                 commonPayroll.Frequency = "W";
                 commonPayroll.Year = commonCompany.DatabaseYearVersion;
             }
@@ -339,7 +339,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             if (dataReader.Read<bool>("Fortnightly", false))
             {
                 payrollId++;
-                var commonPayroll = commonCompany.Payrolls.Item(payrollId, createIfMissing: true, addIfCreated: true);
+                var commonPayroll = commonCompany.Payrolls.Item(payrollId, create: true, add: true);
                 commonPayroll.Frequency = "2";
                 commonPayroll.Year = commonCompany.DatabaseYearVersion;
             }
@@ -347,7 +347,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             if (dataReader.Read<bool>("FourWeekly", false))
             {
                 payrollId++;
-                var commonPayroll = commonCompany.Payrolls.Item(payrollId, createIfMissing: true, addIfCreated: true);
+                var commonPayroll = commonCompany.Payrolls.Item(payrollId, create: true, add: true);
                 commonPayroll.Frequency = "4";
                 commonPayroll.Year = commonCompany.DatabaseYearVersion;
             }
@@ -355,12 +355,12 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             if (dataReader.Read<bool>("Monthly", false))
             {
                 payrollId++;
-                var commonPayroll = commonCompany.Payrolls.Item(payrollId, createIfMissing: true, addIfCreated: true);
+                var commonPayroll = commonCompany.Payrolls.Item(payrollId, create: true, add: true);
                 commonPayroll.Frequency = "M";
                 commonPayroll.Year = commonCompany.DatabaseYearVersion;
                 // Only monthly payrolls set the payment date type to period end; the other
                 // frequencies keep whatever the model defaults to.
-                commonPayroll.PaymentDateType = PaymentDateType.End;
+                commonPayroll.PaymentDateType = PaymentDateType.LastDay;
             }
 
             return true;

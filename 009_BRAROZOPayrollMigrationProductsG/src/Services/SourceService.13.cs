@@ -57,17 +57,17 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                 _t2s.Open(_configuration.AdditionalDatabases["T2S"]);
                 connection = new SqlConnection(_t2s.DatabaseName.AsConnectionString(
                     isSQL: true,
-                    isSQLServer: false,
-                    port: _t2s.PortNumber,
-                    userPassword: _t2s.LoginPassword,
-                    userName: _t2s.LoginName,
+                    useIntegratedSecurity: false,
+                    portNumber: _t2s.PortNumber,
+                    password: _t2s.LoginPassword,
+                    username: _t2s.LoginName,
                     serverName: _t2s.ServerName));
             }
             else
             {
                 connection =
                     new OleDbConnection(_configuration.CompanyConfigLocation
-                        .AsConnectionString());
+                        .AsConnectionString(false, false));
             }
 
             // Privileges are loaded through separate connections made by Utils.LoadDataTable, not
@@ -109,7 +109,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                 List<PaySQLServer> paySQLServers = LoadSQLServerDetails(dbReaderPaySQLServer: dbReaderPaySQLServer);
                 while (dbReaderPayFileAddress.Read())
                 {
-                    int id = dbReaderPayFileAddress.Read(columnName: "DataID", defaultValue: default(int));
+                    int id = dbReaderPayFileAddress.Read(name: "DataID", defaultValue: default(int));
                     // Companies the staff member may not migrate are skipped, so their entries in
                     // commonProduct.Companies keep whatever values they already had.
                     if (!StaffMemberAllowedToMergeCompany(staffId: commonProduct.LoginUserId, dataId: id))
@@ -117,28 +117,28 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                         continue;
                     }
 
-                    CommonAPI.Payroll.CommonCompany currentCompany = commonProduct.Companies[companyId: id];
+                    CommonAPI.Payroll.CommonCompany currentCompany = commonProduct.Companies.Item(id, true, true);
 
                     currentCompany.ClientRef =
-                        dbReaderPayFileAddress.Read<string>(columnName: "ClientRef", defaultValue: null);
+                        dbReaderPayFileAddress.Read<string>(name: "ClientRef", defaultValue: null);
                     currentCompany.Name =
-                        dbReaderPayFileAddress.Read<string>(columnName: "SearchName",
+                        dbReaderPayFileAddress.Read<string>(name: "SearchName",
                             defaultValue: null);
                     // Every permitted company starts with a zero employee count and all periods
                     // marked finalised, whatever values it had before.
                     currentCompany.EmployeeCount = 0;
                     currentCompany.AllCalculatedPeriodsFinalised = true;
                     currentCompany.FileLocation =
-                        dbReaderPayFileAddress.Read<string>(columnName: "DataAddress",
+                        dbReaderPayFileAddress.Read<string>(name: "DataAddress",
                             defaultValue: null);
                     // A ServerId of 0, or a null value that reads as 0, means the company is not
                     // on SQL Server. Any other value refers to a row in tblPaySQLServer.
-                    currentCompany.IsSQL = dbReaderPayFileAddress.Read(columnName: "ServerId",
+                    currentCompany.IsSQL = dbReaderPayFileAddress.Read(name: "ServerId",
                         defaultValue: default(int)) != 0; //tblPaySQLServer.serverid
 
                     if (currentCompany.IsSQL)
                     {
-                        int serverId = dbReaderPayFileAddress.Read(columnName: "ServerId",
+                        int serverId = dbReaderPayFileAddress.Read(name: "ServerId",
                             defaultValue: default(int));
                         PaySQLServer paySqlServer = paySQLServers.Where(p => p.ServerId == serverId).FirstOrDefault();
                         if (paySqlServer != null)
@@ -151,7 +151,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                             // When ServerId points at no known server row, DataAddress is used
                             // unchanged as the SQL address details.
                             currentCompany.SQLServerAddressDetails =
-                                dbReaderPayFileAddress.Read<string>(columnName: "DataAddress",
+                                dbReaderPayFileAddress.Read<string>(name: "DataAddress",
                                     defaultValue: null); //-- SQL only!
                         }
                     }
@@ -170,7 +170,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
         {
             return
                 DataExtensions.SelectDBValue<int>(ref centralDbConnection,
-                    cmd: "SELECT TOP 1 Limit1 FROM LicenceDetails WHERE ProductID=2",
+                    selectSql: "SELECT TOP 1 Limit1 FROM LicenceDetails WHERE ProductID=2",
                     isSQL: false).DecryptCompaniesAllowed();
         }
 
@@ -184,19 +184,19 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             {
                 PaySQLServer paySqlServer = new PaySQLServer
                 {
-                    ServerName = dbReaderPaySQLServer.Read<string>(columnName: "ServerName",
+                    ServerName = dbReaderPaySQLServer.Read<string>(name: "ServerName",
                         defaultValue: null),
                     LoginName =
-                        dbReaderPaySQLServer.Read<string>(columnName: "LoginName",
+                        dbReaderPaySQLServer.Read<string>(name: "LoginName",
                             defaultValue: null),
                     LoginPassword =
-                        dbReaderPaySQLServer.Read<string>(columnName: "LoginPassword", defaultValue: null),
-                    ServerId = dbReaderPaySQLServer.Read(columnName: "ServerId",
+                        dbReaderPaySQLServer.Read<string>(name: "LoginPassword", defaultValue: null),
+                    ServerId = dbReaderPaySQLServer.Read(name: "ServerId",
                         defaultValue: default(int)),
-                    PortNumber = dbReaderPaySQLServer.Read<string>(columnName: "PortNumber",
+                    PortNumber = dbReaderPaySQLServer.Read<string>(name: "PortNumber",
                         defaultValue: null),
                     UseIntegratedSecurity = dbReaderPaySQLServer.Read(
-                        columnName: "UseIntegratedSecurity",
+                        name: "UseIntegratedSecurity",
                         defaultValue: default(bool))
                 };
 
@@ -210,9 +210,9 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             DbDataReader dbReaderPayFileAddress, PaySQLServer paySQLServer)
         {
             string loginName =
-                dbReaderPayFileAddress.Read<string>(columnName: "LoginName", defaultValue: null);
+                dbReaderPayFileAddress.Read<string>(name: "LoginName", defaultValue: null);
             string loginPassword =
-                dbReaderPayFileAddress.Read<string>(columnName: "LoginPassword", defaultValue: null);
+                dbReaderPayFileAddress.Read<string>(name: "LoginPassword", defaultValue: null);
 
             // The company's port is overwritten only when the server row supplies a non-empty
             // value. Otherwise any port already set on the company is kept.
@@ -229,7 +229,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             {
                 commonCompany.SQLServerAddressDetails = paySQLServer.ServerName + "|" + loginName + "|" + loginPassword;
                 commonCompany.UseIntegratedSecurity =
-                    dbReaderPayFileAddress.Read(columnName: "UseIntegratedSecurity",
+                    dbReaderPayFileAddress.Read(name: "UseIntegratedSecurity",
                         defaultValue: default(bool));
             }
             else
@@ -278,9 +278,9 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             Func<T, DbDataReader, bool> populateFunction)
         {
             DbDataReader dbReader = null;
-            // Rows are cached and the reader is handed over without a Read call, so
-            // populateFunction must position the reader itself. Its return value is ignored.
-            if (_connection.OpenReader(dbReader: ref dbReader, sql: sql, isSQL: isSQL, cacheRows: true))
+            // The reader is handed over on its first row, so populateFunction reads that row's
+            // columns. Its return value is ignored.
+            if (_connection.OpenReader(dataReader: ref dbReader, sql: sql, isSQL: isSQL, readFirstRow: true))
             {
                 populateFunction(arg1: commonData, arg2: dbReader);
             }
@@ -295,7 +295,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             DbDataReader dbReader = null;
             // The reader is not cached here, and populateFunction is called once per row. Its
             // return value is ignored, so this returns true whenever it completes.
-            if (_connection.OpenReader(dbReader: ref dbReader, sql: sql, isSQL: isSQL, cacheRows: false))
+            if (_connection.OpenReader(dataReader: ref dbReader, sql: sql, isSQL: isSQL, readFirstRow: false))
             {
                 while (dbReader.Read())
                 {
@@ -321,10 +321,10 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                         tableName: "P2PrivilegeGroupPayroll",
                         dbPath: _t2s.DatabaseName.AsConnectionString(
                             isSQL: true,
-                            isSQLServer: false,
-                            port: _t2s.PortNumber,
-                            userPassword: _t2s.LoginPassword,
-                            userName: _t2s.LoginName,
+                            useIntegratedSecurity: false,
+                            portNumber: _t2s.PortNumber,
+                            password: _t2s.LoginPassword,
+                            username: _t2s.LoginName,
                             serverName: _t2s.ServerName), true);
                 }
                 else
@@ -332,7 +332,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                     _p2PrivilegeGroupPayroll = Utils.LoadDataTable(dbDataFilePath: sql,
                         tableName: "P2PrivilegeGroupPayroll",
                         dbPath: _configuration.CompanyConfigLocation
-                            .AsConnectionString(), false);
+                            .AsConnectionString(false, false), false);
                 }
             }
 
@@ -345,10 +345,10 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                         tableName: "P2PrivilegeGroup",
                         dbPath: _t2s.DatabaseName.AsConnectionString(
                             isSQL: true,
-                            isSQLServer: false,
-                            port: _t2s.PortNumber,
-                            userPassword: _t2s.LoginPassword,
-                            userName: _t2s.LoginName,
+                            useIntegratedSecurity: false,
+                            portNumber: _t2s.PortNumber,
+                            password: _t2s.LoginPassword,
+                            username: _t2s.LoginName,
                             serverName: _t2s.ServerName), true);
                 }
                 else
@@ -356,7 +356,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                     _p2PrivilegeGroup = Utils.LoadDataTable(dbDataFilePath: sql,
                         tableName: "P2PrivilegeGroup",
                         dbPath: _configuration.CompanyConfigLocation
-                            .AsConnectionString(), false);
+                            .AsConnectionString(false, false), false);
                 }
             }
 
@@ -369,10 +369,10 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                         tableName: "P2PrivilegeRole",
                         dbPath: _t2s.DatabaseName.AsConnectionString(
                             isSQL: true,
-                            isSQLServer: false,
-                            port: _t2s.PortNumber,
-                            userPassword: _t2s.LoginPassword,
-                            userName: _t2s.LoginName,
+                            useIntegratedSecurity: false,
+                            portNumber: _t2s.PortNumber,
+                            password: _t2s.LoginPassword,
+                            username: _t2s.LoginName,
                             serverName: _t2s.ServerName), true);
                 }
                 else
@@ -380,7 +380,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                     _p2PrivilegeRole = Utils.LoadDataTable(dbDataFilePath: sql,
                         tableName: "P2PrivilegeRole",
                         dbPath: _configuration.CompanyConfigLocation
-                            .AsConnectionString(), false);
+                            .AsConnectionString(false, false), false);
                 }
             }
 
@@ -391,17 +391,17 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                 _p2PrivilegeRoleStaff = Utils.LoadDataTable(dbDataFilePath: sql, tableName: "P2PrivilegeRoleStaff",
                     dbPath: _t2s.DatabaseName.AsConnectionString(
                         isSQL: true,
-                        isSQLServer: false,
-                        port: _t2s.PortNumber,
-                        userPassword: _t2s.LoginPassword,
-                        userName: _t2s.LoginName,
+                        useIntegratedSecurity: false,
+                        portNumber: _t2s.PortNumber,
+                        password: _t2s.LoginPassword,
+                        username: _t2s.LoginName,
                         serverName: _t2s.ServerName), true);
             }
             else
             {
                 _p2PrivilegeRoleStaff = Utils.LoadDataTable(dbDataFilePath: sql, tableName: "P2PrivilegeRoleStaff",
                     dbPath: _configuration.CompanyConfigLocation
-                        .AsConnectionString(), false);
+                        .AsConnectionString(false, false), false);
             }
         }
 

@@ -2,13 +2,8 @@
 
 using System;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
-using BRAROZO.Payroll.Migration.CommonAPI.Helpers;
-using BRAROZO.Payroll.Migration.CommonAPI.Migration;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-using BRAROZO.Payroll.Migration.CommonAPI.SharedEnum;
-using BRAROZO.Payroll.Migration.CommonAPI.SystemEnum;
 using BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions;
-using BRAROZO.Payroll.Migration.Products.GarnoTec.IPPEnums;
 using BRAROZO.Payroll.Migration.Products.GarnoTec.IPPModels;
 using MoreLinq;
 using File = System.IO.File;

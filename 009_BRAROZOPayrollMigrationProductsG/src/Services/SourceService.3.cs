@@ -97,7 +97,7 @@ public partial class SourceService
             {
 
                 string sqlCommandPayFileAddress = $@"SELECT [tblPayFileAddress].[ClientID] FROM [tblPayFileAddress] WHERE [tblPayFileAddress].[DataID] = {commonCompany.Id}";
-                if (dataReaderConnection.OpenReader(ref t2dataDataReader, sqlCommandPayFileAddress, _isSQLT2Data))
+                if (dataReaderConnection.OpenReader(ref t2dataDataReader, sqlCommandPayFileAddress, _isSQLT2Data, true))
                 {
                     // If no pay file row matches, ClientID reads as 0 and the office query simply
                     // finds nothing.
@@ -115,7 +115,7 @@ public partial class SourceService
                             WHERE [tblClient].[ClientID] = {clientID}";
                     // The same reader variable is reopened for the second query, and only the last
                     // reader is closed in the finally block.
-                    if (dataReaderConnection.OpenReader(ref t2dataDataReader, sqlCommandPayFileAddress, _isSQLT2Data) &&
+                    if (dataReaderConnection.OpenReader(ref t2dataDataReader, sqlCommandPayFileAddress, _isSQLT2Data, true) &&
                         t2dataDataReader.Read("HMRC_Login_Override", false))
                     {
                         commonCompany.IROSLogon.Username = t2dataDataReader.Read<string>("SenderID");
@@ -178,7 +178,7 @@ public partial class SourceService
                         [InternetSettings].[Password],
                         [InternetSettings].[SenderType]
                         FROM [InternetSettings]";
-                    if (dataReaderConnection.OpenReader(ref p2AdminDataReader, sqlCommandPayFileAddress, _isSQLP2Admin))
+                    if (dataReaderConnection.OpenReader(ref p2AdminDataReader, sqlCommandPayFileAddress, _isSQLP2Admin, true))
                     {
                         // The flags are set whenever the reader opens, even if the columns hold
                         // nulls, so later code treats these values as loaded.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
@@ -74,6 +75,11 @@ public partial class SourceService
     private bool _pensionDutiesEnabled;
     private bool _salaryIsTheOnlyPayComp;
     private int _absenceCurrentRecordID;
+    private int _absenceCurrentWeekNumber;
+    private int _absenceNumberOfWeeks;
+    private int _absenceWeekStartNumber;
+    private List<string> _adjustmentCodes = new List<string>();
+    private List<int> _frequencyList = new List<int>();
     private bool _absenceAccumulateTotal;
     private decimal _annualLowerEarningsLimit;
     private decimal _annualQualifyingEarningsLower;

@@ -28,7 +28,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                 adjustment.Code         = CreateAdjustmentCode( adjustment.Description );
                 adjustment.IsDeduction  = dataReader.Read<bool>( "PCDeduction", false );
                 adjustment.CalculationMethod 
-                                        = CalculationMethod.Amount;
+                                        = CalculationMethod.OnActualValue;
 
                 // Only rate type 1 carries a global rate into StandardValue. Other rate types
                 // leave the value at its default.
@@ -299,7 +299,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             var employeeDefaults                    = commonCompany.EmployeeDefaults.Item( 1, true, true );
             // Set before the frequency check so that a company with zero or several frequencies
             // still ends up with "only hours worked" rather than no value.
-            employeeDefaults.HoursNormallyWorked    = HoursNormallyWorked.OnlyHoursWorked; /* (Only hours worked) */
+            employeeDefaults.HoursNormallyWorked    = HoursNormallyWorked.NotRegular; /* (Only hours worked) */
 
             // The source keeps standard hours per pay frequency, but the target holds a single
             // value. Only when exactly one frequency is in use can that value be mapped without

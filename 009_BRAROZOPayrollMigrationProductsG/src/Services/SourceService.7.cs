@@ -7,8 +7,6 @@ using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.PayrollShared;
-using BRAROZO.Payroll.Migration.CommonAPI.Sources;
-using BRAROZO.Payroll.Migration.CommonAPI.Sources.Common;
 using BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions;
 
 namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
@@ -27,7 +25,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
         {
             // Rows for employees not loaded into the payroll are skipped. Returning true keeps the
             // reader loop going.
-            var commonEmployee = commonPayroll.Employees[dataReader.Read<int>("EeID")];
+            var commonEmployee = commonPayroll.Employees.Item(dataReader.Read<int>("EeID"), false, true);
             if (commonEmployee == null)
                 return true;
 
@@ -130,11 +128,11 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                         else if (eeRunStatus["Non_Eligible_Jobholder"].ReadDBValue(false))
                         { commonEmployee.PensionDetails.AutoEnrolmentStatus = AEWorkerStatus.NonEligibleJobHolder; }
                         else if (eeRunStatus["Non_Jobholder_Worker"].ReadDBValue(false))
-                        { commonEmployee.PensionDetails.AutoEnrolmentStatus = AEWorkerStatus.NonJobHolder; }
+                        { commonEmployee.PensionDetails.AutoEnrolmentStatus = AEWorkerStatus.EntitledWorker; }
                         else if (eeRunStatus["Non_Reform_Worker"].ReadDBValue(false))
                         { 
                             //Refer to PopulateExpatDetails for this, since eNRollment is set, we need it to be set to emptier
-                            commonEmployee.PensionDetails.AutoEnrolmentStatus = AEWorkerStatus.Empty; 
+                            commonEmployee.PensionDetails.AutoEnrolmentStatus = AEWorkerStatus.NotSet; 
                         }
                     }
 
@@ -157,7 +155,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
         /// <returns>true or false</returns>
         private bool PopulateEmployeeDeferralDate(CommonPayroll commonPayroll, DbDataReader dataReader)
         {
-            var commonEmployee = commonPayroll.Employees[dataReader.Read<int>("EeID")];
+            var commonEmployee = commonPayroll.Employees.Item(dataReader.Read<int>("EeID"), false, true);
             if (commonEmployee == null)
                 return true;
 
@@ -177,7 +175,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
         /// <returns>true or false</returns>
         private bool PopulateExpatDetails(CommonPayroll commonPayroll, DbDataReader dataReader)
         {
-            var commonEmployee = commonPayroll.Employees[dataReader.Read<int>("EeID")];
+            var commonEmployee = commonPayroll.Employees.Item(dataReader.Read<int>("EeID"), false, true);
             if (commonEmployee == null)
                 return true;
 
@@ -188,7 +186,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             commonEmployee.PensionDetails.AeExclusionCode = dataReader.Read<int>("ExpatWorkerTypeID").ToAeExclusionCode();
             // Both old-rule types split into two choices in Teltatro. The first choice is taken,
             // and a warning tells the user it can be changed.
-            if (commonEmployee.PensionDetails.AeExclusionCode == AeExclusionCode.OldRuleLs)
+            if (commonEmployee.PensionDetails.AeExclusionCode == AeExclusionCode.ReceivedWulsInPast12Mo)
             {
                 commonEmployee.WarningsToAdd.Add(new CommonMessage()
                 {
@@ -197,7 +195,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                         "] has Worker Type 'Winding up lump sum' selected. Teltatro separates this out into 'Worker who received WULS within the last 12 months' and 'Worker who received WULS more than 12 months ago'. The first option has been selected, but this can be changed within Teltatro."
                 });
             }
-            else if (commonEmployee.PensionDetails.AeExclusionCode == AeExclusionCode.OldRuleMr)
+            else if (commonEmployee.PensionDetails.AeExclusionCode == AeExclusionCode.CeasedActiveMembershipInPast12Mo)
             {
                 commonEmployee.WarningsToAdd.Add(new CommonMessage()
                 {
@@ -206,12 +204,12 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                         "] has Worker Type 'Ceased active membership' selected. Teltatro separates this out into 'Worker who has previously ceased active membership of a QPS in the last 12 months' and 'Worker who has previously ceased active membership of a QPS more than 12 months ago'. The first option has been selected, but this can be changed within Teltatro."
                 });
             }
-            else if (commonEmployee.PensionDetails.AeExclusionCode == AeExclusionCode.Empty)
+            else if (commonEmployee.PensionDetails.AeExclusionCode == AeExclusionCode.NotKnown)
             {
                 if (commonEmployee.CISDetails.IsSubcontrator)
                 {
                     commonEmployee.PensionDetails.EmployeeIsExempt = true;
-                    commonEmployee.PensionDetails.AeExclusionCode = AeExclusionCode.NoLiabilityToEnrolEmployees;
+                    commonEmployee.PensionDetails.AeExclusionCode = AeExclusionCode.CisSubContractor;
                 }
                 else
                 {
@@ -222,7 +220,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                     if (lastEmployeeRunPensionDuty != null && lastEmployeeRunPensionDuty["Non_Reform_Worker"].ReadDBValue(false))
                     {
                         commonEmployee.PensionDetails.EmployeeIsExempt = true;
-                        commonEmployee.PensionDetails.AeExclusionCode = AeExclusionCode.NonReformWorker;
+                        commonEmployee.PensionDetails.AeExclusionCode = AeExclusionCode.NotAWorker;
                     }
                 }
             }
@@ -358,8 +356,8 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                     {
                         // The attachment is looked up by the source AEO ID, so re-reading the same
                         // order targets the same entry.
-                        var commonEmployeeAttachment = commonEmployee.Attachments[
-                            dataReader.Read<int>("AEOID"), true, true];
+                        var commonEmployeeAttachment = commonEmployee.Attachments.Item(
+                            dataReader.Read<int>("AEOID"), true, true);
 
                         commonEmployeeAttachment.EmployeeID = commonEmployee.EmployeeNo;
                         commonEmployeeAttachment.ApplyFrom = dataReader.Read<DateTime>("StartDate");
@@ -379,8 +377,8 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
 
                         //Deduction
                         commonEmployeeAttachment.DeductionPaymentMethod = dataReader.Read<bool>("TableBased")
-                            ? AttachmentPaymentMethod.TableBased
-                            : AttachmentPaymentMethod.Flat;
+                            ? AttachmentPaymentMethod.Standard
+                            : AttachmentPaymentMethod.FixedAmount;
                         commonEmployeeAttachment.Deduction = dataReader.Read<decimal>("Deduction");
 
                         //Protected

@@ -6,7 +6,6 @@ using BRAROZO.Payroll.Migration.CommonAPI.Audit;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions;
-using BRAROZO.Payroll.Migration.Products.GarnoTec.Models;
 using BRAROZO.Payroll.Migration.Products.GarnoTec.Services;
 
 namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
@@ -21,34 +20,34 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                     // Only the year of ApplyFrom is tested, so any order applied from 1 January
                     // 1992 onward, including dates before 12 April 1992, maps to the post-1992
                     // type.
-                    return (commonEmployeeAttachment.ApplyFrom.Year >= 1992) ? AttachmentOrderType.CCAEO_Post_12_April_1992 : AttachmentOrderType.CCAEO_Pre_12_Apr_1992;
+                    return (commonEmployeeAttachment.ApplyFrom.Year >= 1992) ? AttachmentOrderType.CcPost92 : AttachmentOrderType.CcPre92;
                 case IPPAttachmentType.CTAEO:
-                    return AttachmentOrderType.CTAEO;
+                    return AttachmentOrderType.Ctaeo;
                 case IPPAttachmentType.ISDN:
-                    return AttachmentOrderType.ISDN;
+                    return AttachmentOrderType.Isd;
                 case IPPAttachmentType.SCAO:
-                    return AttachmentOrderType.SCAO;
+                    return AttachmentOrderType.Cao;
                 case IPPAttachmentType.SCMA:
-                    return AttachmentOrderType.SCMA;
+                    return AttachmentOrderType.Maintenance;
                 case IPPAttachmentType.SEA:
-                    return AttachmentOrderType.SEA;
+                    return AttachmentOrderType.Ea;
                 case IPPAttachmentType.FAEO:
-                    return AttachmentOrderType.FAEO;
+                    return AttachmentOrderType.Mcaeo;
                 case IPPAttachmentType.DEA:
-                    return AttachmentOrderType.DEA;
+                    return AttachmentOrderType.Dea;
                 case IPPAttachmentType.DEAHIGHER:
-                    return AttachmentOrderType.DEAHIGHER;
+                    return AttachmentOrderType.DeaHigher;
                 case IPPAttachmentType.WCTAEO:
-                    return AttachmentOrderType.WCTAEO;
+                    return AttachmentOrderType.CtaeoWales;
                 case IPPAttachmentType.DEOCSA:
-                    return AttachmentOrderType.DEOCSA;
+                    return AttachmentOrderType.Csa;
                 case IPPAttachmentType.PAEO:
-                    return AttachmentOrderType.PAEO;
+                    return AttachmentOrderType.AeoP;
                 case IPPAttachmentType.DEOCMS:
-                    return AttachmentOrderType.DEOCMS;
+                    return AttachmentOrderType.Cma;
                 // Any source type not listed here becomes Unknown instead of throwing.
                 default:
-                    return AttachmentOrderType.Unknown;
+                    return AttachmentOrderType.AeoNp;
             }
         }
 

@@ -2,9 +2,7 @@
 
 using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Base;
-using BRAROZO.Payroll.Migration.CommonAPI.External.Base;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
-using BRAROZO.Payroll.Migration.CommonAPI.HMRC;
 using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
 using BRAROZO.Payroll.Migration.CommonAPI.ProductAPI;
 using BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions;
@@ -328,16 +326,16 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
             switch (outputFile)
             {
                 case IPPFeedType.ThePeoplesPension:
-                    return PensionProvider.ThePensionsTrust;
+                    return PensionProvider.PeoplePension;
                 case IPPFeedType.ScottishWidowsAssistMe:
                     return PensionProvider.ScottishWidows;
                 case IPPFeedType.AegonTiers1And2:
                 case IPPFeedType.AegonTiers3And5:
-                    return PensionProvider.AegonUmbrella;
+                    return PensionProvider.Aegon;
                 case IPPFeedType.StandardLifeG2G:
                     return PensionProvider.StandardLife;
                 case IPPFeedType.Now:
-                    return PensionProvider.NowPension;
+                    return PensionProvider.Now;
                 case IPPFeedType.NEST:
                 case IPPFeedType.NESTDirectFeed:
                     return PensionProvider.Nest;

@@ -39,7 +39,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                             commonEmployeeStatutoryLeave.LeaveDates.To = dataReader.Read(@"EndDate", DateTime.MinValue);
                             // Weekly is used only when IsAutopayExactPeriod is set. A missing
                             // value reads as false, giving Monthly.
-                            commonEmployeeStatutoryLeave.PayFrequency = dataReader.Read(@"IsAutopayExactPeriod", false) ? StatutoryPayFrequency.Weekly : StatutoryPayFrequency.Monthly;
+                            commonEmployeeStatutoryLeave.PayFrequency = dataReader.Read(@"IsAutopayExactPeriod", false) ? StatutoryPayFrequency.WeeksInPeriod : StatutoryPayFrequency.DaysInPeriod;
                             // Missing ATGTotal or OffsetTotal count as zero, so the balance is
                             // never null.
                             commonEmployeeStatutoryLeave.OpeningBalance = dataReader.Read(@"ATGTotal", Decimal.Zero) + dataReader.Read(@"OffsetTotal", Decimal.Zero);
@@ -136,7 +136,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                             commonEmployeeStatutoryLeave.StatutoryLeaveType = dataReader.Read(@"AbsenceTypeID", 0).ToCommonStatutoryLeaveType();
                             commonEmployeeStatutoryLeave.LeaveDates.From = dataReader.Read(@"StartDate", DateTime.MinValue);
                             commonEmployeeStatutoryLeave.LeaveDates.To = dataReader.Read(@"EndDate", DateTime.MinValue);
-                            commonEmployeeStatutoryLeave.PayFrequency = dataReader.Read(@"IsAutopayExactPeriod", false) ? StatutoryPayFrequency.Weekly : StatutoryPayFrequency.Monthly;
+                            commonEmployeeStatutoryLeave.PayFrequency = dataReader.Read(@"IsAutopayExactPeriod", false) ? StatutoryPayFrequency.WeeksInPeriod : StatutoryPayFrequency.DaysInPeriod;
 
                             // This must run after _absenceCurrentRecordID, _absenceNumberOfWeeks
                             // and _absenceWeekStartNumber are set for this row, because the query
@@ -310,7 +310,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                     {
                         var commonEmployeeStatutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
 
-                        commonEmployeeStatutoryLeave.StatutoryLeaveType = StatutoryLeaveType.SickPay;
+                        commonEmployeeStatutoryLeave.StatutoryLeaveType = StatutoryLeaveType.Sick;
                         commonEmployeeStatutoryLeave.LeaveDates.From = currentStartDate;
                         commonEmployeeStatutoryLeave.LeaveDates.To = currentEndDate;
                         commonEmployeeStatutoryLeave.AverageEarnings = currentAWE;

@@ -2,10 +2,7 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
 {
     using BRAROZO.Payroll.Migration.CommonAPI.Base;
     using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
-    using BRAROZO.Payroll.Migration.CommonAPI.Log;
     using BRAROZO.Payroll.Migration.CommonAPI.Payroll;
-    using BRAROZO.Payroll.Migration.CommonAPI.Returns;
-    using BRAROZO.Payroll.Migration.CommonAPI.Services;
     using BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions;
     using System;
     using System.Data;
