@@ -17,6 +17,7 @@ namespace System.Data.SqlClient
     {
         private static bool _registered;
         private const string Keywords = @"DECLARE|SET|IF|BEGIN|END|SELECT";
+        private static readonly char[] Separators = { ' ', '\t', '\r', '\n', ';' };
 
         public static void Register()
         {
@@ -124,14 +125,14 @@ namespace System.Data.SqlClient
                 {
                     var expression = Next(rest, match.Length);
                     variables[match.Groups[1].Value] = Scalar("SELECT " + expression, connection, variables);
-                    rest = rest.Substring(match.Length + expression.Length).TrimStart(' ', '\t', '\r', '\n', ';');
+                    rest = rest.Substring(match.Length + expression.Length).TrimStart(Separators);
                     continue;
                 }
                 else if ((match = Regex.Match(rest, @"^SELECT\s+(TOP\s+\d+\s+)?@(\w+)\s*=\s*", RegexOptions.IgnoreCase)).Success)
                 {
                     var statement = Next(rest, match.Length);
                     variables[match.Groups[2].Value] = Scalar("SELECT " + match.Groups[1].Value + statement, connection, variables, true);
-                    rest = rest.Substring(match.Length + statement.Length).TrimStart(' ', '\t', '\r', '\n', ';');
+                    rest = rest.Substring(match.Length + statement.Length).TrimStart(Separators);
                     continue;
                 }
                 else if ((match = Regex.Match(rest, @"^IF\s+", RegexOptions.IgnoreCase)).Success)
@@ -139,7 +140,7 @@ namespace System.Data.SqlClient
                     var condition = Regex.Match(rest.Substring(match.Length), @"^(.+?)\s*\b(BEGIN|SELECT|SET)\b", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
                     var body = rest.Substring(match.Length + condition.Length).TrimStart();
                     var block = Regex.IsMatch(body, @"^BEGIN\b", RegexOptions.IgnoreCase) ? Block(body) : body.Substring(0, Next(body, 0).Length);
-                    rest = body.Substring(block.Length).TrimStart(' ', '\t', '\r', '\n', ';');
+                    rest = body.Substring(block.Length).TrimStart(Separators);
                     if (Convert.ToInt64(Scalar($"SELECT CASE WHEN {condition} THEN 1 ELSE 0 END", connection, variables)) == 1)
                     {
                         var inner = block.StartsWith("BEGIN", StringComparison.OrdinalIgnoreCase) ? block.Substring(5, block.Length - 8) : block;
@@ -150,8 +151,8 @@ namespace System.Data.SqlClient
                     continue;
                 }
                 else
-                    return Statement(Regex.Replace(rest, @"@(\w+)", m => variables.ContainsKey(m.Groups[1].Value) ? Literal(variables[m.Groups[1].Value]) : m.Value), connection);
-                rest = rest.Substring(match.Length).TrimStart(' ', '\t', '\r', '\n', ';');
+                    return Statement(WithValues(rest, variables), connection);
+                rest = rest.Substring(match.Length).TrimStart(Separators);
             }
             return null;
         }
@@ -198,7 +199,7 @@ namespace System.Data.SqlClient
         /// </summary>
         private static object Scalar(string sql, SqlConnection connection, Dictionary<string, object> variables, bool lastRow = false)
         {
-            sql = Statement(Regex.Replace(sql, @"@(\w+)", m => variables.ContainsKey(m.Groups[1].Value) ? Literal(variables[m.Groups[1].Value]) : m.Value), connection);
+            sql = Statement(WithValues(sql, variables), connection);
             using (var command = new SqliteCommand(sql, connection.Inner))
             using (var reader = command.ExecuteReader())
             {
@@ -212,6 +213,12 @@ namespace System.Data.SqlClient
                 return value is DBNull ? null : value;
             }
         }
+
+        /// <summary>
+        /// The statement with each of the batch's variables replaced by its value.
+        /// </summary>
+        private static string WithValues(string sql, Dictionary<string, object> variables) =>
+            Regex.Replace(sql, @"@(\w+)", m => variables.ContainsKey(m.Groups[1].Value) ? Literal(variables[m.Groups[1].Value]) : m.Value);
 
         private static string Literal(object value)
         {
