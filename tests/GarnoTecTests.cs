@@ -20,7 +20,10 @@ namespace BRAROZO.Payroll.Migration.Tests
 
         public GarnoTecInstalls()
         {
-            var settings = new[] { ("SERVER", Folder + "/sql/sqlserver"), ("DATABASENAME", "T2DATA"), ("USERNAME", "payuser"), ("PASSWORD", "pw-t2"), ("P2DATABASENAME", "P2ADMIN") };
+            // The settings file's lines end at CR LF, so the server folder is named in a spelling
+            // whose cipher text holds none.
+            var server = new[] { "/sql/sqlserver", "/sql/./sqlserver" }.Select(s => Folder + s).First(s => !Utils.StringEncrypt(s).Contains("\r\n"));
+            var settings = new[] { ("SERVER", server), ("DATABASENAME", "T2DATA"), ("USERNAME", "payuser"), ("PASSWORD", "pw-t2"), ("P2DATABASENAME", "P2ADMIN") };
             Directory.CreateDirectory(Path.Combine(Folder, "sql", "data"));
             File.WriteAllText(Path.Combine(Folder, "sql", "data", "T2DATA.t2s"),
                 Utils.StringEncrypt(string.Join("\r\n", settings.Select(s => s.Item1 + "=" + Utils.StringEncrypt(s.Item2)))) + "\r\n", Encoding.GetEncoding("ISO-8859-1"));
