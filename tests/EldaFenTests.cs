@@ -63,6 +63,10 @@ namespace BRAROZO.Payroll.Migration.Tests
             var store = _teltatro.Server.Store();
             var employer = store.Properties().Single(p => p.Name.Split('/').Length == 2 && (string)p.Value["name"] == "Cedar Dental").Name;
             var employees = store.Properties().Where(p => p.Name.StartsWith(employer + "/employees/") && p.Name.Split('/').Length == 4).ToList();
+            // A year still open migrates into that year, from the first period not finalised.
+            var schedule = store.Properties().Single(p => p.Name.StartsWith(employer + "/schedules/")).Value;
+            Assert.Equal("Year2025", (string)schedule["taxYear"]);
+            Assert.Equal(new DateTime(2026, 3, 25), (DateTime)schedule["firstPaymentDate"]);
             var priya = employees.Single(e => (string)e.Value["employmentDetails"]["payrollCode"] == "D01");
             Assert.Equal("31926819", (string)priya.Value["bankDetails"]["accountNumber"]);
             Assert.Contains(store.Properties(), p => p.Name.StartsWith(priya.Name + "/leave") && (string)p.Value["type"] == "Maternity");

@@ -1,6 +1,7 @@
 using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.Products.Lanviria.Extensions;
 using Newtonsoft.Json.Linq;
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -64,6 +65,11 @@ namespace BRAROZO.Payroll.Migration.Tests
             var store = _teltatro.Server.Store();
             var employer = store.Properties().Single(p => p.Name.Split('/').Length == 2 && (string)p.Value["name"] == "Elm Garage Ltd").Name;
             var employees = store.Properties().Where(p => p.Name.StartsWith(employer + "/employees/") && p.Name.Split('/').Length == 4).ToList();
+            // The nine months run are found by their period key and marked finalised with their pay
+            // dates, so the schedule of the year still open starts at the tenth.
+            var schedule = store.Properties().Single(p => p.Name.StartsWith(employer + "/schedules/")).Value;
+            Assert.Equal("Year2025", (string)schedule["taxYear"]);
+            Assert.Equal(new DateTime(2026, 1, 28), (DateTime)schedule["firstPaymentDate"]);
             var rhian = employees.Single(e => (string)e.Value["employmentDetails"]["payrollCode"] == "E1").Name;
             Assert.Equal(2000m, (decimal)store[rhian]["payOptions"]["payAmount"]);
             Assert.Equal("1257L", (string)store[rhian]["payOptions"]["taxAndNi"]["taxCode"]);

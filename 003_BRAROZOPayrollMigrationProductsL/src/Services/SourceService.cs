@@ -2277,10 +2277,10 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Services
                             commonCompany.NumberOfPayrolls = GetNumberOfPayrolls(dbConnection);
                             commonCompany.NumberOfIncompletePayrollsTaxYear = GetNumberOfIncompletePayrolls(dbConnection);
 
-                            // When the tax year is not incomplete, the migration targets the
+                            // When the tax year is not incomplete (None), the migration targets the
                             // following year. This later drives which year-dependent columns are
                             // selected.
-                            if (commonCompany.TaxYearCompletionState != TaxYearCompletionState.Some)
+                            if (commonCompany.TaxYearCompletionState != TaxYearCompletionState.None)
                             {
                                 ++commonCompany.DatabaseYearVersion;
                             }

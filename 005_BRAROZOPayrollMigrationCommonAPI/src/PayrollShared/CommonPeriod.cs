@@ -18,6 +18,12 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.PayrollShared
         public string Frequency { get; set; }
 
         public PaymentDateType PaymentDateType { get; set; }
+
+        /// <summary>
+        /// The tax-year-end year, the frequency code and the period number of two digits or more,
+        /// as the products build it to find a period: "2024M07", "2024206".
+        /// </summary>
+        public override string UniqueId => Year + Frequency + Period.ToString("00");
     }
 
     public static class CommonPeriodExtensions

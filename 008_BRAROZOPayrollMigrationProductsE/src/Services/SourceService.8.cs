@@ -493,9 +493,9 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
         public Boolean GetPayrolls(CommonCompany commonCompany)
         {
             // The calendar year depends on the company's year-end state. If the company is set to
-            // the new tax year, DatabaseYearVersion is used. Otherwise the previous year's
-            // calendar is read.
-            var year = commonCompany.TaxYearCompletionState == TaxYearCompletionState.All
+            // the new tax year (None: that year is still incomplete), DatabaseYearVersion is used.
+            // Otherwise the previous year's calendar is read.
+            var year = commonCompany.TaxYearCompletionState == TaxYearCompletionState.None
                 ? commonCompany.DatabaseYearVersion
                 : commonCompany.DatabaseYearVersion - 1;
 

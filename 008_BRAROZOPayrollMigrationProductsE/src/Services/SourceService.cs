@@ -122,11 +122,11 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
                                     commonCompany.NumberOfPayrolls = GetNumberOfPayrolls(companyDbConnection, false);
                                     commonCompany.NumberOfIncompletePayrollsTaxYear = GetNumberOfPayrolls(companyDbConnection, true);
 
-                                    if (commonCompany.TaxYearCompletionState != TaxYearCompletionState.Some)
+                                    if (commonCompany.TaxYearCompletionState != TaxYearCompletionState.None)
                                     {
                                         // DatabaseYearVersion goes up by one when the tax year is
-                                        // not Incomplete. A company whose configured year is 2020
-                                        // and is not Incomplete is recorded with version 2021.
+                                        // not incomplete (None). A company whose configured year is
+                                        // 2020 and is not incomplete is recorded with version 2021.
                                         // This has to come after the payroll counts and the
                                         // finalised flag are set, because the completion state may
                                         // be derived from them.
