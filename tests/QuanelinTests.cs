@@ -8,7 +8,7 @@ using Xunit;
 namespace BRAROZO.Payroll.Migration.Tests
 {
     /// <summary>
-    /// Three Quanelin payrolls, one with two employees, served by the Quanelin API stand-in, with
+    /// Three Quanelin payrolls, one with monthly and weekly employees, served by the Quanelin API stand-in, with
     /// Quanelin.config pointing at it.
     /// </summary>
     public sealed class QuanelinStandIn : IDisposable
@@ -59,6 +59,11 @@ namespace BRAROZO.Payroll.Migration.Tests
             var store = _teltatro.Server.Store();
             var employer = store.Properties().Single(p => p.Name.Split('/').Length == 2 && (string)p.Value["name"] == "Hazel Print").Name;
             var employees = store.Properties().Where(p => p.Name.StartsWith(employer + "/employees/") && p.Name.Split('/').Length == 4).Select(p => p.Value).ToList();
+            // Each employee once, under the schedule of its own pay frequency.
+            Assert.Equal(new[] { "H01 Monthly", "H02 Monthly", "H03 Weekly" }, employees.Select(e => $"{e["employmentDetails"]["payrollCode"]} {e["payOptions"]["period"]}").OrderBy(e => e));
+            // The first month is paid; history from before the tax year is left out.
+            var monthly = store.Properties().Single(p => p.Name.StartsWith(employer + "/schedules/Year2025/Monthly/")).Value;
+            Assert.Equal(new DateTime(2025, 5, 25), (DateTime)monthly["firstPaymentDate"]);
             var nia = employees.Single(e => (string)e["employmentDetails"]["payrollCode"] == "H01");
             Assert.Equal("Evans", (string)nia["personalDetails"]["lastName"]);
             Assert.Equal(2400m, (decimal)nia["payOptions"]["payAmount"]);

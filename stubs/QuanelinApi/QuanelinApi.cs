@@ -2,11 +2,16 @@
 // answers the payroll and employee calls from a folder holding payrolls.json and employees.json.
 // Each payroll and employee keeps its values by variable number ("310", or "3330:2" for a cross
 // reference); an export answers the values of the variables it asks for, in the order asked.
-// A payroll's "objects" lists, by base file type, the objects an export of that type returns. An
-// item's "blank" is the value its unset variables answer (the API gives "0000-00-00" for a blank date).
+// A payroll's "objects" lists, by base file type, the objects an export of that type returns; an
+// employee's "objects" its rows of each base file type but the employee itself (0), none where it
+// holds none, each answered after the other with the employee's own values beside its own, and only
+// those the export's date criteria select. An item's "blank" is the value its unset variables
+// answer (the API gives "0000-00-00" for a blank date).
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -93,9 +98,35 @@ namespace QuanelinApi
                     ["niNumber"] = e["niNumber"],
                     ["dateOfBirth"] = e["dateOfBirth"],
                     ["successIndicator"] = true,
-                    ["exportVariableValues"] = Values((JObject)e["variables"] ?? new JObject(), layout, (string)e["blank"])
+                    ["exportVariableValues"] = new JArray(Rows(e, layout).SelectMany(row => Values(row, layout, (string)e["blank"])))
                 }))
             };
+        }
+
+        /// <summary>
+        /// The employee's rows of the layout's base file type that its criteria select: a P11
+        /// history row by its pay date (4520) within the pay history dates, any row by each
+        /// selection variable's date within its limits.
+        /// </summary>
+        private static IEnumerable<JObject> Rows(JObject employee, JObject layout)
+        {
+            var type = (string)layout["baseFileType"];
+            var rows = type == "0" ? new[] { new JObject() } : (employee["objects"]?[type] as JArray ?? new JArray()).Cast<JObject>();
+            var criteria = layout["exportCriteria"] as JObject ?? new JObject();
+            var limits = (criteria["exportSelectionCriteria"] as JArray ?? new JArray()).Select(c => (Key(c), (string)c["lowerLimit"], (string)c["upperLimit"])).ToList();
+            if (criteria["payHistoryStartDate"]?.Type == JTokenType.String)
+                limits.Add(("4520", (string)criteria["payHistoryStartDate"], (string)criteria["payHistoryEndDate"]));
+            return rows.Select(r =>
+            {
+                var row = (JObject)(employee["variables"] ?? new JObject()).DeepClone();
+                row.Merge(r);
+                return row;
+            }).Where(row => limits.All(l => Date((string)row[l.Item1]) is DateTime date && date >= Date(l.Item2) && date <= Date(l.Item3)));
+        }
+
+        private static DateTime? Date(string text)
+        {
+            return DateTime.TryParseExact(text, new[] { "yyyy-MM-dd", "dd-MM-yyyy" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? date : (DateTime?)null;
         }
 
         /// <summary>
@@ -115,9 +146,13 @@ namespace QuanelinApi
             {
                 if (v.Type == JTokenType.Null)
                     return new JObject { ["value"] = blank ?? "" };
-                var key = (long)v["variableNumberXRef"] == 0 ? (string)v["variableNumber"] : $"{v["variableNumber"]}:{v["variableNumberXRef"]}";
-                return new JObject { ["value"] = (string)values[key] ?? blank ?? "" };
+                return new JObject { ["value"] = (string)values[Key(v)] ?? blank ?? "" };
             }));
+        }
+
+        private static string Key(JToken variable)
+        {
+            return (long)variable["variableNumberXRef"] == 0 ? (string)variable["variableNumber"] : $"{variable["variableNumber"]}:{variable["variableNumberXRef"]}";
         }
 
         private JObject[] Items(string file)

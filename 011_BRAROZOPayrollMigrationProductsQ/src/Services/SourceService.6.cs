@@ -14,13 +14,14 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
         /// <summary>
         /// Reads one pay frequency's employees from the payroll service and fills five shared
         /// response fields: employees, components, deductions, benefits and P11 histories. Each
-        /// field is built up across batches, and all five are set to null if anything throws. No
-        /// partial set is kept.
+        /// field starts empty for the pay frequency and is built up across its batches, and all
+        /// five are set to null if anything throws. No partial set is kept.
         /// </summary>
         private void GetEmployees(int nPayrollNumber, CommonPayroll commonPayroll)
         {
             try
             {
+                _quanelinGetEmployeeResponseEmployees = _quanelinGetEmployeeResponseComponents = _quanelinGetEmployeeResponseDeductions = _quanelinGetEmployeeResponseBenefits = _quanelinGetEmployeeResponseP11Histories = null;
                 Client iPayHttpClient;
                 iPayHttpClient = Client.Instance();
 
@@ -331,9 +332,8 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                     var employeesResponse = iPayHttpClient.PostResponse(Client.EmployeeEndpoint, employeesRequestJson);
                     QuanelinGetEmployeeResponse quanelinGetEmployeesResponse;
                     quanelinGetEmployeesResponse = employeesResponse.Content.JConvert<QuanelinGetEmployeeResponse>();
-                    // The field is created on first use and then extended by each batch. Because
-                    // it is checked rather than reset, results already held from an earlier call
-                    // are appended to, not replaced.
+                    // The field is created on the pay frequency's first batch and then extended by
+                    // each batch after it.
                     if (_quanelinGetEmployeeResponseEmployees == null)
                     {
                         _quanelinGetEmployeeResponseEmployees = new QuanelinGetEmployeeResponse();
