@@ -67,6 +67,12 @@ namespace BRAROZO.Payroll.Migration.Tests
             Assert.Equal("BR", (string)owen.Value["payOptions"]["taxAndNi"]["taxCode"]);
             Assert.Equal(3050m, (decimal)owen.Value["payOptions"]["payAmount"]);
             Assert.Equal(21350m, (decimal)store[owen.Name + "/openingbalances"]["currentEmployerGross"]);
+            // A member of the fund whose pension adjustment he holds, with its rates, his pension to
+            // date and the provider's references.
+            var pension = store.Properties().Single(p => p.Name.StartsWith(owen.Name + "/pension/")).Value;
+            Assert.Equal(new[] { 5.5m, 3.25m }, new[] { (decimal)pension["workerGroup"]["employeeContribution"], (decimal)pension["workerGroup"]["employerContribution"] });
+            Assert.Equal(948.66m, (decimal)store[owen.Name + "/openingbalances"]["empeePenContribnsNotPaid"]);
+            Assert.Equal(new[] { "PP-4471", "EMP-9" }, new[] { (string)pension["pensionScheme"]["provider"]["papdisProviderId"], (string)pension["pensionScheme"]["provider"]["papdisEmployerId"] });
             var megan = employees.Single(e => (string)e.Value["personalDetails"]["firstName"] == "Megan").Name;
             Assert.Contains(store.Properties(), p => p.Name.StartsWith(megan + "/leave") && (string)p.Value["type"] == "Maternity");
         }

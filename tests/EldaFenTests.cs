@@ -73,6 +73,9 @@ namespace BRAROZO.Payroll.Migration.Tests
 
             // The paid paternity pay is shared by the two leave blocks, the second taking the remainder.
             var tom = employees.Single(e => (string)e.Value["employmentDetails"]["payrollCode"] == "D02").Name;
+            // A plan 2 student loan (type 1) and a member of the fund whose pension adjustment he holds.
+            Assert.Equal(new[] { 62m, 0m }, new[] { (decimal)store[tom + "/openingbalances"]["studentLoanDeductions"], (decimal)store[tom + "/openingbalances"]["postgradLoanDeductions"] });
+            Assert.Equal(5m, (decimal)store.Properties().Single(p => p.Name.StartsWith(tom + "/pension/")).Value["workerGroup"]["employeeContribution"]);
             var leaves = store.Properties().Where(p => p.Name.StartsWith(tom + "/leave/")).Select(p => p.Value).OrderBy(l => (DateTime)l["from"]).ToList();
             Assert.Equal(new[] { 92.02m, 92.01m }, leaves.Select(l => (decimal)l["openingPay"]));
             Assert.All(leaves, l => Assert.Equal("Paternity", (string)l["type"]));

@@ -70,34 +70,31 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
         }
 
         /// <summary>
-        /// The provider's references sit in the fund's reference columns, as each provider's file
-        /// format wants them.
+        /// The provider's references sit in the fund's columns whose names fit them, as each
+        /// provider's file format wants them: the fund's unique id, the scheme reference and NEST's
+        /// employer reference. A reference that no column fits is left unset.
         /// </summary>
         private void PopulateOutputFileFields(E32PensionProvider provider, CommonPensionFund commonPensionFund, OleDbDataReader dataReader)
         {
             switch (provider)
             {
                 case E32PensionProvider.NEST:
+                    commonPensionFund.RequiresWorkerGroups = true;
+                    commonPensionFund.AccountNo = dataReader.Read<string>("NestEmpRefNum");
+                    break;
                 case E32PensionProvider.StandardLife:
                     commonPensionFund.RequiresWorkerGroups = true;
                     break;
-                case E32PensionProvider.Aviva:
-                case E32PensionProvider.FriendsLife:
-                case E32PensionProvider.RoyalLondon:
-                    commonPensionFund.PapdisProviderId = dataReader.Read<string>("Ref1");
-                    break;
                 case E32PensionProvider.NowPensions:
-                    commonPensionFund.AccountNo = dataReader.Read<string>("UniqueId");
-                    commonPensionFund.PapdisProviderId = dataReader.Read<string>("Ref1");
-                    commonPensionFund.PapdisEmployerId = dataReader.Read<string>("Ref3");
+                    commonPensionFund.AccountNo = dataReader.Read<string>("FundUniqueID");
+                    commonPensionFund.PapdisEmployerId = dataReader.Read<string>("SchemeRef");
                     break;
                 case E32PensionProvider.PeoplesPension:
-                    commonPensionFund.PapdisProviderId = dataReader.Read<string>("UniqueId");
-                    commonPensionFund.PapdisEmployerId = dataReader.Read<string>("Ref2");
+                    commonPensionFund.PapdisProviderId = dataReader.Read<string>("FundUniqueID");
+                    commonPensionFund.PapdisEmployerId = dataReader.Read<string>("SchemeRef");
                     break;
                 case E32PensionProvider.ScottishWidows:
-                    commonPensionFund.PapdisProviderId = dataReader.Read<string>("Ref2");
-                    commonPensionFund.PapdisEmployerId = dataReader.Read<string>("Ref3");
+                    commonPensionFund.PapdisEmployerId = dataReader.Read<string>("SchemeRef");
                     break;
             }
         }
@@ -136,14 +133,34 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
         }
 
         /// <summary>
-        /// The employee's and employer's contributions to the employee's fund and their totals to date.
+        /// The employee's fund, the employee's and employer's contributions to it, their totals to
+        /// date and the part of the employee's pension taken under net pay.
         /// </summary>
         private void PopulateEmployeeAEDetails(CommonEmployee commonEmployee)
         {
+            PopulateEmployeePensionFund(commonEmployee);
             PopulateEmployeeAEPensionValues(commonEmployee);
             PopulateEmployerAEPensionValues(commonEmployee);
             commonEmployee.PensionContributions.EmployeeContributionYTD = EmployeePensionYTD(commonEmployee.Id);
             commonEmployee.PensionContributions.EmployerContributionYTD = EmployerPensionYTD(commonEmployee.Id);
+
+            commonEmployee.YearToDateValues.EmployeesPension = commonEmployee.PensionContributions.EmployeeContributionYTD;
+            commonEmployee.YearToDateValues.EmployersPension = commonEmployee.PensionContributions.EmployerContributionYTD;
+            var pensionFund = commonEmployee.Payroll.Company.PensionFunds.FirstOrDefault(fund => fund.Id == commonEmployee.PensionDetails.PensionFundNo);
+            var netPay = pensionFund == null || !pensionFund.Taxable && pensionFund.Niable;
+            commonEmployee.YearToDateValues.NetPension = netPay ? commonEmployee.YearToDateValues.EmployeesPension : decimal.Zero;
+            commonEmployee.YearToDateValues.NotNetPension = netPay ? decimal.Zero : commonEmployee.YearToDateValues.EmployeesPension;
+        }
+
+        /// <summary>
+        /// The employee is a member of the fund whose employee's pension adjustment, the one that
+        /// carries the fund in its Agency, the employee holds.
+        /// </summary>
+        private void PopulateEmployeePensionFund(CommonEmployee commonEmployee)
+        {
+            var pensionFund = commonEmployee.Payroll.Company.PensionFunds.FirstOrDefault(fund => fund.EmployeesAdjustmentId != 0 && _connection.HasRows(SQLForPensionValues(commonEmployee.Id, fund.EmployeesAdjustmentId)));
+            commonEmployee.PensionDetails.PensionFundNo = pensionFund?.Id ?? 0;
+            commonEmployee.PensionDetails.IsInAPension = pensionFund != null;
         }
 
         /// <summary>

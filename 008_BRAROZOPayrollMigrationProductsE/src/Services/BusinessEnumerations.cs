@@ -116,7 +116,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
     public enum StudentLoanType
     {
-        Undergraduate,
-        Postgraduate
+        Undergraduate = 1,
+        Postgraduate = 2
     }
 }

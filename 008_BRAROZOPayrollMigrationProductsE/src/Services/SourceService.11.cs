@@ -86,17 +86,29 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
         }
 
         /// <summary>
-        /// The employee's and employer's contributions to the employee's fund, the AVC, their totals
-        /// to date and the part of the employee's pension taken under net pay.
+        /// The employee's fund, the employee's and employer's contributions to it, the AVC, their
+        /// totals to date and the part of the employee's pension taken under net pay.
         /// </summary>
         private void PopulateEmployeeAEDetails(CommonEmployee commonEmployee)
         {
+            PopulateEmployeePensionFund(commonEmployee);
             PopulateEmployeeAEPensionValues(commonEmployee);
             PopulateEmployerAEPensionValues(commonEmployee);
             PopulateEmployeeAEAVCValues(commonEmployee);
             commonEmployee.PensionContributions.EmployeeContributionYTD = EmployeePensionYTD(commonEmployee.Id);
             commonEmployee.PensionContributions.EmployerContributionYTD = EmployerPensionYTD(commonEmployee.Id);
             PopulateEmployeeAEPensionNetNotNet(commonEmployee);
+        }
+
+        /// <summary>
+        /// The employee is a member of the fund whose employee's pension adjustment, the one that
+        /// carries the fund in its Agency, the employee holds.
+        /// </summary>
+        private void PopulateEmployeePensionFund(CommonEmployee commonEmployee)
+        {
+            var pensionFund = commonEmployee.Payroll.Company.PensionFunds.FirstOrDefault(fund => fund.EmployeesAdjustmentId != 0 && _connection.HasRows(SQLForPensionValues(commonEmployee.Id, fund.EmployeesAdjustmentId)));
+            commonEmployee.PensionDetails.PensionFundNo = pensionFund?.Id ?? 0;
+            commonEmployee.PensionDetails.IsInAPension = pensionFund != null;
         }
 
         /// <summary>
