@@ -61,6 +61,9 @@ namespace BRAROZO.Payroll.Migration.Tests
             var store = _teltatro.Server.Store();
             var employer = store.Properties().Single(p => p.Name.Split('/').Length == 2 && (string)p.Value["name"] == "Kestrel Joinery Ltd");
             Assert.Equal("gateway-pass", (string)employer.Value["rtiSubmissionSettings"]["password"]);
+            // Setting 79 is 0 and the company has one template, whose defaults the employer takes.
+            Assert.DoesNotContain("no default employee template", output);
+            Assert.Equal("A", (string)employer.Value["defaultPayOptions"]["taxAndNi"]["niTable"]);
             var employees = store.Properties().Where(p => p.Name.StartsWith(employer.Name + "/employees/") && p.Name.Split('/').Length == 4).ToList();
             Assert.Equal(new[] { "K001", "K002" }, employees.Select(e => (string)e.Value["employmentDetails"]["payrollCode"]).OrderBy(c => c));
             var owen = employees.Single(e => (string)e.Value["personalDetails"]["firstName"] == "Owen");

@@ -37,7 +37,7 @@ namespace System.Data.SqlClient
             if (!Regex.IsMatch(sql, @"^\s*DECLARE\b", RegexOptions.IgnoreCase))
                 return Statement(sql, connection);
             var variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            return Run(sql, connection, variables) ?? "SELECT NULL WHERE 0";
+            return Run(sql, connection, variables, new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)) ?? "SELECT NULL WHERE 0";
         }
 
         /// <summary>
@@ -111,27 +111,31 @@ namespace System.Data.SqlClient
 
         /// <summary>
         /// Runs the statements of a batch (or of a BEGIN ... END block) and gives back its plain SELECT,
-        /// the rest of the batch, with the variables' values in place.
+        /// the rest of the batch, with the variables' values in place. A value set to a variable is
+        /// converted to the type it was declared with.
         /// </summary>
-        private static string Run(string batch, SqlConnection connection, Dictionary<string, object> variables)
+        private static string Run(string batch, SqlConnection connection, Dictionary<string, object> variables, Dictionary<string, string> types)
         {
             var rest = batch.Trim();
             while (rest.Length > 0)
             {
                 Match match;
-                if ((match = Regex.Match(rest, @"^DECLARE\s+@(\w+)\s+\w+(\s*\(\s*\d+\s*\))?\s*;?", RegexOptions.IgnoreCase)).Success)
+                if ((match = Regex.Match(rest, @"^DECLARE\s+@(\w+)\s+(\w+)(\s*\(\s*\d+\s*\))?\s*;?", RegexOptions.IgnoreCase)).Success)
+                {
                     variables[match.Groups[1].Value] = null;
+                    types[match.Groups[1].Value] = match.Groups[2].Value;
+                }
                 else if ((match = Regex.Match(rest, @"^SET\s+@(\w+)\s*=\s*", RegexOptions.IgnoreCase)).Success)
                 {
                     var expression = Next(rest, match.Length);
-                    variables[match.Groups[1].Value] = Scalar("SELECT " + expression, connection, variables);
+                    variables[match.Groups[1].Value] = ToType(types[match.Groups[1].Value], Scalar("SELECT " + expression, connection, variables));
                     rest = rest.Substring(match.Length + expression.Length).TrimStart(Separators);
                     continue;
                 }
                 else if ((match = Regex.Match(rest, @"^SELECT\s+(TOP\s+\d+\s+)?@(\w+)\s*=\s*", RegexOptions.IgnoreCase)).Success)
                 {
                     var statement = Next(rest, match.Length);
-                    variables[match.Groups[2].Value] = Scalar("SELECT " + match.Groups[1].Value + statement, connection, variables, true);
+                    variables[match.Groups[2].Value] = ToType(types[match.Groups[2].Value], Scalar("SELECT " + match.Groups[1].Value + statement, connection, variables, true));
                     rest = rest.Substring(match.Length + statement.Length).TrimStart(Separators);
                     continue;
                 }
@@ -144,7 +148,7 @@ namespace System.Data.SqlClient
                     if (Convert.ToInt64(Scalar($"SELECT CASE WHEN {condition} THEN 1 ELSE 0 END", connection, variables)) == 1)
                     {
                         var inner = block.StartsWith("BEGIN", StringComparison.OrdinalIgnoreCase) ? block.Substring(5, block.Length - 8) : block;
-                        var select = Run(inner, connection, variables);
+                        var select = Run(inner, connection, variables, types);
                         if (select != null)
                             return select;
                     }
@@ -258,25 +262,30 @@ namespace System.Data.SqlClient
         }
 
         /// <summary>
-        /// CONVERT(type, value): text for the character types, a whole number for the integer ones,
+        /// A value in a T-SQL type: text for the character types, a whole number for the integer ones,
         /// a date for the date ones.
+        /// </summary>
+        private static object ToType(string type, object value)
+        {
+            if (value == null || value is DBNull)
+                return null;
+            type = type.ToLowerInvariant();
+            if (type.Contains("char"))
+                return Convert.ToString(value, CultureInfo.InvariantCulture);
+            if (type.Contains("int") || type == "bit")
+                return Convert.ToInt64(value, CultureInfo.InvariantCulture);
+            if (type.Contains("date"))
+                return SqliteDialect.FromDate(SqliteDialect.ToDate(value));
+            return value;
+        }
+
+        /// <summary>
+        /// CONVERT(type, value).
         /// </summary>
         [SqliteFunction(Name = "TSQL_CONVERT", Arguments = -1, FuncType = FunctionType.Scalar)]
         private sealed class TSqlConvert : SqliteFunction
         {
-            public override object Invoke(object[] args)
-            {
-                if (args[1] == null || args[1] is DBNull)
-                    return null;
-                var type = Convert.ToString(args[0]).ToLowerInvariant();
-                if (type.Contains("char"))
-                    return Convert.ToString(args[1], CultureInfo.InvariantCulture);
-                if (type.Contains("int") || type == "bit")
-                    return Convert.ToInt64(args[1], CultureInfo.InvariantCulture);
-                if (type.Contains("date"))
-                    return SqliteDialect.FromDate(SqliteDialect.ToDate(args[1]));
-                return args[1];
-            }
+            public override object Invoke(object[] args) => ToType(Convert.ToString(args[0]), args[1]);
         }
     }
 }
