@@ -68,6 +68,10 @@ namespace BRAROZO.Payroll.Migration.Tests
             Assert.Equal("Evans", (string)nia["personalDetails"]["lastName"]);
             Assert.Equal(2400m, (decimal)nia["payOptions"]["payAmount"]);
             Assert.Equal("1257L", (string)nia["payOptions"]["taxAndNi"]["taxCode"]);
+            // Her history and benefit are of the configured tax year, read from the variables the product reads.
+            var history = ((JArray)store[$"{employer}/employees/{nia["id"]}/p11history"]).Single();
+            Assert.Equal("2025-04-25 2400 Monthly 1 Year2025", $"{(DateTime)history["payDate"]:yyyy-MM-dd} {(decimal)history["niablePay"]} {history["payPeriod"]} {history["periodNumber"]} {history["taxYear"]}");
+            Assert.Equal("Year2025", (string)store.Properties().Single(p => p.Name.StartsWith($"{employer}/employees/{nia["id"]}/benefits/")).Value["taxYear"]);
             Assert.Equal("BR", (string)employees.Single(e => (string)e["employmentDetails"]["payrollCode"] == "H02")["payOptions"]["taxAndNi"]["taxCode"]);
         }
     }

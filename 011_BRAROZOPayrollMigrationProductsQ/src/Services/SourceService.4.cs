@@ -162,7 +162,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services {
                         // Histories are numbered from 1 in the order the periods appear in the
                         // export, so the key follows response order rather than PeriodNumber.
                         var p11History = commonEmployee.P11Histories.Item((commonEmployee.P11Histories.Count + 1), true, true);
-                        p11History.TaxYear = this._pmTaxYear; // assume that only p11Histories for this tax year are being populated
+                        p11History.TaxYear = this._configuration.TaxYear; // assume that only p11Histories for this tax year are being populated
                         p11History.PayFrequency = GetPayFrequency(employeesExport.ExportVariableValues[valueOffset + 3].Value.ToInt());
                         p11History.PeriodNumber = employeesExport.ExportVariableValues[valueOffset + 4].Value.ToInt();
                         p11History.EmployeeNiableThisPeriod = employeesExport.ExportVariableValues[valueOffset + 2].Value.ToDecimal();

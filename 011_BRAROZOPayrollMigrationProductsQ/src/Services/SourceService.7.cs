@@ -300,7 +300,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
         CommonEmployeeBenefit commonEmployeeBenefit = new CommonEmployeeBenefit()
         {
           Value = getEmployeesExport.ExportVariableValues[i + 2].Value.ToDecimal(),
-          TaxYear = _pmTaxYear,
+          TaxYear = _configuration.TaxYear,
           DeclarationType = declType,
           OpeningBalance = getEmployeesExport.ExportVariableValues[i + 6].Value.ToDecimal()
         };

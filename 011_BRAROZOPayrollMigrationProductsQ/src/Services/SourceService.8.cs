@@ -364,16 +364,18 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
 
         private bool PopulatePayrollPeriod(CommonPayroll commonPayroll, GetEmployeesExport getEmployeesExport, int startIndex)
         {
-            // The offsets are relative to startIndex, in the order the P11 history layout asks for
-            // its variables: +5 holds the pay period number, +1 the pay date. A period value that
-            // does not convert falls back to 0.
-            var uniqueId = GetUniqueIDForPayPeriod(commonPayroll, getEmployeesExport.ExportVariableValues[startIndex + 5].Value.ToInt(0));
+            // The offsets are relative to startIndex: +4 holds the period number, +1 the pay date,
+            // +5 and +6 the period start and end dates. A period value that does not convert falls
+            // back to 0.
+            var uniqueId = GetUniqueIDForPayPeriod(commonPayroll, getEmployeesExport.ExportVariableValues[startIndex + 4].Value.ToInt(0));
             CommonPayrollPeriod commonPayrollPeriod = commonPayroll.PayrollPeriods.FirstOrDefault(payrollPeriod => payrollPeriod.UniqueId == uniqueId);
             // Only an existing period whose key matches is updated. A period with no match is
             // skipped without error, and the method still returns true.
             if (commonPayrollPeriod != null)
             {
                 commonPayrollPeriod.PayDate = getEmployeesExport.ExportVariableValues[startIndex + 1].Value.ToDateTime();
+                commonPayrollPeriod.PeriodDates.From = getEmployeesExport.ExportVariableValues[startIndex + 5].Value.ToDateTime();
+                commonPayrollPeriod.PeriodDates.To = getEmployeesExport.ExportVariableValues[startIndex + 6].Value.ToDateTime();
                 // Matched periods are marked both calculated and finalised, because they come from
                 // history that has already been run.
                 commonPayrollPeriod.Calculated = true;
