@@ -32,10 +32,10 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
             try
             {
                 // A missing or null value falls back to a default: DateTime.MinValue for the date,
-                // true for both flags.
+                // false for both flags.
                 commonEmployee.FirstCivilianEmploymentDate = employee["first_civilian_employment_date"].Value ?? DateTime.MinValue;
-                commonEmployee.IsWorkingInFreeport = employee["is_working_in_freeport"].Value ?? true;
-                commonEmployee.IsVeteran = employee["is_veteran"].Value ?? true;
+                commonEmployee.IsWorkingInFreeport = employee["is_working_in_freeport"].Value ?? false;
+                commonEmployee.IsVeteran = employee["is_veteran"].Value ?? false;
             }
             catch (Exception e)
             {
