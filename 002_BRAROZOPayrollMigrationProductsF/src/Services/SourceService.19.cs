@@ -53,8 +53,8 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
             try
             {
                 // Matching ignores case, so a payroll_ref of "ab12" finds employee "AB12". Any
-                // exception, such as a missing payroll_ref or a null code, returns null.
-                return _currentEmployees.FirstOrDefault(x => ((string)((dynamic)x)["payroll_ref"].Value).ToLower() == commonEmployeeCode.ToLower());
+                // record without a payroll_ref is skipped; any exception, such as a null code, returns null.
+                return _currentEmployees.FirstOrDefault(x => ((string)((dynamic)x)["payroll_ref"]?.Value)?.ToLower() == commonEmployeeCode.ToLower());
             }
             catch (Exception)
             {
