@@ -31,7 +31,7 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
             // Additions form the base array and the two deduction kinds are appended to it, so
             // entries attach in that order: additions first, then deductions, then deductions from
             // gross.
-            JArray employeePayAdjustments = GetJArray(payCodes, "addition");
+            JArray employeePayAdjustments = GetJArray(payCodes, "addition") ?? new JArray();
             MergeAnotherJArray(employeePayAdjustments, GetJArray(payCodes, "deduction"));
             MergeAnotherJArray(employeePayAdjustments, GetJArray(payCodes, "deduction-from-gross"));
             if (employeePayAdjustments != null && employeePayAdjustments.Count > 0)
