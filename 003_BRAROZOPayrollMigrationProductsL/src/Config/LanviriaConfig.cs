@@ -74,9 +74,10 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Config
             {
                 var iniFile = new IniFile(ProductConfigLocation);
                 // The ini values fall back to the current properties, which are still null at this
-                // point, so a blank ini entry leaves the property null.
+                // point, so a blank ini entry leaves the property null; the data path falls back to
+                // the default data folder instead.
                 SourceInstallLocation = iniFile.Read("ExePath", "Controls").ValidString(SourceInstallLocation);
-                SourceDataLocation = iniFile.Read("DataPath", "Controls").ValidString(SourceDataLocation);
+                SourceDataLocation = iniFile.Read("DataPath", "Controls").ValidString(@"C:\Lanviria Payroll\Data");
                 CompanyIniFile = iniFile.Read("CompanyIniFile", "Controls").ValidString(CompanyIniFile);
                 // The tax year starts on 6 April: on 5 April 2024 this gives 2023, and on 6 April
                 // 2024 it gives 2024.
