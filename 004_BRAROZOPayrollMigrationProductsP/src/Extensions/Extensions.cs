@@ -225,7 +225,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Extensions
             if (middleNames.IsBlank())
                 return null;
 
-            var names = middleNames.Split(' ').ToList();
+            var names = middleNames.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             string initials = "";
 
             names.ForEach(x=> {
