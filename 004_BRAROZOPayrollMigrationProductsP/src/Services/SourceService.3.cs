@@ -327,9 +327,9 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
 
             niLetterYTD.Add(niLetterTotals);
 
-            // Class 1A is set again for each letter row, so the value kept is the one from the
-            // last group read.
-            commonEmployee.YearToDateValues.Class1A = dataReader.Read("NIClass1AYTD", 0.0M);
+            // Class 1A is added for each letter row, so the value kept is the total across all
+            // groups read.
+            commonEmployee.YearToDateValues.Class1A += dataReader.Read("NIClass1AYTD", 0.0M);
 
             return true;
         }
