@@ -240,22 +240,23 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
         /// <summary>
         /// The first time a name appears, a unique code is made and the company tag is created.
         /// Later uses reuse the company tag's code, so CreateTagForCompany must add to
-        /// Company.Tags, or the lookup returns null.
+        /// Company.Tags, or a further company tag is created.
         /// </summary>
         private void CreateTag(CommonEmployee commonEmployee, string tagName)
         {
             if (tagName.IsBlank()) return;
 
             var tagCode = "";
+            var existingTag = commonEmployee.Company.Tags.FirstOrDefault(t => t.Name == tagName);
 
-            if (!_tagCodes.Contains(tagName))
+            if (existingTag == null)
             {
                 tagCode = tagName.CreateCode(_tagCodes);
                 CreateTagForCompany(commonEmployee.Company, tagName, tagCode);
             }
             else
             {
-                tagCode = commonEmployee.Company.Tags.FirstOrDefault(t => t.Name == tagName).Code;
+                tagCode = existingTag.Code;
             }
 
             commonEmployee.Tags.Add(
