@@ -68,7 +68,7 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Audit
       RowKey = null;
       PartitionKey = null;
       ETag = null;
-      TimeStamp = DateTime.MinValue;
+      TimeStamp = DateTimeOffset.MinValue;
     }
 
     protected abstract IDictionary<string, EntityProperty> PropertiesToDictionary();
