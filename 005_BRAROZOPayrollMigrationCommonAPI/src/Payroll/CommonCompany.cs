@@ -242,9 +242,8 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
         }
 
         /// <summary>
-        /// Loads only the company's own details and audit record, never the child lists. The
-        /// invocation below is not null-checked, so it throws if no ReportProgress handler is
-        /// attached.
+        /// Loads only the company's own details and audit record, never the child lists. Progress
+        /// is reported only when ReportProgress has a subscriber.
         /// </summary>
         public bool GetCancelledOrSkipped(IProductAPI productAPI, bool getChildren = true, bool recursive = false)
         {
@@ -252,7 +251,7 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
             "Getting Company Details".DoTrace(Now);
 
             bool got = true;
-            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Company Details" });
+            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Company Details" });
             GetDetailsForCompany(productAPI, ref got, getChildren);
             return got;
         }
@@ -261,7 +260,7 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
         /// Walks SourceDataMigrationSteps in the order of its values. Each step runs only while
         /// every earlier step succeeded and getChildren is true, so the first failure skips all
         /// later steps. When getChildren is false, nothing loads and true is returned.
-        /// ReportProgress must have a subscriber, because it is invoked directly.
+        /// Progress is reported only when ReportProgress has a subscriber.
         /// </summary>
         public override bool Get(IProductAPI productAPI, bool getChildren = true, bool recursive = false)
         {
@@ -276,32 +275,32 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
                     switch (migrateStep)
                     {
                         case SourceDataMigrationSteps.Company:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Company Details" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Company Details" });
                             GetDetailsForCompany(productAPI, ref got, getChildren);
                             break;
 
                         case SourceDataMigrationSteps.Departments:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Departments" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Departments" });
                             GetDepartmentsForCompany(productAPI, ref got, getChildren);
                             break;
 
                         case SourceDataMigrationSteps.Banks:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Banks" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Banks" });
                             GetBanksForCompany(productAPI, ref got, getChildren);
                             break;
 
                         case SourceDataMigrationSteps.Cars:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Cars" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Cars" });
                             GetCarsForCompany(productAPI, ref got, getChildren);
                             break;
 
                         case SourceDataMigrationSteps.PensionDetails:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Pension Details" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Pension Details" });
                             GetPensionDetailsForCompany(productAPI, ref got, getChildren);
                             break;
 
                         case SourceDataMigrationSteps.RatesAndAdjustments:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Rates & Adjustments" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Rates & Adjustments" });
                             GetRatesAndAdjustmentsForCompany(productAPI, ref got, getChildren);
                             break;
 
@@ -309,38 +308,38 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
                             // EmployeeCount is read at the moment this message is built, so it
                             // shows whatever value was set before this step, not the number about
                             // to load.
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = $"Getting All {EmployeeCount} Employees" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = $"Getting All {EmployeeCount} Employees" });
                             GetEmployeeDetailsForCompany(productAPI, ref got, getChildren);
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.EmployeesLoaded, StepName = $"Loaded All Employees" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.EmployeesLoaded, StepName = $"Loaded All Employees" });
                             break;
 
                         case SourceDataMigrationSteps.CostCentres:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Cost Centres" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Cost Centres" });
                             GetCostCentresForCompany(productAPI, ref got, getChildren);
                             break;
 
                         case SourceDataMigrationSteps.AnalysisCodes:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Analysis Codes" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Analysis Codes" });
                             GetAnalysisCodesForCompany(productAPI, ref got, getChildren);
                             break;
 
                         case SourceDataMigrationSteps.NominalCodes:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Nominal Codes" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Nominal Codes" });
                             GetNominalCodesForCompany(productAPI, ref got, getChildren);
                             break;
 
                         case SourceDataMigrationSteps.PaySpines:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Pay Spines" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Pay Spines" });
                             GetPaySpinesForCompany(productAPI, ref got, getChildren);
                             break;
 
                         case SourceDataMigrationSteps.OccupationalPolicies:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Occupational Policies" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting Occupational Policies" });
                             GetOccupationalPoliciesForCompany(productAPI, ref got, getChildren);
                             break;
 
                         case SourceDataMigrationSteps.Other:
-                            ReportProgress(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting All Other Data" });
+                            ReportProgress?.Invoke(this, new MigrationProgressArgs() { ProgTask = ProgressTask.ProgressStep, StepName = "Getting All Other Data" });
                             GetOtherDataForCompany(productAPI, ref got, getChildren);
                             break;
                     }
