@@ -68,16 +68,16 @@ namespace BRAROZO.Payroll.Migration.CommonAPI.Payroll
                                                       && CeaseContributionsDate >= OptInDate && CeaseContributionsDate >= AutoEnrolmentDate;
 
         /// <summary>
-        /// Every DateTime is &gt;= DateTime.MinValue, so this is always true whatever dates are
-        /// set.
+        /// True when at least one of the join, opt-in, contractual pension or auto-enrolment dates
+        /// is set (after 1900).
         /// </summary>
-        public bool EmployeeHasBeenInAEPension => JoinDate.Date >= DateTime.MinValue 
-                                                  || OptInDate.Date >= DateTime.MinValue || AutoEnrolmentDate.Date >= DateTime.MinValue;
+        public bool EmployeeHasBeenInAEPension => JoinDate.Date > new DateTime(1900, 1, 1) 
+                                                  || OptInDate.Date > new DateTime(1900, 1, 1) || ContractualPensionDate.Date > new DateTime(1900, 1, 1)
+                                                  || AutoEnrolmentDate.Date > new DateTime(1900, 1, 1);
 
         public bool EmployeeHasLeftAEPension => HasCeasedContributions || HasOptedOut;
         /// <summary>
-        /// Because EmployeeHasBeenInAEPension is always true, this value depends only on whether
-        /// the employee has left.
+        /// True when the employee has been enrolled and has not since left.
         /// </summary>
         public bool EmployeeIsInAEPension => EmployeeHasBeenInAEPension && !(EmployeeHasLeftAEPension);
         
