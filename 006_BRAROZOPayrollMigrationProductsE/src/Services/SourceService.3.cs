@@ -116,10 +116,9 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services {
 				case EmployeeDefaultsFieldID.AccountGroups:
 					break;
 				case EmployeeDefaultsFieldID.Title:
-					// The direct casts here expect non-null column values; a DBNull in Title,
-					// TaxCode or JobTitle, or in the bool and decimal columns below, fails the
-					// cast instead of giving null.
-					singleDefault.Title = (string)dataReader["Title"];
+					// A DBNull in Title, TaxCode or JobTitle, or in the bool and decimal columns
+					// below, leaves the property null.
+					singleDefault.Title = dataReader["Title"] as string;
 					break;
 				case EmployeeDefaultsFieldID.NextPayPeriod:
 					break;
@@ -127,7 +126,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services {
 					singleDefault.Department = DepartmentFromDefault(company, dataReader);
 					break;
 				case EmployeeDefaultsFieldID.Male:
-					singleDefault.Male = (bool?) dataReader["Male"];
+					singleDefault.Male = dataReader["Male"] is DBNull ? null : (bool?) dataReader["Male"];
 					break;
 				case EmployeeDefaultsFieldID.ContractualTaken:
 					break;
@@ -143,15 +142,17 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services {
 					singleDefault.EmploymentStatus = DefaultsEmploymentStatusFromEarnie(dataReader);
 					break;
 				case EmployeeDefaultsFieldID.TaxCode:
-					singleDefault.TaxCode = (string) dataReader["TaxCode"];
+					singleDefault.TaxCode = dataReader["TaxCode"] as string;
 					break;
 				case EmployeeDefaultsFieldID.Week1:
-					singleDefault.Week1 = (bool?) dataReader["Week1"];
+					singleDefault.Week1 = dataReader["Week1"] is DBNull ? null : (bool?) dataReader["Week1"];
 					break;
 				case EmployeeDefaultsFieldID.NICode:
 					// A NI letter that marks no employer NI is replaced by the common default
 					// letter, and the fact is kept on ErsNINotPayable instead. Both lines test the
 					// same stored letter, so they must change together.
+					if (dataReader["NICode"] is DBNull)
+						break;
 					singleDefault.NIRate = CommonUtils.IsNoERsNISufferedLetter((string)dataReader["NICode"]) ? CommonUtils.DefaultNILetter : (string)dataReader["NICode"];
 					singleDefault.ErsNINotPayable = CommonUtils.IsNoERsNISufferedLetter((string)dataReader["NICode"]);
 					break;
@@ -170,7 +171,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services {
 				case EmployeeDefaultsFieldID.OneDiaryDayRepresents:
 					break;
 				case EmployeeDefaultsFieldID.Director:
-					singleDefault.Director = (bool?) dataReader["Director"];
+					singleDefault.Director = dataReader["Director"] is DBNull ? null : (bool?) dataReader["Director"];
 					break;
 				case EmployeeDefaultsFieldID.PayPeriod:
 					singleDefault.PayFrequency = NullablePayFrequencyFromEarnie(dataReader);
@@ -181,25 +182,25 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services {
 					singleDefault.PayMethod = NullablePaymentMethodFromEarnie(dataReader);
 					break;
 				case EmployeeDefaultsFieldID.RoundingActive:
-					singleDefault.RoundingActive = (bool?) dataReader["RoundingActive"];
+					singleDefault.RoundingActive = dataReader["RoundingActive"] is DBNull ? null : (bool?) dataReader["RoundingActive"];
 					break;
 				case EmployeeDefaultsFieldID.Salary:
-					singleDefault.Salary = (decimal?) dataReader["Salary"];
+					singleDefault.Salary = dataReader["Salary"] is DBNull ? null : (decimal?) dataReader["Salary"];
 					break;
 				case EmployeeDefaultsFieldID.HolidayPeriod:
 					singleDefault.HolidayPeriod = NullableHolidayPeriodFromDefaults(dataReader);
 					break;
 				case EmployeeDefaultsFieldID.HolidayRate:
-					singleDefault.HolidayRate = (decimal?) dataReader["HolidayRate"];
+					singleDefault.HolidayRate = dataReader["HolidayRate"] is DBNull ? null : (decimal?) dataReader["HolidayRate"];
 					break;
 				case EmployeeDefaultsFieldID.HolidayEntitlement:
-					singleDefault.HolidayEntitlement = (decimal?) dataReader["HolidayEntitlement"];
+					singleDefault.HolidayEntitlement = dataReader["HolidayEntitlement"] is DBNull ? null : (decimal?) dataReader["HolidayEntitlement"];
 					break;
 				case EmployeeDefaultsFieldID.HolidayLeft:
-					singleDefault.HolidayLeft = (decimal?) dataReader["HolidayLeft"];
+					singleDefault.HolidayLeft = dataReader["HolidayLeft"] is DBNull ? null : (decimal?) dataReader["HolidayLeft"];
 					break;
 				case EmployeeDefaultsFieldID.JobTitle:
-					singleDefault.JobTitle = (string) dataReader["JobTitle"];
+					singleDefault.JobTitle = dataReader["JobTitle"] as string;
 					break;
 				case EmployeeDefaultsFieldID.None:
 					break;
