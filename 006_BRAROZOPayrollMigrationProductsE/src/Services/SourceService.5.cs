@@ -542,8 +542,8 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
                               FROM (Employees INNER JOIN EmployeePayments ON Employees.EmployeeNo = EmployeePayments.EmployeeNo)
                                      INNER JOIN Employees2 ON Employees.EmployeeNo = Employees2.EmployeeNo  
                               WHERE Employees.EmployeeNo = {0} 
-                                    AND ((DateAdd('ww', Employees.SMPMaxPeriods, Employees.SMPStartDate) > {1}-04-05 AND EmployeePayments.PayrollDate >= Employees.SMPStartDate AND Employees.SMPStartDate <> 0 ) 
-                                            Or (DateAdd('ww', Employees2.ShppMaxWeeks, Employees2.ShPPStartDate) > {2}-04-05 AND EmployeePayments.PayrollDate >= Employees2.ShPPStartDate AND Employees2.ShPPStartDate <> 0)) 
+                                    AND ((DateAdd('ww', Employees.SMPMaxPeriods, Employees.SMPStartDate) > #{1}-04-05# AND EmployeePayments.PayrollDate >= Employees.SMPStartDate AND Employees.SMPStartDate <> 0 ) 
+                                            Or (DateAdd('ww', Employees2.ShppMaxWeeks, Employees2.ShPPStartDate) > #{2}-04-05# AND EmployeePayments.PayrollDate >= Employees2.ShPPStartDate AND Employees2.ShPPStartDate <> 0)) 
                               Group By Employees.EmployeeNo",
 						commonEmployee.Id.ToString(), commonEmployee.Company.Year, commonEmployee.Company.Year);
 
