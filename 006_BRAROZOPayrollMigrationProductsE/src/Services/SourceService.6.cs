@@ -27,8 +27,8 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             string strSql = @"SELECT  DateOfChildsDeath,AverageWeeklyEarnings,FirstLeaveStartDate,NumberOfWeeksSPBP,SecondLeaveStartDate
                            FROM EmployeeSPBPEntries
                            WHERE EmployeeNo = {0} AND 
-                                 (DateAdd('ww', NumberOfWeeksSPBP, FirstLeaveStartDate) > {1}-04-05 OR
-                                  (DateAdd('ww', 1, SecondLeaveStartDate) > {2}-04-05 AND SecondLeaveStartDate <> 0))";
+                                 (DateAdd('ww', NumberOfWeeksSPBP, FirstLeaveStartDate) > #{1}-04-05# OR
+                                  (DateAdd('ww', 1, SecondLeaveStartDate) > #{2}-04-05# AND SecondLeaveStartDate <> 0))";
 
             // The company year is passed twice because placeholders {1} and {2} both need it.
             string sql = string.Format(strSql, commonEmployee.Id.ToString(), commonEmployee.Company.Year, commonEmployee.Company.Year);
@@ -111,12 +111,15 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             string strSql = @"SELECT  NeonatalCareDate, BirthDate, AverageWeeklyEarnings,TierOneLeaveStartDate,NoOfWeeks,TierTwoLeaveStartDate, TierTwoOnly
                            FROM EmployeeSNCPEntries
                            WHERE EmployeeNo = {0} AND 
-                                 (TierTwoOnly = false AND DateAdd('ww', NoOfWeeks, TierOneLeaveStartDate) > {1}-04-05 OR
-                                  (TierTwoOnly = true AND DateAdd('ww', NoOfWeeks, TierTwoLeaveStartDate) > {2}-04-05))";
+                                 (TierTwoOnly = false AND DateAdd('ww', NoOfWeeks, TierOneLeaveStartDate) > #{1}-04-05# OR
+                                  (TierTwoOnly = true AND DateAdd('ww', NoOfWeeks, TierTwoLeaveStartDate) > #{2}-04-05#))";
             // The company year fills both {1} and {2}.
             string sql = string.Format(strSql, commonEmployee.Id.ToString(), commonEmployee.Company.Year, commonEmployee.Company.Year);
+            _neonatalOpeningBalanceAdded = false;
             PopulateItems(commonEmployee, sql, PopulateEmployeeNeonatalCareLeaveData);
         }
+
+        private bool _neonatalOpeningBalanceAdded;
         
         /// <summary>
         /// This will populate a Neonatal Care leave Data
@@ -156,8 +159,12 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             }
 
 
-            // [E-200]
-            commonEmployeeStatutoryLeave.OpeningBalance = PopulateEmployeeNeonatalCareLeaveOpeningBalance(commonEmployee, commonEmployeeStatutoryLeave);
+            // [E-200] The employee total is held once, on the first neonatal leave record.
+            if (!_neonatalOpeningBalanceAdded)
+            {
+                commonEmployeeStatutoryLeave.OpeningBalance = PopulateEmployeeNeonatalCareLeaveOpeningBalance(commonEmployee, commonEmployeeStatutoryLeave);
+                _neonatalOpeningBalanceAdded = true;
+            }
 
             return true;
         }
@@ -173,10 +180,10 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             string strSql = $@"SELECT Sum(EmployeePayments.SNCPPaidTP) as SNCPPaid
 
                               FROM (Employees INNER JOIN EmployeePayments ON Employees.EmployeeNo = EmployeePayments.EmployeeNo)
-                                     INNER JOIN EmployeeSNCPEntries ON Employees.EmployeeNo = EmployeeSNCPEntries.EmployeeNo  
-                           WHERE Employees.EmployeeNo = {{0}} AND 
-                                 (EmployeeSNCPEntries.TierTwoOnly = false AND DateAdd('ww', EmployeeSNCPEntries.NoOfWeeks, EmployeeSNCPEntries.TierOneLeaveStartDate) > {{1}}-04-05 OR
-                                  (EmployeeSNCPEntries.TierTwoOnly = true AND DateAdd('ww', EmployeeSNCPEntries.NoOfWeeks, EmployeeSNCPEntries.TierTwoLeaveStartDate) > {{2}}-04-05))
+                           WHERE Employees.EmployeeNo = {{0}} AND EXISTS (SELECT EmployeeSNCPEntries.EmployeeNo FROM EmployeeSNCPEntries
+                                 WHERE EmployeeSNCPEntries.EmployeeNo = Employees.EmployeeNo AND
+                                 (EmployeeSNCPEntries.TierTwoOnly = false AND DateAdd('ww', EmployeeSNCPEntries.NoOfWeeks, EmployeeSNCPEntries.TierOneLeaveStartDate) > #{{1}}-04-05# OR
+                                  (EmployeeSNCPEntries.TierTwoOnly = true AND DateAdd('ww', EmployeeSNCPEntries.NoOfWeeks, EmployeeSNCPEntries.TierTwoLeaveStartDate) > #{{2}}-04-05#)))
                               Group By Employees.EmployeeNo";                            
 
             string sql = string.Format(strSql, commonEmployee.Id.ToString(), commonEmployee.Company.Year, commonEmployee.Company.Year);
