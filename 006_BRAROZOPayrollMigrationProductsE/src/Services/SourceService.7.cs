@@ -95,7 +95,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             employeeYTD.NILetterYTDTotals = new List<CommonNILetterYTDTotals>();
             CommonNILetterYTDTotals items = new CommonNILetterYTDTotals(){
                 LetterNo = 1,
-                NILetter = paymentReader.Read("NICode", default(string)).Trim()
+                NILetter = paymentReader.Read("NICode", default(string))?.Trim()
             };
             items.NIEarnings1A = paymentReader.Read("NIEarnings1aYTD", default(decimal));
             items.NIEarnings1B = paymentReader.Read("NIEarnings1bYTD", default(decimal));
