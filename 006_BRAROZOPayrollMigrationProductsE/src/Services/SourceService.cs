@@ -84,7 +84,17 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
                             if (File.Exists(companyDataLocation))
                             {
                                 OleDbConnection companyDbConnection = null;
-                                if (this.OpenConnection(ref companyDbConnection, companyDataLocation))
+                                bool companyOpened = false;
+                                try
+                                {
+                                    companyOpened = this.OpenConnection(ref companyDbConnection, companyDataLocation);
+                                }
+                                catch (OleDbException)
+                                {
+                                    companyOpened = false;
+                                }
+
+                                if (companyOpened)
                                 {
                                     OleDbDataReader companyDataReader = null;
                                     // A company with no Company row for the configured tax year is
@@ -211,7 +221,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             }
 
             // The reader is closed whether or not OpenReader succeeded.
-            dataReader.Close();
+            dataReader?.Close();
             return true;
         }
 
@@ -233,7 +243,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
                 }
             }
 
-            dataReader.Close();
+            dataReader?.Close();
             return true;
         }
 
