@@ -523,7 +523,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             var commonEmployee = commonPayroll.Employees.Item(dataReader.Read<Int32>("EmpNo"), true);
 
             // Code
-            commonEmployee.Code = dataReader.Read<String>("EmployeeCode", null).Trim();
+            commonEmployee.Code = dataReader.Read<String>("EmployeeCode", null)?.Trim();
 
             // Basic details
             PopulateEmployeeBasicDetails(commonEmployee, dataReader);
