@@ -40,14 +40,14 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Config
         public string SystemDBName { get => "eIQSystem"; }        
 
         /// <summary>
-        /// For example, "C:\Data" gives "C:\Data\eIQSystem". Path.Combine throws on null, so this
-        /// needs SourceInstallLocation set, which only the file branch does.
+        /// For example, "C:\Data" gives "C:\Data\eIQSystem". SourceInstallLocation defaults to empty,
+        /// which gives just the database name.
         /// </summary>
         public string CompanyConfigLocation => Path.Combine(SourceInstallLocation, SystemDBName);
 
         public string SourceDataLocation { get; }
 
-        public string SourceInstallLocation { get; set; }
+        public string SourceInstallLocation { get; set; } = string.Empty;
 
         public string SourceApiDirectory { get; set; }
 
