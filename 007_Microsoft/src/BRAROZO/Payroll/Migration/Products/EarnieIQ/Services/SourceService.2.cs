@@ -71,9 +71,10 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 	                UserID,
 	                [Password],
 	                PwdIV,
-	                Sender
+	                Sender,
+	                {1} AS IROSInbound
                 FROM eIQSystem..IROSSenderDetails
-                WHERE CompanyID = {0}", isIROSInbound ? 0 : commonCompany.Id);
+                WHERE CompanyID = {0}", isIROSInbound ? 0 : commonCompany.Id, isIROSInbound ? 1 : 0);
 			return PopulateItem(commonCompany, queryText, PopulateIROSFields);
 		}
 
@@ -81,7 +82,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 		{
 			commonCompany.IROSContact = IROSContactFromCompany(dataReader);
 			commonCompany.IROSLogon = IROSLogonFromCompany(dataReader);
-			commonCompany.IROSInBound = false;
+			commonCompany.IROSInBound = dataReader.Read<bool>("IROSInbound");
 			commonCompany.IROSSender = dataReader.Read<string>("Sender");
 			return true;
 		}
@@ -191,6 +192,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 			// The code is built from Description, not from the Code column. It is stripped of
 			// parentheses, cut to 20 characters and made unique against adjustmentCodes.
 			commonAdjustment.Code = CreateAdjustmentCode(dataReader.Read<string>("Description"));
+			adjustmentCodes.Add(commonAdjustment.Code);
 			commonAdjustment.Name = dataReader.Read<string>("Description");
 			commonAdjustment.Description = dataReader.Read<string>("Description");
 			// A row with IsPayment false becomes a deduction. The display-item flags below depend
@@ -384,6 +386,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
 			commonFactor.Name = dataReader.Read<string>("Description");
 			commonFactor.Code = CreateAdjustmentCode(dataReader.Read<string>("Description"));
 			commonFactor.Multiplier = dataReader.Read("Value", 0.0M);
+			adjustmentCodes.Add(commonFactor.Code);
 			return true;
 		}
 
