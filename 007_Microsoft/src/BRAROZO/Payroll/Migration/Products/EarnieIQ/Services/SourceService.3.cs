@@ -344,8 +344,14 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
         private void PopulateEmployeeContributionDetails(CommonEmployee commonEmployee)
         {
             string sql = SQLForPensionSumYTD(commonEmployee.Id, true, false);
-            commonEmployee.PensionContributions.EmployeeContributionYTD = _connection.ReadValueQuery<decimal>(sql, "ToDateAmount");
+            commonEmployee.PensionContributions.EmployeeContributionYTD = PensionToDateTotal(sql);
             commonEmployee.PensionContributions.EmployerNISavings = _connection.ReadValueQuery<bool>(sql, "ErsNISaving");
+        }
+
+        // The query gives one row per adjustment definition, so the total adds them all.
+        private decimal PensionToDateTotal(string sql)
+        {
+            return _connection.ReadValueQuery<decimal>($"SELECT ISNULL(SUM(ToDateAmount), 0) AS ToDateAmount FROM ({sql}) AS DefinitionTotals", "ToDateAmount");
         }
 
         //---------------------------------------------------------------------		
@@ -353,12 +359,12 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
         {
             decimal tempEmployerContributionYTD = 0;
             var sql = SQLForPensionSumYTD(commonEmployee.Id, true, true);
-            tempEmployerContributionYTD = _connection.ReadValueQuery<decimal>(sql, "ToDateAmount");
+            tempEmployerContributionYTD = PensionToDateTotal(sql);
             var isErsNISaving = _connection.ReadValueQuery<bool>(sql, "ErsNISaving");
             sql = SQLForPensionSumYTD(commonEmployee.Id, false, true);
             // Employer YTD adds the deduction-side and payment-side employer pension adjustments.
             // The NI-saving flag is true if either side reports it.
-            tempEmployerContributionYTD += _connection.ReadValueQuery<decimal>(sql, "ToDateAmount");
+            tempEmployerContributionYTD += PensionToDateTotal(sql);
             if (!isErsNISaving)
             {
                 isErsNISaving = _connection.ReadValueQuery<bool>(sql, "ErsNISaving");
