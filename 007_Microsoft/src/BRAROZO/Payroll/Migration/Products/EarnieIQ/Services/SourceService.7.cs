@@ -53,7 +53,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
                 LEFT JOIN SAPPayment
                     ON SAPPayment.PaymentID = Payments.ID
 				LEFT JOIN 
-					(SELECT EmployeeID, 1 AS HasContra 
+					(SELECT DISTINCT EmployeeID, 1 AS HasContra 
 						FROM StandardAdjustments
 						LEFT JOIN AdjustmentDefinitions ON StandardAdjustments.DefinitionID = AdjustmentDefinitions.ID
 						WHERE AdjustmentDefinitions.How = 5						
