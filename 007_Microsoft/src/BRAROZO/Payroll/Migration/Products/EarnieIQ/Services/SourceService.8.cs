@@ -96,8 +96,8 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
                 statutoryLeave.SncpPaymentTier = 1;
                 statutoryLeave.OpeningBalance = dataReader.Read("AmountPaid", 0m);
 
-                // When both leaves exist, each record is given half of AmountPaid, rounded to
-                // pence on its own.
+                // When both leaves exist, this record is given half of AmountPaid, rounded to
+                // pence, and the tier 2 record takes the remainder.
                 if (!secondStartDate.IsDatabaseMinDate())
                 {
                     statutoryLeave.OpeningBalance = Math.Round(statutoryLeave.OpeningBalance / 2, 2);
@@ -119,11 +119,11 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
                 statutoryLeave2.SncpPaymentTier = 2;
                 statutoryLeave2.OpeningBalance = dataReader.Read("AmountPaid", 0m);
 
-                // This halving mirrors the tier 1 record, so it only happens when the first leave
-                // exists too.
+                // This record takes what remains after the tier 1 half, so the split only happens
+                // when the first leave exists too.
                 if (!firstStartDate.IsDatabaseMinDate())
                 {
-                    statutoryLeave2.OpeningBalance = Math.Round(statutoryLeave2.OpeningBalance / 2, 2);
+                    statutoryLeave2.OpeningBalance = statutoryLeave2.OpeningBalance - Math.Round(statutoryLeave2.OpeningBalance / 2, 2);
                 }
             }
             
