@@ -584,7 +584,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
         {          
             // Only the text "yes", in any case, enables the levy. When it is disabled, the
             // allowance is stored as 0.
-            commonCompany.ApprenticeshipLevyEnabled = dataReader.Read<string>("ApprenticeLevyIndicatorOn").ToUpper() == "YES";
+            commonCompany.ApprenticeshipLevyEnabled = (dataReader.Read<string>("ApprenticeLevyIndicatorOn") ?? string.Empty).ToUpper() == "YES";
             commonCompany.MaxApprenticeshipLevy = commonCompany.ApprenticeshipLevyEnabled
                 ? dataReader.Read("ApprenticeLevyAllowanceValue", default(decimal))
                 : 0;
