@@ -343,8 +343,8 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             // The original code is treated as attempt 1.
             attempt++;
             // Uniqueness is checked only against adjustmentCodes. A code is in that list only if
-            // the caller added it after creation. Factor codes are never added, so two factors
-            // with the same narrative can get the same code.
+            // the caller added it after creation. Rate and factor codes are added as they are
+            // made.
             if (AlreadyExists(adjustmentCodes, code))
             {
                 // Each retry builds from origCode, not from the last candidate, so suffixes
@@ -410,6 +410,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             commonFactor.Name = factorDescription;
             commonFactor.Code = CreateAdjustmentCode(factorDescription);
             commonFactor.Multiplier = dataReader.Read<decimal>("FactorValue");
+            adjustmentCodes.Add(commonFactor.Code);
             return true;
         }
         public bool GetEmployeeDefaults(CommonCompany commonCompany)
