@@ -270,9 +270,9 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
                      Week53Run,
                      WeeklyContractedHours,
                      WorkerPaysERsNI,
-                     (SELECT TOP 1 StudentLoans.Plan 
+                     (SELECT MIN(StudentLoans.Plan) 
                       FROM StudentLoans WHERE Type = 1 AND EmployeeNo = Employees.EmployeeNo AND (Engaged = True OR EndDate > NOW() OR EndDate = CDate(0)) 
-                      ORDER BY Plan) AS SLPlan,
+                      ) AS SLPlan,
                      (SELECT COUNT(StudentLoans.Type) FROM StudentLoans WHERE Type = 2 AND EmployeeNo = Employees.EmployeeNo AND (Engaged = True OR EndDate > NOW() OR EndDate = CDate(0))) AS HasPGL";
         }
 
