@@ -28,13 +28,13 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
                               Sum(EmployeePayments.ASPPPaidTP) as ASPPPaid
                               FROM Employees INNER JOIN EmployeePayments ON Employees.EmployeeNo = EmployeePayments.EmployeeNo
                               WHERE Employees.EmployeeNo = {0} 
-                                    AND ((DateAdd('ww', Employees.SMPMaxPeriods, Employees.SMPStartDate) > {1}-04-05 AND EmployeePayments.PayrollDate >= Employees.SMPStartDate AND Employees.SMPStartDate <> 0 ) 
-                                            Or (DateAdd('ww', Employees.ShppMaxWeeks, Employees.ShPPStartDate) > {2}-04-05 AND EmployeePayments.PayrollDate >= Employees.ShPPStartDate AND Employees.ShPPStartDate <> 0)) 
+                                    AND ((DateAdd('ww', Employees.SMPMaxPeriods, Employees.SMPStartDate) > #{1}-04-05# AND EmployeePayments.PayrollDate >= Employees.SMPStartDate AND Employees.SMPStartDate <> 0 ) 
+                                            Or (DateAdd('ww', Employees.ShppMaxWeeks, Employees.ShPPStartDate) > #{2}-04-05# AND EmployeePayments.PayrollDate >= Employees.ShPPStartDate AND Employees.ShPPStartDate <> 0)) 
                               Group By Employees.EmployeeNo";
 
             var employeeId = commonEmployee.Id;
             // The year fills both {1} and {2}, so each leave branch is tested against the same 5
-            // April cut-off; e.g. year 2024 gives the literal 2024-04-05.
+            // April cut-off; e.g. year 2024 gives the date literal #2024-04-05#.
             var sqlString = string.Format(leaveDebtsSQLFormat, employeeId.ToString(), commonEmployee.Company.Year, commonEmployee.Company.Year);
 
             // PopulateItem hands the reader to the overload below, which picks the paid total
@@ -70,24 +70,25 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             const string employeeBereavementLeaveSqlFormat =
                @"SELECT  BLP.BereavementId,
                                     BLP.LeaveId,
-                                    BLP.PayrunPeriodNo,
+                                    Max(BLP.PayrunPeriodNo) AS LastPayrunPeriodNo,
                                     B.DeathDate, 
                                     B.InitialAveragePay5DP, 
                                     BL.StartDate, 
                                     DateAdd('ww', BL.WeeksToPay, BL.StartDate) as EndDate, 
                                     BL.WeeksToPay, 
                                     BL.WeeksPaid,
-                                    ESP.SPBPPaidTP
+                                    Sum(ESP.SPBPPaidTP) AS SPBPPaid
                                FROM ((Bereavements B INNER JOIN BereavementLeaves BL ON B.EmployeeNo = BL.EmployeeNo AND B.BereavementId = BL.BereavementId) 
                                     INNER JOIN BereavementLeavePayments BLP ON BL.EmployeeNo = BLP.EmployeeNo And BL.BereavementId = BLP.BereavementId And BL.LeaveId = BLP.LeaveId) 
                                     INNER JOIN EmployeeStatPaymentsValues ESP On BLP.EmployeeNo = ESP.EmployeeNo And BLP.PayrunPeriodNo = ESP.PayrunPeriodNo
-                               WHERE B.EmployeeNo = {0} AND DateAdd('ww', BL.WeeksToPay, BL.StartDate) > {1}-04-05";
+                               WHERE B.EmployeeNo = {0} AND DateAdd('ww', BL.WeeksToPay, BL.StartDate) > #{1}-04-05#
+                               GROUP BY BLP.BereavementId, BLP.LeaveId, B.DeathDate, B.InitialAveragePay5DP, BL.StartDate, BL.WeeksToPay, BL.WeeksPaid";
 
             var employeeId = commonEmployee.Id;
             var sqlString = string.Format(employeeBereavementLeaveSqlFormat, employeeId.ToString(), commonEmployee.Company.Year);
 
-            // Each returned row adds one leave, so a bereavement with several payment rows yields
-            // several leave entries.
+            // Each returned row adds one leave; payment rows are summed per leave, so each leave
+            // yields one entry.
             PopulateItems(commonEmployee, sqlString, PopulateEmployeeBereavementLeaveData);
         }
 
@@ -112,7 +113,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             employeeBereavementLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
             // This value from the row is set first, then the shared opening-balance lookup runs
             // for this leave.
-            employeeBereavementLeave.OpeningBalance = dataReader.Read<decimal>("SPBPPaidTP");
+            employeeBereavementLeave.OpeningBalance = dataReader.Read<decimal>("SPBPPaid");
 
             PopulateEmployeeLeaveOpeningBalance(commonEmployee, employeeBereavementLeave);
 
@@ -132,7 +133,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
                                NCL.Tier,
                                NCL.LeaveId
                             FROM NeonatalCares NC INNER JOIN NeonatalCareLeaves NCL ON NC.EmployeeNo = NCL.EmployeeNo
-                            WHERE NC.EmployeeNo = {0} AND DateAdd('ww', NCL.WeeksToPay, NCL.StartDate) > {1}-04-05";
+                            WHERE NC.EmployeeNo = {0} AND DateAdd('ww', NCL.WeeksToPay, NCL.StartDate) > #{1}-04-05#";
 
             var employeeId = commonEmployee.Id;
             // This query's year comes from DatabaseYearVersion, while the other leave queries use
@@ -223,37 +224,38 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
         {
             // A missing start date reads as DateTime.MinValue, so such a row ends long before the
             // cut-off and is skipped.
+            CommonEmployeeStatutoryLeave employeePlanedParentalLeave = null;
             if (IsStatutoryLeaveInDate(commonEmployee, dataReader.Read("SMPMaxPeriods", 0), dataReader.Read("SMPStartDate", new DateTime())))
             {
-                var employeePlanedParentalLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
+                employeePlanedParentalLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
                 AddParternityLeave(employeePlanedParentalLeave, dataReader, "SMPStartDate", "SMPMaxPeriods");
                 // The opening balance is queried once for the combined row; when a second leave
                 // follows, this total is then shared between the two entries below.
                 PopulateEmployeeLeaveOpeningBalance(commonEmployee, employeePlanedParentalLeave);
+            }
 
-                // A second leave block is only considered when the first one is still in date, and
-                // it is checked against the same tax-year cut-off of 6 April.
-                if (IsStatutoryLeaveInDate(commonEmployee, dataReader.Read("SPPSecondLeaveWeeks", 0), dataReader.Read("SPPSecondLeaveStartDate", new DateTime())))
+            // A second leave block is considered whether or not the first one is still in date,
+            // and it is checked against the same tax-year cut-off of 6 April.
+            if (IsStatutoryLeaveInDate(commonEmployee, dataReader.Read("SPPSecondLeaveWeeks", 0), dataReader.Read("SPPSecondLeaveStartDate", new DateTime())))
+            {
+                var employeePaternityLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
+                AddParternityLeave(employeePaternityLeave, dataReader, "SPPSecondLeaveStartDate", "SPPSecondLeaveWeeks");
+
+                // The combined amount paid is only split across both leaves when something has
+                // been paid; with a zero or negative balance the first leave keeps it and the
+                // second keeps whatever the shared opening-balance query gave it.
+                if (employeePlanedParentalLeave != null && employeePlanedParentalLeave.OpeningBalance > 0)
                 {
-                    var employeePaternityLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
-                    AddParternityLeave(employeePaternityLeave, dataReader, "SPPSecondLeaveStartDate", "SPPSecondLeaveWeeks");
-
-                    // The combined amount paid is only split across both leaves when something has
-                    // been paid; with a zero or negative balance the first leave keeps it and the
-                    // second keeps whatever the shared opening-balance query gave it.
-                    if (employeePlanedParentalLeave.OpeningBalance > 0)
-                    {
-                        var planedOpeningBalance = employeePlanedParentalLeave.OpeningBalance;
-                        // Math.Round with no mode uses banker's rounding, so a half-penny midpoint
-                        // goes to the even cent.
-                        employeePlanedParentalLeave.OpeningBalance = Math.Round(planedOpeningBalance / 2, 2);
-                        // The second leave takes the remainder rather than its own rounded half,
-                        // so the two parts always add back to the original total; e.g. 100.01
-                        // becomes 50.00 (first, after banker's rounding of 50.005) and 50.01
-                        // (second).
-                        employeePaternityLeave.OpeningBalance = planedOpeningBalance - employeePlanedParentalLeave.OpeningBalance;
-                        employeePaternityLeave.IsLeavePaySplit = true;
-                    }
+                    var planedOpeningBalance = employeePlanedParentalLeave.OpeningBalance;
+                    // Math.Round with no mode uses banker's rounding, so a half-penny midpoint
+                    // goes to the even cent.
+                    employeePlanedParentalLeave.OpeningBalance = Math.Round(planedOpeningBalance / 2, 2);
+                    // The second leave takes the remainder rather than its own rounded half,
+                    // so the two parts always add back to the original total; e.g. 100.01
+                    // becomes 50.00 (first, after banker's rounding of 50.005) and 50.01
+                    // (second).
+                    employeePaternityLeave.OpeningBalance = planedOpeningBalance - employeePlanedParentalLeave.OpeningBalance;
+                    employeePaternityLeave.IsLeavePaySplit = true;
                 }
             }
 
