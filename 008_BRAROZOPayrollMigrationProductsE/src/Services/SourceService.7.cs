@@ -28,7 +28,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             var employeeNIYTD = new CommonNILetterYTDTotals
             {
                 LetterNo = 1,
-                NILetter = employeeReader.Read<string>("CurrentNIRate", null).Trim(),
+                NILetter = employeeReader.Read<string>("CurrentNIRate", string.Empty).Trim(),
                 
                 NIEarnings1A = employeeReader.Read<decimal>("InitialNIEarnings1aYTD"),
                 NIEarnings1B = employeeReader.Read<decimal>("InitialNIEarnings1bYTD"),
@@ -196,7 +196,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
             var employeeNIYTD = new CommonNILetterYTDTotals
             {
                 LetterNo = 1,
-                NILetter = paymentReader.Read<string>("NICode", null).Trim(),
+                NILetter = paymentReader.Read<string>("NICode", string.Empty).Trim(),
                                 
                 NIEarnings1A = paymentReader.Read<decimal>("NIEarnings1aYTD"),
                 NIEarnings1B = paymentReader.Read<decimal>("NIEarnings1bYTD"),
