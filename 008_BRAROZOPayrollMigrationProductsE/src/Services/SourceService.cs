@@ -466,8 +466,8 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
             var preferenceString = dataReader.Read("PreferencesString", (string)null);
             // Small employer relief is set from the first character of PreferencesString. A null
-            // or empty string makes this throw.
-            commonCompany.SmallEmployerRelief = preferenceString.Substring(0, 1) == "1";
+            // or empty string gives false.
+            commonCompany.SmallEmployerRelief = !string.IsNullOrEmpty(preferenceString) && preferenceString.Substring(0, 1) == "1";
             commonCompany.CoTaxRef = dataReader.Read("RTICompanyTaxRef", (string)null);
             commonCompany.SAUTR = dataReader.Read("RTISAUTR", (string)null);
 
