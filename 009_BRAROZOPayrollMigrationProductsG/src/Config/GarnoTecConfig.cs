@@ -40,6 +40,9 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Config
                 // Setting the install folder rereads both settings files at once, so the data
                 // location and additional databases always follow the current folder.
                 _sourceInstallLocation = value;
+                AdditionalDatabases.Remove("T2S");
+                AdditionalDatabases.Remove("Tax&ni");
+                AdditionalDatabases.Remove("P2ADMIN");
                 SetSourceDataLocation();
                 // Runs after the data location step, which may already have added the "T2S" entry.
                 SetAdditonalSourceDataLocation();
