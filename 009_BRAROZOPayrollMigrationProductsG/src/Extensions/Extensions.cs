@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.CommonAPI.Extensions;
@@ -306,10 +307,10 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
                 string mm = input.Substring(4, 2);
                 string yyyy = input.Substring(0, 4);
 
-                // Rebuilds the value as day/month/year and parses it with the current culture. The
-                // result depends on the thread culture accepting that order. A failed parse leaves
+                // Rebuilds the value as day/month/year and parses it with that exact format and the
+                // invariant culture. A failed parse leaves
                 // MinValue, which the check below turns into null.
-                DateTime.TryParse(dd + "/" + mm + "/" + yyyy, out outputDate);
+                DateTime.TryParseExact(dd + "/" + mm + "/" + yyyy, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out outputDate);
             }
 
             if (outputDate > DateTime.MinValue)
