@@ -34,16 +34,15 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                 dataReader.Read<int>("EeID", 0), true, true);
 
             commonEmployee.EmployeeNo = dataReader.Read<int>("EeID", 0).ToString();
-            commonEmployee.Code = dataReader.Read<string>("EeRef", null).ToString();
+            commonEmployee.Code = dataReader.Read<string>("EeRef", null)?.ToString();
 
             commonEmployee.Title = dataReader.Read<string>("Title", null);
             commonEmployee.Initials = dataReader.Read<string>("Initials", null);
             // A forename holding a space is split at the first space only: "Mary Anne Jo" gives
             // Forename "Mary" and Middlenames "Anne Jo".
             var temp = dataReader.Read<string>("Forename", null);
-            // Contains is called on the read value directly, so a null Forename column fails here
-            // rather than falling through to the else branch.
-            if (temp.Contains(" "))
+            // A null Forename column falls through to the else branch, leaving Forename null.
+            if (temp != null && temp.Contains(" "))
             {                
                 commonEmployee.Forename = temp.Substring(0, temp.IndexOf(" "));
                 commonEmployee.Middlenames = temp.Substring(commonEmployee.Forename.Length + 1);
