@@ -266,9 +266,9 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                     XmlElement;
             if (configuration != null)
             {
-                // Convert.ToBoolean accepts only "true" or "false" in any letter case. An absent
-                // attribute comes back as an empty string, which it does not accept.
-                taxRefund = Convert.ToBoolean(configuration.GetAttribute(name: "HOLDTAXREFUND"));
+                // bool.TryParse accepts only "true" or "false" in any letter case. An absent
+                // attribute comes back as an empty string, which leaves the setting false.
+                bool.TryParse(configuration.GetAttribute(name: "HOLDTAXREFUND"), out taxRefund);
             }
 
             return taxRefund;
