@@ -40,8 +40,8 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                 {
                     // A unit description of "days", in any case, is mapped to a time multiplier.
                     // Any other description counts as plain units. A null PCUnitDescr on a
-                    // unit-based component would throw here.
-                    adjustment.MultiplierType = dataReader.Read<string>( "PCUnitDescr", null ).ToLower() == "days" ? PayCodeMultiplierType.Time
+                    // unit-based component is treated as plain units.
+                    adjustment.MultiplierType = ( dataReader.Read<string>( "PCUnitDescr", null ) ?? string.Empty ).ToLower() == "days" ? PayCodeMultiplierType.Time
                                                                                                                     : PayCodeMultiplierType.Units;
                 }
                 adjustment.IsNiable         = dataReader.Read<bool>( "PCNIable", false );
