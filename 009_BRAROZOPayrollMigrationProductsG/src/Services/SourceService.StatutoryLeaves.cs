@@ -305,8 +305,8 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                         currentAWE = dataRow[@"Rate_AWE_SSP"].ReadDBValue(Decimal.Zero);
                     }
 
-                    //if not continue existing record or last line, end current record and write
-                    if ((currentStartDate != date) || i == (sickLeaveRecords.Rows.Count - 1))
+                    //if not continue existing record, end current record and write
+                    if (currentStartDate != date)
                     {
                         var commonEmployeeStatutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
 
@@ -336,6 +336,17 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Services
                         break;
                     }
                 }
+            }
+
+            //write the record still open after the last line
+            if (!startNewRecord)
+            {
+                var commonEmployeeStatutoryLeave = commonEmployee.StatutoryLeaves.Item(commonEmployee.StatutoryLeaves.Count + 1, true, true);
+
+                commonEmployeeStatutoryLeave.StatutoryLeaveType = StatutoryLeaveType.Sick;
+                commonEmployeeStatutoryLeave.LeaveDates.From = currentStartDate;
+                commonEmployeeStatutoryLeave.LeaveDates.To = currentEndDate;
+                commonEmployeeStatutoryLeave.AverageEarnings = currentAWE;
             }
 
             return true;
