@@ -322,7 +322,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
             if (_quanelinGetEmployeeResponseComponents != null)
             {
                 // The first export whose EmployeeNumber matches is used. If no export matches,
-                // getEmployeesExport stays null and the loop condition below throws.
+                // getEmployeesExport stays null and the employee is left with no rates.
                 foreach (GetEmployeesExport employeeExport in _quanelinGetEmployeeResponseComponents.GetEmployeesExport)
                     if (employeeExport.EmployeeNumber == commonEmployee.EmployeeNo)
                     {
@@ -337,7 +337,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 // number, 2 the value, 3 the hours and 4 the value to date. Slot 0 is not read
                 // here. Integer division drops any trailing partial group, so 12 values give two
                 // components (values 0-9) and values 10-11 are ignored.
-                for (int exportVarIndex = 0; exportVarIndex < getEmployeesExport.ExportVariableValues.Length / 5; exportVarIndex++)
+                for (int exportVarIndex = 0; getEmployeesExport != null && exportVarIndex < getEmployeesExport.ExportVariableValues.Length / 5; exportVarIndex++)
                 {
                     int exportVariableIndex = exportVarIndex * 5;
                     int componentNumber = getEmployeesExport.ExportVariableValues[exportVariableIndex + 1].Value.ToInt();
