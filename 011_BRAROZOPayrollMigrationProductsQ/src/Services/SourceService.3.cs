@@ -39,7 +39,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 // Component rows come in groups of five values per component: offset 1 holds the
                 // component number, 2 the period value and 4 the value to date. Any trailing
                 // values that don't fill a whole group are ignored by the integer division.
-                for (int j = 0; j < filteredResponse.ExportVariableValues.Length / 5; j++)
+                for (int j = 0; filteredResponse != null && j < filteredResponse.ExportVariableValues.Length / 5; j++)
                 {
                     int loopIndex = j * 5;
 
