@@ -40,8 +40,8 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 // Index 2 holds the full forename-plus-middle-names string and index 3 the
                 // forename alone, so stripping the forename's length from the front leaves the
                 // middle names. This assumes index 2 starts with the forename; if index 2 is
-                // shorter than the forename, Remove throws and the whole import stops.
-                var buf = employee.ExportVariableValues[2].Value.Remove(0, commonEmployee.Forename.Length);
+                // no longer than the forename, no middle names are set.
+                var buf = employee.ExportVariableValues[2].Value.Length > commonEmployee.Forename.Length ? employee.ExportVariableValues[2].Value.Remove(0, commonEmployee.Forename.Length) : string.Empty;
                 buf = buf.Trim();
                 if (buf.Length > 0) commonEmployee.Middlenames = buf;
                 commonEmployee.Surname = employee.ExportVariableValues[4].Value;
@@ -49,9 +49,9 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 commonEmployee.EmploymentDates.From = employee.ExportVariableValues[11].Value.ToDateTime();
                 commonEmployee.NILetter = employee.ExportVariableValues[7].Value;
 
-                // String.Contains finds substrings, so an empty NI letter also matches here and
-                // sets the investment zone flag.
-                commonEmployee.IsWorkingInInvestmentZone = "NEKD".Contains(commonEmployee.NILetter);
+                // String.Contains finds substrings, so an empty NI letter is excluded before the
+                // investment zone flag is set.
+                commonEmployee.IsWorkingInInvestmentZone = !string.IsNullOrEmpty(commonEmployee.NILetter) && "NEKD".Contains(commonEmployee.NILetter);
 
                 var gender = employee.ExportVariableValues[8].Value;
                 commonEmployee.IsMale = gender == "M";
