@@ -500,7 +500,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
                 // MaxValue is the sentinel for "no pay date found". Periods are generated only
                 // when at least one history row lowered it.
                 DateTime dtOldestDate = DateTime.MaxValue;
-                foreach (GetEmployeesExport getEmployeesExport in _quanelinGetEmployeeResponseP11Histories.GetEmployeesExport)
+                foreach (GetEmployeesExport getEmployeesExport in (_quanelinGetEmployeeResponseP11Histories == null ? new GetEmployeesExport[0] : _quanelinGetEmployeeResponseP11Histories.GetEmployeesExport))
                 {
                     // Each history export returns seven values per history row, in the order the
                     // P11 layout lists them. So slot j + 1 is the Pay Date of row i. For example,
