@@ -645,7 +645,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
             {
                 // Title-casing lets "uat" or "UAT" match a member such as Uat. A null input throws
                 // inside the try and is caught, so every failure path returns Uat.
-                if (!Enum.TryParse(new System.Globalization.CultureInfo("en-GB", false).TextInfo.ToTitleCase(input), out DesinationEnvironment desEnv))
+                if (!Enum.TryParse(new System.Globalization.CultureInfo("en-GB", false).TextInfo.ToTitleCase(input), true, out DesinationEnvironment desEnv))
                 {
                     desEnv = DesinationEnvironment.Uat;
                 }
