@@ -1208,7 +1208,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
             // dups for the same date.. the number of dups was miniscule in relation to contect as a whole.. when looking at reports they close enough 
             // but looking at row level data raise an erroor when building in NextGen... lets not migrate dup histories as the data will be
             // where assumptions of the duplicate date has been exaplined in the source report     
-            if (sourceEmployee.P11Histories.GroupBy(x => x.PayDate).Any(g => g.Count() > 1))
+            if (sourceEmployee.P11Histories != null && sourceEmployee.P11Histories.GroupBy(x => x.PayDate).Any(g => g.Count() > 1))
                 return;
 
             // All histories are sent in one post, so one bad row would reject the whole set; that
