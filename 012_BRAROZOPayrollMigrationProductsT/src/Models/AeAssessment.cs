@@ -80,10 +80,18 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 && (!AeExclusionCode.HasValue || AeExclusionCode.Equals(other.AeExclusionCode))
                 && (!Status.HasValue || Status.Equals(other.Status))
                 && (Reason == null || Reason == other.Reason)
-                && (Action == null || Action.Equals(other.Action))
+                && (Action == null || ActionEquals(Action, other.Action))
             )
                 return true;
             return false;
+        }
+
+        private static bool ActionEquals(AeAssessmentAction a, AeAssessmentAction b)
+        {
+            return b != null && a.Action == b.Action && a.EmployeeState == b.EmployeeState
+                && a.ActionCompleted == b.ActionCompleted && a.ActionCompletedMessage == b.ActionCompletedMessage
+                && a.RequiredLetter == b.RequiredLetter && a.PensionSchemeId == b.PensionSchemeId
+                && a.WorkerGroupId == b.WorkerGroupId && a.LetterNotYetSent == b.LetterNotYetSent;
         }
     }
 
