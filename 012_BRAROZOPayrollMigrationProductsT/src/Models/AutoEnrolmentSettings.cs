@@ -135,12 +135,12 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
             if (pensionScheme != null)
             {
-                // Uses the scheme's first worker group. An empty WorkerGroups list makes
-                // FirstOrDefault return null, and reading Id then throws.
+                // Uses the scheme's first worker group. An empty WorkerGroups list leaves
+                // the worker group id null.
                 autoEnrolmentSettings.DefaultPension = new PensionSelection
                 {
                     PensionSchemeId = pensionScheme.Id,
-                    WorkerGroupId = pensionScheme.WorkerGroups.FirstOrDefault().Id,
+                    WorkerGroupId = pensionScheme.WorkerGroups.FirstOrDefault()?.Id,
                     PensionScheme = pensionScheme
                 };
             }
@@ -154,13 +154,18 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
             // steps of three years.
             if (commonAutoEnrolmentSettings.ReEnrolmentDate.IsMinValue())
             {
-                // Three years on from a staging date that is more than three years past, so one
-                // cycle is assumed already done. Example: staging 2014-04-01 gives previous
-                // 2017-04-01 and next 2020-04-01, still in the past if today is later.
+                // With a staging date more than three years past, at least one cycle is assumed
+                // done, and the three-year cycle is stepped forward until the next date is not
+                // in the past.
                 if (commonAutoEnrolmentSettings.StagingDate < DateTime.Today.AddYears(-3))
                 {
-                    autoEnrolmentSettings.PreviousCyclicalReenrolmentDate = commonAutoEnrolmentSettings.StagingDate.AddYears(3);
-                    autoEnrolmentSettings.CyclicalReenrolmentDate = commonAutoEnrolmentSettings.StagingDate.AddYears(3).AddYears(3);
+                    DateTime previous = commonAutoEnrolmentSettings.StagingDate.AddYears(3);
+                    while (previous.AddYears(3) < DateTime.Today)
+                    {
+                        previous = previous.AddYears(3);
+                    }
+                    autoEnrolmentSettings.PreviousCyclicalReenrolmentDate = previous;
+                    autoEnrolmentSettings.CyclicalReenrolmentDate = previous.AddYears(3);
                 }
                 else
                 {
