@@ -461,7 +461,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
             {
                 // The new To is set to 23:59:59 on its day, keeping the same end-of-day form that
                 // Populate gives To.
-                leave.To = leave.From.Value.AddDays((((int)leave.MaxWeeksOfStatutoryLeave + 1) * 7) - 1).Date.AddHours(23).AddMinutes(59).AddSeconds(59);
+                leave.To = leave.From.Value.AddDays((((int)leave.MaxWeeksOfStatutoryLeave) * 7) - 1).Date.AddHours(23).AddMinutes(59).AddSeconds(59);
 
                 audit.Add(auditCompany, $"Employee [{employee.EmploymentDetails.PayrollCode}] {leave.Type} leave starting {leave.From.Value.ToString("dd/MM/yyyy")} had it's To date altered to match [NextGenName] validation rules.".ReplaceProductNames(), APIAuditLevel.Information, HelpCentreCategory.Leave);
             }
