@@ -192,7 +192,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 				// / 7.5 = 20.13 becomes 20, and 153.75 / 7.5 = 20.5 becomes 21. The default is
 				// kept only when both this rounded figure and the holiday period match the
 				// company's.
-				settings.UseDefaultAllowance  = defaultAllowance == Math.Round(commonEmployee.EmployeeHolidaySettings.HolidayAllowance / hoursPerDay, 0, MidpointRounding.AwayFromZero) && defaultHolidayPeriod == commonEmployee.EmployeeHolidaySettings.HolidayPeriod;
+				settings.UseDefaultAllowance  = defaultAllowance == Math.Round(commonEmployee.EmployeeHolidaySettings.HolidayAllowance / hoursPerDay, 0, MidpointRounding.AwayFromZero) * (commonEmployee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.Months ? 5 : 1) && defaultHolidayPeriod == commonEmployee.EmployeeHolidaySettings.HolidayPeriod;
 			    // Without a company reset date this is always false. With one, the default is kept
 			    // only when the employee's date is identical to it.
 			    settings.UseDefaultAllowanceResetDate = defaultAllowanceDate.HasValue && defaultAllowanceDate.HasValue ? defaultAllowanceDate == commonEmployee.EmployeeHolidaySettings.AllowanceResetDate : false;
@@ -239,7 +239,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
 		    if (!settings.UseDefaultAllowance.GetValueOrDefault())
 		    {
-				settings.Allowance = Math.Round(commonEmployee.EmployeeHolidaySettings.HolidayAllowance / hoursPerDay, 0, MidpointRounding.AwayFromZero);
+				settings.Allowance = Math.Round(commonEmployee.EmployeeHolidaySettings.HolidayAllowance / hoursPerDay, 0, MidpointRounding.AwayFromZero) * (commonEmployee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.Months ? 5 : 1);
 		    }
 
 		    if (commonEmployee.EmployeeHolidaySettings.AdjustHolidayRemaining)
