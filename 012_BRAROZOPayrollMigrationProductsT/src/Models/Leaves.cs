@@ -20,9 +20,10 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
 		public new void Add(Leave leave)
 		{
-			//Holiday and unauthorised leave entries skip the date validation.
-			if (leave.Type != LeaveType.Holiday && leave.Type != LeaveType.Unauthorised
-				&& (!leave.From.HasValue || leave.From == DateTime.MinValue || !leave.To.HasValue || leave.To == DateTime.MinValue))
+			//Holiday and unauthorised leave entries skip the minimum date check, but still need both dates.
+			if (!leave.From.HasValue || !leave.To.HasValue
+				|| (leave.Type != LeaveType.Holiday && leave.Type != LeaveType.Unauthorised
+				&& (leave.From == DateTime.MinValue || leave.To == DateTime.MinValue)))
 			{
 				// Such an entry is audited and dropped rather than thrown, so the migration
 				// carries on without it.
