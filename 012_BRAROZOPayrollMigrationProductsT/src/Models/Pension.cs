@@ -328,8 +328,8 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
                 defaultWorkgroupName = sourceEmployee.PensionDetails.WorkerGroupName;
             }
 
-            // Null when no company fund has the scheme's SourceId; the teachers' check handles
-            // that, but the later non-teachers branch does not.
+            // Null when no company fund has the scheme's SourceId; the teachers' check and the
+            // later non-teachers branch both handle that.
             var commonPensionFund = sourceEmployee.Payroll.Company.PensionFunds.FirstOrDefault(pf => pf.Id == pensionScheme.SourceId);
             Pension pension = new Pension
             {
@@ -366,7 +366,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
             {
                 AddAVCIfNeeded(sourceEmployee, pension);
 
-                if (!commonPensionFund.IsATeachersPension)       // coding as discovery file doesn't handle contributions.
+                if (commonPensionFund != null && !commonPensionFund.IsATeachersPension)       // coding as discovery file doesn't handle contributions.
                 {
                     // Override runs before the warning check; the two act on opposite values of
                     // CanOverrideContributions, so at most one of them does anything.
