@@ -284,7 +284,7 @@ namespace BRAROZO.Payroll.Migration.Products.Quanelin.Services
 
       // Benefits come in records of seven slots each, with any leftover slots ignored. For
       // example, 15 values give 2 benefits, and the last value is dropped.
-      for (int iBen = 0; iBen < getEmployeesExport.ExportVariableValues.Length / 7; iBen++)
+      for (int iBen = 0; getEmployeesExport != null && iBen < getEmployeesExport.ExportVariableValues.Length / 7; iBen++)
       {
         int i = iBen * 7;
 
