@@ -76,9 +76,9 @@ namespace BRAROZO.Payroll.Migration.Tests
             // A plan 2 student loan (type 1) and a member of the fund whose pension adjustment he holds.
             Assert.Equal(new[] { 62m, 0m }, new[] { (decimal)store[tom + "/openingbalances"]["studentLoanDeductions"], (decimal)store[tom + "/openingbalances"]["postgradLoanDeductions"] });
             Assert.Equal(5m, (decimal)store.Properties().Single(p => p.Name.StartsWith(tom + "/pension/")).Value["workerGroup"]["employeeContribution"]);
+            // His bereavement leave is migrated once with the pay of both its periods; the one that ended before the tax year is not.
             var leaves = store.Properties().Where(p => p.Name.StartsWith(tom + "/leave/")).Select(p => p.Value).OrderBy(l => (DateTime)l["from"]).ToList();
-            Assert.Equal(new[] { 92.02m, 92.01m }, leaves.Select(l => (decimal)l["openingPay"]));
-            Assert.All(leaves, l => Assert.Equal("Paternity", (string)l["type"]));
+            Assert.Equal(new[] { "Bereavement 287.18", "Paternity 92.02", "Paternity 92.01" }, leaves.Select(l => $"{l["type"]} {(decimal)l["openingPay"]}"));
         }
 
         [Fact]
