@@ -72,7 +72,7 @@ namespace BRAROZO.Payroll.Migration.Tests
             ["tax_code"] = taxCode, ["is_week_1"] = false, ["passport_number"] = "", ["deceased"] = false, ["start_date"] = "2020-01-06T00:00:00", ["leave_date"] = null,
             ["department_number"] = 3, ["apprentice"] = false, ["partner"] = new JObject { ["forename_1"] = "", ["surname"] = "", ["ni_number"] = "" },
             ["bank_account"] = BankAccount(forename + " " + surname), ["director"] = false, ["eea_citzen"] = false, ["epm6_scheme"] = false, ["starter_declaration"] = "A",
-            ["first_civilian_employment_date"] = null, ["is_working_in_freeport"] = false, ["is_veteran"] = false,
+            ["first_civilian_employment_date"] = null, ["is_working_in_freeport"] = null, ["is_veteran"] = null,
             ["previous_employment_gross_taxable"] = 0m, ["previous_employment_tax_paid"] = 0m, ["irregular_payment"] = false, ["off_payroll_worker"] = false,
             ["payment_method"] = "bacs", ["weekly_hours_worked"] = "30_plus", ["workplace_post_code"] = "AB1 2CD",
             ["year_to_dates"] = new JObject
@@ -133,6 +133,8 @@ namespace BRAROZO.Payroll.Migration.Tests
             Assert.Equal(3100m, (decimal)bob["payOptions"]["payAmount"]);
             Assert.Equal("BR", (string)bob["payOptions"]["taxAndNi"]["taxCode"]);
             Assert.Equal("PlanTwo", (string)bob["payOptions"]["taxAndNi"]["studentLoan"]);
+            // With no freeport or veteran value in the source he is neither.
+            Assert.Equal(new[] { false, false }, new[] { (bool)bob["employmentDetails"]["isWorkingInFreeport"], (bool)bob["employmentDetails"]["veteranDetails"]["isVeteran"] });
             var bobsPath = store.Properties().Single(p => p.Value == bob).Name;
             Assert.Equal(12400m, (decimal)store[bobsPath + "/openingbalances"]["currentEmployerGross"]);
             var ann = store.Properties().Single(p => p.Value is JObject e && (string)e["personalDetails"]?["firstName"] == "Ann").Name;
