@@ -60,6 +60,9 @@ namespace BRAROZO.Payroll.Migration.Tests
             var company = new CommonCompany { Id = 1, Name = "Acme Ltd", DatabaseYearVersion = 2024, TaxDistrictNo = "123", TaxEmployerRef = "AB456" };
             company.Address.Line1 = "1 High Street";
             company.Address.Postcode = "AB1 2CD";
+            company.DefaultHolidayPeriod = HolidayPeriodType.Months;
+            company.DefaultHolidayAllowance = 4;
+            company.EmployeesCanOverrideHolidaySetup = true;
             var payroll = company.Payrolls.Create(1);
             payroll.Name = "Monthly";
             payroll.Frequency = "M";
@@ -75,6 +78,8 @@ namespace BRAROZO.Payroll.Migration.Tests
                 employee.EmploymentDates.From = new DateTime(2020, 1, 1);
                 employee.TaxCode = "1257L";
                 employee.PeriodSalary = salary;
+                employee.EmployeeHolidaySettings.HolidayPeriod = HolidayPeriodType.Months;
+                employee.EmployeeHolidaySettings.HolidayAllowance = 4;
             }
             company.ReportProgress += (sender, e) => { };
             return company;
@@ -98,6 +103,9 @@ namespace BRAROZO.Payroll.Migration.Tests
             var employees = store.Properties().Where(p => p.Name.StartsWith("employers/") && p.Name.Split('/').Length == 4 && p.Name.Split('/')[2] == "employees").Select(p => p.Value).ToList();
             Assert.Equal(new[] { "Ann Smith", "Bob Jones" }, employees.Select(e => $"{e["personalDetails"]["firstName"]} {e["personalDetails"]["lastName"]}").OrderBy(n => n));
             Assert.Contains(employees, e => (string)e["personalDetails"]["niNumber"] == "AB123451C" && (string)e["employmentDetails"]["payrollCode"] == "1");
+            // An employee allowance in months, as the company's, is the company default, in days.
+            Assert.Equal(20m, (decimal)employer["leaveSettings"]["allowance"]);
+            Assert.All(employees, e => Assert.True((bool)e["leaveSettings"]["useDefaultAllowance"]));
         }
 
         [Fact]
