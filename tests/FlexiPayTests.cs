@@ -138,7 +138,9 @@ namespace BRAROZO.Payroll.Migration.Tests
             var bobsPath = store.Properties().Single(p => p.Value == bob).Name;
             Assert.Equal(12400m, (decimal)store[bobsPath + "/openingbalances"]["currentEmployerGross"]);
             var ann = store.Properties().Single(p => p.Value is JObject e && (string)e["personalDetails"]?["firstName"] == "Ann").Name;
-            Assert.Contains(store.Properties(), p => p.Name.StartsWith(ann + "/leave") && (string)p.Value["type"] == "Maternity");
+            // Her maternity leave, longer than the statutory 39 weeks, is cut to 273 days.
+            var maternity = store.Properties().Single(p => p.Name.StartsWith(ann + "/leave") && (string)p.Value["type"] == "Maternity").Value;
+            Assert.Equal(new DateTime(2026, 1, 28), ((DateTime)maternity["to"]).Date);
         }
 
         [Fact]
