@@ -2,6 +2,7 @@ using BRAROZO.Payroll.Migration.CommonAPI;
 using BRAROZO.Payroll.Migration.Products.Earnie.Extensions;
 using BRAROZO.Payroll.Migration.Products.Earnie.Services;
 using Newtonsoft.Json.Linq;
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -73,6 +74,9 @@ namespace BRAROZO.Payroll.Migration.Tests
             Assert.Equal(new[] { 5.5m, 3.25m }, new[] { (decimal)pension["workerGroup"]["employeeContribution"], (decimal)pension["workerGroup"]["employerContribution"] });
             Assert.Equal(948.66m, (decimal)store[owen.Name + "/openingbalances"]["empeePenContribnsNotPaid"]);
             Assert.Equal(new[] { "PP-4471", "EMP-9" }, new[] { (string)pension["pensionScheme"]["provider"]["papdisProviderId"], (string)pension["pensionScheme"]["provider"]["papdisEmployerId"] });
+            // His neonatal care leaves of this tax year, the first holding all the pay for them once; the one of 2023 is left out.
+            var neonatal = store.Properties().Where(p => p.Name.StartsWith(owen.Name + "/leave/") && (string)p.Value["type"] == "NeonatalCare").Select(p => p.Value).OrderBy(l => (DateTime)l["from"]);
+            Assert.Equal(new[] { "2025-06-09 558.66", "2025-09-08 0" }, neonatal.Select(l => $"{(DateTime)l["from"]:yyyy-MM-dd} {(decimal)l["openingPay"]}"));
             var megan = employees.Single(e => (string)e.Value["personalDetails"]["firstName"] == "Megan").Name;
             Assert.Contains(store.Properties(), p => p.Name.StartsWith(megan + "/leave") && (string)p.Value["type"] == "Maternity");
         }
