@@ -82,6 +82,8 @@ namespace BRAROZO.Payroll.Migration.Tests
             var jane = employees.Single(e => (string)e.Value["employmentDetails"]["payrollCode"] == "A100").Name;
             Assert.Equal(2500m, (decimal)store[jane]["payOptions"]["payAmount"]);
             Assert.Equal(20000m, (decimal)store[jane + "/openingbalances"]["currentEmployerGross"]);
+            // Her Class 1A NI is the total of both NI letters she was paid under.
+            Assert.Equal(50m, (decimal)store[jane + "/openingbalances"]["realTimeClass1ANi"]);
             Assert.Contains(store.Properties(), p => p.Name.StartsWith(jane + "/leave/") && (string)p.Value["type"] == "Maternity" && (decimal)p.Value["openingPay"] == 2100m);
 
             // A weekly basic pay of 400 comes to a month's 400 x 52 / 12; the paternity pay already
