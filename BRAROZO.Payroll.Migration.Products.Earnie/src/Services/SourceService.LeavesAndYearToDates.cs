@@ -66,7 +66,6 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             commonEmployeeStatutoryLeave.Notes = string.Empty;
             commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
             
-            //[E-219]
             PopulateEmployeeLeaveOpeningBalance(commonEmployee, commonEmployeeStatutoryLeave);
             
             // The second block is only created when its date is after 1900-01-01, so a default or
@@ -88,7 +87,6 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
                 commonEmployeeStatutoryLeave.Notes = string.Empty;
                 commonEmployeeStatutoryLeave.PayFrequency = StatutoryPayFrequency.WeeksInPeriod;
 
-                //[E-219]
                 PopulateEmployeeLeaveOpeningBalance(commonEmployee, commonEmployeeStatutoryLeave);
             }
 
@@ -159,7 +157,7 @@ namespace BRAROZO.Payroll.Migration.Products.Earnie.Services
             }
 
 
-            // [E-200] The employee total is held once, on the first neonatal leave record.
+            // The employee total is held once, on the first neonatal leave record.
             if (!_neonatalOpeningBalanceAdded)
             {
                 commonEmployeeStatutoryLeave.OpeningBalance = PopulateEmployeeNeonatalCareLeaveOpeningBalance(commonEmployee, commonEmployeeStatutoryLeave);
