@@ -17,11 +17,11 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Config
         {
             if (File.Exists(migrationConfigFileLocation))
             {
-                dynamic magicObject = File.ReadAllText(migrationConfigFileLocation).JConvert<dynamic>();
-                SourceDataLocation = CommonUtils.GetPropertyValueFromDynamic<string>(magicObject, "SourceDataLocation", string.Empty);
-                SourceInstallLocation = CommonUtils.GetPropertyValueFromDynamic<string>(magicObject, "SourceInstallLocation", string.Empty);
+                dynamic configContents = File.ReadAllText(migrationConfigFileLocation).JConvert<dynamic>();
+                SourceDataLocation = CommonUtils.GetPropertyValueFromDynamic<string>(configContents, "SourceDataLocation", string.Empty);
+                SourceInstallLocation = CommonUtils.GetPropertyValueFromDynamic<string>(configContents, "SourceInstallLocation", string.Empty);
                 // A missing TaxYear key falls back to the current tax year.
-                TaxYear = CommonUtils.GetPropertyValueFromDynamic<int>(magicObject, "TaxYear", DateTime.Now.TaxYear());
+                TaxYear = CommonUtils.GetPropertyValueFromDynamic<int>(configContents, "TaxYear", DateTime.Now.TaxYear());
             }
             else if (InstallLocationFromRegistry.Populated())
             {
