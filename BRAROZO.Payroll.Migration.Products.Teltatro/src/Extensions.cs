@@ -586,8 +586,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro
         {
             try
             {
-                var deserialised = JsonConvert.DeserializeObject<T>(source);
-                return deserialised;
+                return JsonConvert.DeserializeObject<T>(source);
             }
             catch
             {

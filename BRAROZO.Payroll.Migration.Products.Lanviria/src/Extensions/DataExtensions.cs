@@ -32,8 +32,7 @@ namespace BRAROZO.Payroll.Migration.Products.Lanviria.Extensions
 
             // The path and password are concatenated unquoted, so a value containing a semicolon
             // changes the connection string.
-            var connectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + path + ";Jet OLEDB:Database Password=" + dbPassword;
-            return connectionString;
+            return "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + path + ";Jet OLEDB:Database Password=" + dbPassword;
         }
 
         /// <summary>

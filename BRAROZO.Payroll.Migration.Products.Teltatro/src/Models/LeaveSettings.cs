@@ -294,8 +294,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 			    case HolidayPeriodType.Months:
 				    return defaultHolidayAllowance * 5;
 			    default:
-				    decimal value = new decimal();
-				    return value;
+				    return decimal.Zero;
 		    }
 	    }
 		/// <summary>

@@ -172,7 +172,7 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Extensions
 
             if (reader.HasRows)
             {
-                returnVal = reader.Read<T>(fieldName, (T)default(T));
+                returnVal = reader.Read<T>(fieldName, default(T));
             }
             reader.Close();
             return returnVal;
