@@ -215,7 +215,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
             var employeeId = commonEmployee.Id;
             // Rows are limited to StatutoryType 3 or 4, the two values passed into the filter.
-            var sqlString = string.Format(employeePaternityLeaveSqlFormat, employeeId.ToString(), 3, 4);
+            var sqlString = string.Format(employeePaternityLeaveSqlFormat, employeeId.ToString(), (int)BusinessStatutoryLeaveTypes.Paternity, (int)BusinessStatutoryLeaveTypes.Paternity_Adoption);
 
             return PopulateItems(commonEmployee, sqlString, PopulateEmployeePaternintyLeave2024OnwardsData);
         }
