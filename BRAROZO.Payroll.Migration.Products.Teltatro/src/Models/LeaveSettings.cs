@@ -174,6 +174,8 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 		    // A zero diary entry value would make the divisions below throw. One is used instead,
 		    // which leaves the allowance figures unchanged.
 		    decimal hoursPerDay = commonEmployee.EmployeeHolidaySettings.HolidayDaysRepresentedByDiaryEntry == decimal.Zero ? decimal.One : commonEmployee.EmployeeHolidaySettings.HolidayDaysRepresentedByDiaryEntry;
+		    // The employee allowance in days, with a month allowance scaled by 5 as the company's is.
+		    decimal employeeAllowance = Math.Round(commonEmployee.EmployeeHolidaySettings.HolidayAllowance / hoursPerDay, 0, MidpointRounding.AwayFromZero) * (commonEmployee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.Months ? 5 : 1);
 		    DateTime? defaultAllowanceDate = commonEmployee.Payroll.Company.DefaultAllowanceResetDate;
 
 			// SET DEFAULT VALUES
@@ -192,7 +194,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 				// / 7.5 = 20.13 becomes 20, and 153.75 / 7.5 = 20.5 becomes 21. The default is
 				// kept only when both this rounded figure and the holiday period match the
 				// company's.
-				settings.UseDefaultAllowance  = defaultAllowance == Math.Round(commonEmployee.EmployeeHolidaySettings.HolidayAllowance / hoursPerDay, 0, MidpointRounding.AwayFromZero) * (commonEmployee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.Months ? 5 : 1) && defaultHolidayPeriod == commonEmployee.EmployeeHolidaySettings.HolidayPeriod;
+				settings.UseDefaultAllowance  = defaultAllowance == employeeAllowance && defaultHolidayPeriod == commonEmployee.EmployeeHolidaySettings.HolidayPeriod;
 			    // Without a company reset date this is always false. With one, the default is kept
 			    // only when the employee's date is identical to it.
 			    settings.UseDefaultAllowanceResetDate = defaultAllowanceDate.HasValue && defaultAllowanceDate.HasValue ? defaultAllowanceDate == commonEmployee.EmployeeHolidaySettings.AllowanceResetDate : false;
@@ -239,7 +241,7 @@ namespace BRAROZO.Payroll.Migration.Products.Teltatro.Models
 
 		    if (!settings.UseDefaultAllowance.GetValueOrDefault())
 		    {
-				settings.Allowance = Math.Round(commonEmployee.EmployeeHolidaySettings.HolidayAllowance / hoursPerDay, 0, MidpointRounding.AwayFromZero) * (commonEmployee.EmployeeHolidaySettings.HolidayPeriod == HolidayPeriodType.Months ? 5 : 1);
+				settings.Allowance = employeeAllowance;
 		    }
 
 		    if (commonEmployee.EmployeeHolidaySettings.AdjustHolidayRemaining)
