@@ -308,8 +308,8 @@ namespace BRAROZO.Payroll.Migration.Products.GarnoTec.Extensions
                 string yyyy = input.Substring(0, 4);
 
                 // Rebuilds the value as day/month/year and parses it with that exact format and the
-                // invariant culture. A failed parse leaves
-                // MinValue, which the check below turns into null.
+                // invariant culture. A failed parse leaves MinValue, which the check below turns
+                // into null.
                 DateTime.TryParseExact(dd + "/" + mm + "/" + yyyy, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out outputDate);
             }
 
