@@ -141,6 +141,9 @@ namespace BRAROZO.Payroll.Migration.Tests
             // Her maternity leave, longer than the statutory 39 weeks, is cut to 273 days.
             var maternity = store.Properties().Single(p => p.Name.StartsWith(ann + "/leave") && (string)p.Value["type"] == "Maternity").Value;
             Assert.Equal(new DateTime(2026, 1, 28), ((DateTime)maternity["to"]).Date);
+            // The pay group's period starting 6 April ends a month later.
+            var schedule = store.Properties().Single(p => p.Name.StartsWith(employer.Name + "/schedules/")).Value;
+            Assert.Equal(new DateTime(2025, 5, 5), (DateTime)schedule["firstPeriodEndDate"]);
         }
 
         [Fact]

@@ -57,10 +57,12 @@ namespace BRAROZO.Payroll.Migration.Products.FlexiPay.Services
                 if (payDate.HasValue && DateInYaxYear(payDate, commonPayroll.Year))
                 {
                     commonPayrollPeriod.PayDate = (DateTime)payDate;
-                    // Both end dates take the group's start_pay_period, not a period end date. The
+                    // The period starts on the group's start_pay_period and ends the day before the
+                    // next one, so both end dates are one period of the payroll's frequency later. The
                     // cast throws if it is null.
-                    commonPayrollPeriod.PeriodDates.To = (DateTime)payGroup["start_pay_period"].Value;
-                    commonPayrollPeriod.TaxDates.To = (DateTime)payGroup["start_pay_period"].Value;
+                    commonPayrollPeriod.PeriodDates.From = (DateTime)payGroup["start_pay_period"].Value;
+                    commonPayrollPeriod.PeriodDates.To = commonPayrollPeriod.PeriodDates.From.AddPeriod(commonPayroll.Frequency).PreviousDay();
+                    commonPayrollPeriod.TaxDates.To = commonPayrollPeriod.PeriodDates.To;
                 }
                 else
                 {
