@@ -85,12 +85,14 @@ namespace BRAROZO.Payroll.Migration.Tests
             // Her Class 1A NI is the total of both NI letters she was paid under.
             Assert.Equal(50m, (decimal)store[jane + "/openingbalances"]["realTimeClass1ANi"]);
             Assert.Contains(store.Properties(), p => p.Name.StartsWith(jane + "/leave/") && (string)p.Value["type"] == "Maternity" && (decimal)p.Value["openingPay"] == 2100m);
+            // Her bereavement pay already paid is her own, not Sam's from the same date too.
+            Assert.Contains(store.Properties(), p => p.Name.StartsWith(jane + "/leave/") && (string)p.Value["type"] == "Bereavement" && (decimal)p.Value["openingPay"] == 187.18m);
 
             // A weekly basic pay of 400 comes to a month's 400 x 52 / 12; the paternity pay already
             // paid is shared by its two blocks.
             var sam = employees.Single(e => (string)e.Value["employmentDetails"]["payrollCode"] == "A101").Name;
             Assert.Equal(1733.33m, Math.Round((decimal)store[sam]["payOptions"]["payAmount"], 2));
-            var leaves = store.Properties().Where(p => p.Name.StartsWith(sam + "/leave/")).Select(p => p.Value).OrderBy(l => (DateTime)l["from"]);
+            var leaves = store.Properties().Where(p => p.Name.StartsWith(sam + "/leave/") && (string)p.Value["type"] == "Paternity").Select(p => p.Value).OrderBy(l => (DateTime)l["from"]);
             Assert.Equal(new[] { 185.02m, 185.03m }, leaves.Select(l => (decimal)l["openingPay"]));
         }
 

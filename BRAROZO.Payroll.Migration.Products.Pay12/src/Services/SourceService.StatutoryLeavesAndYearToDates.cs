@@ -41,7 +41,7 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
             // For bereavement leave, the amount already paid comes from summed pay elements keyed
             // on the absence start date. Other types take the reader's SXPValuePaid column.
             var amountAlreadyPaid = absenceType == StatutoryLeaveType.Bereavement
-                ? GetSPBPValuePaid(absenceFromDate)
+                ? GetSPBPValuePaid(absenceFromDate, commonEmployee.Id)
                 : dataReader.Read("SXPValuePaid", 0.0M);
 
             PopulateMulitplePartAbsences(commonEmployee, dataReader, absenceFromDate, amountAlreadyPaid);
@@ -100,11 +100,11 @@ namespace BRAROZO.Payroll.Migration.Products.Pay12.Services
 
         }
 
-        private decimal GetSPBPValuePaid(DateTime absencefromDate)
+        private decimal GetSPBPValuePaid(DateTime absencefromDate, int employeeId)
         {
             // The date is formatted with the invariant culture inside # delimiters, so the literal
             // does not change with the machine's regional settings.
-            var sqlQuery = $@"SELECT SUM(PayValue) FROM PeriodPayElement WHERE Description = 'SPBP' AND AbsenceFromDate =#{absencefromDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)}#";
+            var sqlQuery = $@"SELECT SUM(PayValue) FROM PeriodPayElement WHERE Description = 'SPBP' AND AbsenceFromDate =#{absencefromDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)}# AND EmployeeID = {employeeId}";
 
             return DataExtensions.SelectDBValue(ref _connection, sqlQuery, 0.0M);
         }
