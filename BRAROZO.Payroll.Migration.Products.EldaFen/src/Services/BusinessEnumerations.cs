@@ -111,7 +111,8 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
     {
         None,
         Class1A,
-        Termination
+        Termination,
+        SportingTestimonial
     }
 
     public enum StudentLoanType

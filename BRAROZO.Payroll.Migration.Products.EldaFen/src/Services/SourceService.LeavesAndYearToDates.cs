@@ -327,8 +327,7 @@ namespace BRAROZO.Payroll.Migration.Products.EldaFen.Services
 
         private void PopulateEmployeeSportingYTD(CommonEmployeeYearToDateValues employeeYTD)
         {
-            // This asks for the Termination payment type, the same one the termination total uses.
-            var sportingSql = PaymentDeductionValuesSQL(employeeYTD.Employee.Id, PaymentDeductionValueType.Termination);
+            var sportingSql = PaymentDeductionValuesSQL(employeeYTD.Employee.Id, PaymentDeductionValueType.SportingTestimonial);
 
             PopulateItem(employeeYTD, sportingSql, PopulateEmployeeSportingYTD);
         }
