@@ -54,6 +54,8 @@ namespace System.Data.SqlClient
 
         public new SqlDataReader ExecuteReader() => (SqlDataReader)base.ExecuteReader();
 
+        public new SqliteParameterCollection Parameters => (SqliteParameterCollection)base.Parameters;
+
         protected override DbDataReader Wrap(SqliteDataReader reader) => new SqlDataReader(reader);
     }
 

@@ -33,7 +33,7 @@ namespace System.Data.SqlClient
         /// </summary>
         public static string Translate(string sql, SqlConnection connection)
         {
-            sql = Columns(sql, connection);
+            sql = Columns(sql);
             if (!Regex.IsMatch(sql, @"^\s*DECLARE\b", RegexOptions.IgnoreCase))
                 return Statement(sql, connection);
             var variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
@@ -94,20 +94,13 @@ namespace System.Data.SqlClient
         }
 
         /// <summary>
-        /// A column read only where sys.columns shows it (CASE WHEN EXISTS(SELECT 1 FROM sys.columns WHERE
-        /// Name = N'col' AND Object_ID = Object_ID(N'table')) THEN col ELSE default END) is the column or
-        /// the default, as the table has it.
+        /// sys.columns WHERE Name = col AND Object_ID = Object_ID(table) reads the table's columns as SQLite
+        /// lists them. A query that names a column its table lacks fails whatever branch it stands in, as on
+        /// the server.
         /// </summary>
-        private static string Columns(string sql, SqlConnection connection) =>
-            Regex.Replace(sql, @"CASE\s+WHEN\s+EXISTS\s*\(\s*SELECT\s+1\s+FROM\s+sys\.columns\s+WHERE\s+Name\s*=\s*N?'(\w+)'\s+AND\s+Object_ID\s*=\s*Object_ID\s*\(\s*N?'(\w+)'\s*\)\s*\)\s+THEN\s+(.+?)\s+ELSE\s+(.+?)\s+END", m =>
-            {
-                using (var columns = new SqliteCommand($"PRAGMA table_info([{m.Groups[2].Value}])", connection.Inner))
-                using (var reader = columns.ExecuteReader())
-                    while (reader.Read())
-                        if (m.Groups[1].Value.Equals(reader.GetString(1), StringComparison.OrdinalIgnoreCase))
-                            return m.Groups[3].Value;
-                return m.Groups[4].Value;
-            }, RegexOptions.IgnoreCase);
+        private static string Columns(string sql) =>
+            Regex.Replace(sql, @"\bsys\.columns\s+WHERE\s+Name\s*=\s*(N?'\w+'|@\w+)\s+AND\s+Object_ID\s*=\s*Object_ID\s*\(\s*(N?'\w+'|@\w+)\s*\)",
+                "pragma_table_info($2) WHERE name = $1 COLLATE NOCASE", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// Runs the statements of a batch (or of a BEGIN ... END block) and gives back its plain SELECT,

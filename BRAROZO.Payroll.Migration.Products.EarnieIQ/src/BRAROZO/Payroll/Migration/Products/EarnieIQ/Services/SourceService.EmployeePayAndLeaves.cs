@@ -181,11 +181,12 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
         /// <summary>
         /// Columns that some schema versions lack are read only when sys.columns shows that they
         /// exist. Otherwise the literal default is selected under the same alias, so the reader
-        /// always finds the column.
+        /// always finds the column. The check runs before the query, as the server binds every
+        /// column name of a query before it runs any of it.
         /// </summary>
         private string FieldIfAvailable(string tableName, string fieldName, int defaultValue)
         {
-            return $"(CASE WHEN EXISTS(SELECT 1 FROM sys.columns WHERE Name = N'{fieldName}' AND Object_ID = Object_ID(N'{tableName}')) THEN {fieldName} ELSE {defaultValue} END) AS {fieldName}";
+            return ColumnExists(tableName, fieldName) ? fieldName : $"{defaultValue} AS {fieldName}";
         }
 
         /// <summary>
@@ -193,14 +194,24 @@ namespace BRAROZO.Payroll.Migration.Products.EarnieIQ.Services
         /// </summary>
         private string FieldIfAvailable(string tableName, string fieldName, decimal defaultValue)
         {
-            return $"(CASE WHEN EXISTS(SELECT 1 FROM sys.columns WHERE Name = N'{fieldName}' AND Object_ID = Object_ID(N'{tableName}')) THEN {fieldName} ELSE {defaultValue} END) AS {fieldName}";
+            return ColumnExists(tableName, fieldName) ? fieldName : $"{defaultValue} AS {fieldName}";
         }
 
         private string FieldIfAvailable(string tableName, string fieldName, string defaultValue)
         {
             // The string default is wrapped in single quotes. A default that contains a quote
             // would end the literal early.
-            return $"(CASE WHEN EXISTS(SELECT 1 FROM sys.columns WHERE Name = N'{fieldName}' AND Object_ID = Object_ID(N'{tableName}')) THEN {fieldName} ELSE '{defaultValue}' END) AS {fieldName}";
+            return ColumnExists(tableName, fieldName) ? fieldName : $"'{defaultValue}' AS {fieldName}";
+        }
+
+        private bool ColumnExists(string tableName, string fieldName)
+        {
+            using (var command = new SqlCommand("SELECT COUNT(*) FROM sys.columns WHERE Name = @fieldName AND Object_ID = Object_ID(@tableName)", _connection))
+            {
+                command.Parameters.AddWithValue("@fieldName", fieldName);
+                command.Parameters.AddWithValue("@tableName", tableName);
+                return Convert.ToInt32(command.ExecuteScalar()) > 0;
+            }
         }
 
         public bool GetEmployeeRates(CommonEmployee commonEmployee)
